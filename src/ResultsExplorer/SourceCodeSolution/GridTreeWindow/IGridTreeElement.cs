@@ -1,0 +1,8 @@
+namespace ResultsExplorer.GridTree
+{
+  public interface IGridTreeCell
+  {
+    GridTreeRow OwningGridTreeRow();
+    GridTreeColumn OwningGridTreeColumn();
+  }
+}

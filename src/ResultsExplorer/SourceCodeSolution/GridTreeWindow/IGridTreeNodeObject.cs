@@ -1,0 +1,16 @@
+namespace ResultsExplorer.GridTree
+{
+  public interface IGridTreeNodeObject
+  {
+    bool IsChecked
+    {
+      get;
+      set;
+    }
+    bool IsExpanded
+    {
+      get;
+      set;
+    }
+  }
+}

@@ -1,0 +1,8 @@
+namespace ResultsExplorer.GridTree
+{
+  public interface IGridTreeProgressCell : IGridTreeCell
+  {
+    void SetProgress(double percent);
+    double GetProgress();
+  }
+}

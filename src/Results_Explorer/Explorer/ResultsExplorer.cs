@@ -1,0 +1,1064 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.ResultsBuilder;
+using Autodesk.Revit.DB.ResultsBuilder.RemoteResults;
+using Autodesk.Revit.DB.Structure;
+using ResultsExplorer.Avf;
+using ResultsExplorer.Dialog;
+using ResultsExplorer.Properties;
+using ResultsExplorer.Sdx;
+
+namespace ResultsExplorer.Explorer
+{
+    public partial class ResultsExplorerClass : AvfClient, IWin32Window, IDisposable
+    {
+	    protected virtual void Downloader_OnCompleting_ResultRegular(DialogProgressCallbackManager.Callback progressCallback, Guid packageName, ElementId idLoadCase = null, int idPhysical = 0, string physicalName = null)
+        {
+            bool                     isFound                     = false;
+            SdxPhysical              physicalNew                 = SdxPhysical.Create();
+            RemoteResultsAccess      remoteResultsAccess         = RemoteResultsAccess.CreateRemoteResultsAccess(RevitDocument);
+            ResultsPackage           oResultsPackage             = remoteResultsAccess.GetResultsPackage(packageName); // client result package access
+            ResultsPackageDescriptor descriptor                  = remoteResultsAccess.GetResultsPackageDescriptor(packageName); // server 
+            IList<MeasurementDescription> measureList            = null;
+            ResultsPackageTypes           resultsPackageType     = default(ResultsPackageTypes);
+
+            if (oResultsPackage == null)
+            {
+                if (descriptor == null)
+                    return;
+                if (descriptor != null)
+                {
+                    oResultsPackage    = remoteResultsAccess.CreateResultsPackage(descriptor);
+                    measureList        = descriptor.Measurements;
+                    resultsPackageType = descriptor.ResultsPackageTypes;
+                }
+            }
+            else
+            {
+                measureList        = oResultsPackage.Measurements;
+                resultsPackageType = oResultsPackage.ResultsPackageType;
+            }
+
+            List<ElementId> idLoadCases = new List<ElementId>();
+            idLoadCases.Add(idLoadCase);
+
+            if (idPhysical < 4000)
+                physicalNew.Id = (SdxData.EPhysical)idPhysical;
+            else if (idPhysical >= 4000 && idPhysical < 5000)
+                physicalNew.Id = SdxData.EPhysical.I_RES_OTHER_NODE;
+            else if (idPhysical >= 5000 && idPhysical < 6000)
+                physicalNew.Id = SdxData.EPhysical.I_RES_OTHER_BAR;
+            else if (idPhysical >= 6000 && idPhysical < 7000)
+                physicalNew.Id = SdxData.EPhysical.I_RES_OTHER_SURF;
+            else
+                physicalNew.Id = SdxData.EPhysical.I_RES_OTHER_SCALAR;
+
+            physicalNew.IdLoadCase = idLoadCase;
+
+            int idElementRevit = -1;
+            if (physicalNew.Id == SdxData.EPhysical.I_RES_DEFORMATION)
+            {
+                #region Defromation
+                string[] arrayResDef = new string[] { LinearResultType.LinearResultTypeDisplacementX.ToString(),
+                                                        LinearResultType.LinearResultTypeDisplacementY.ToString(),
+                                                        LinearResultType.LinearResultTypeDisplacementZ.ToString(),
+                };
+                IList<MeasurementDescription> measurementDescriptions =
+                    measureList.Where(m => m.HasResults == true &&
+                          m.ResultType == MeasurementResultType.MeasurementResultTypeBar &&
+                          arrayResDef.Contains(m.Name)).ToList();
+                bool existBarDeformation = measurementDescriptions.Count == 3;
+
+                arrayResDef = new string[]{SurfaceResultType.SurfaceResultTypeDisplacementX.ToString(),
+                                           SurfaceResultType.SurfaceResultTypeDisplacementY.ToString(),
+                                           SurfaceResultType.SurfaceResultTypeDisplacementZ.ToString()};
+                measurementDescriptions =
+                    measureList.Where(m => m.HasResults == true &&
+                            m.ResultType == MeasurementResultType.MeasurementResultTypeSurf &&
+                            arrayResDef.Contains(m.Name)).ToList();
+                bool existSurfDeformation = measurementDescriptions.Count == 3;
+
+                bool ok1 = false;
+                bool ok2 = false;
+                if (existBarDeformation)
+                {
+                    ok1 = DownloadDeformationBars(oResultsPackage, idLoadCase, physicalNew);
+                }
+                if (existSurfDeformation)
+                {
+                    ok2 = DownloadDeformationSurfaces(oResultsPackage, idLoadCase, physicalNew);
+                }
+
+                isFound = ok1 || ok2;
+
+                if (isFound)
+                {
+                    SdxLoadCase sdxCase = Project_Header.LoadCase.Single(s => s.Id.Equals(idLoadCase));
+
+
+                    // creation maximalnych deformacii 
+
+                    if (Project_Header.Result[idPhysical].LoadCaseExtremes.Keys.Contains(sdxCase.Id) == true)
+                    {
+                    }
+                    else
+                    {
+                        double min = 0;
+                        double max = 0;
+                        double maxBars = 0;
+                        double maxSurfs = 0;
+                        if (existBarDeformation)
+                            Project_Header.GetMaxMinDeformationBars(idLoadCase, oResultsPackage, out maxBars);
+                        if (existSurfDeformation)
+                            Project_Header.GetMaxDeformationSurfaces(idLoadCase, oResultsPackage, out maxSurfs);
+                        max = Math.Max(maxBars, maxSurfs);
+
+                        SdxResultInfo fff = Project_Header.Result[idPhysical];
+                        SdxExtreme fzjkk = SdxExtreme.Create(fff);
+                        fzjkk.IdLoadCase = sdxCase.Id;
+                        fzjkk.MinValue = min;
+                        fzjkk.Max = max;
+                        fff.LoadCaseExtremes.Add(fzjkk);
+                        Project_Header.Measure[fff.MeasureType].MaxValue = Math.Max(Project_Header.Measure[fff.MeasureType].MaxValue, max);
+                        Project_Header.Measure[fff.MeasureType].MinValue = Math.Min(Project_Header.Measure[fff.MeasureType].MinValue, min);
+                    }
+                }
+
+                #endregion
+            }
+            else
+            {
+                LineGraphParameters lineGraphParams = new LineGraphParameters(UnitsSystem.Metric);
+
+                if (physicalNew.Id == SdxData.EPhysical.I_RES_OTHER_BAR)
+                {
+                    isFound = true;
+                    IList<LineGraph> lineGraphs = oResultsPackage.GetLineGraphs(oResultsPackage.ElementIds.ToList(), idLoadCases,
+                                                                                new List<string>() { physicalName },
+                                                                                lineGraphParams);
+                    if (lineGraphs.Count > 0)
+                    {
+                        int countPts = 0;
+                        foreach (LineGraph one in lineGraphs)
+                        {
+
+                            #region IdRevit
+
+                            Element             element  = RevitDocument.GetElement(one.ElementId);
+                            BuiltInCategory     bic      = (BuiltInCategory)element.Category.Id.IntegerValue;
+                            BuiltInCategory     bicType  = bic;
+                            if (bicType != BuiltInCategory.OST_ColumnAnalytical && bicType != BuiltInCategory.OST_BeamAnalytical &&
+                                bicType != BuiltInCategory.OST_BraceAnalytical && bicType != BuiltInCategory.OST_StructuralColumns &&
+                                bicType != BuiltInCategory.OST_StructuralFraming && bicType != BuiltInCategory.OST_StructuralFoundation) 
+                                    continue;
+
+                            AnalyticalModel analytical = element.GetAnalyticalModel();
+
+                            if (bicType == BuiltInCategory.OST_ColumnAnalytical || bicType == BuiltInCategory.OST_BeamAnalytical ||
+                                bicType == BuiltInCategory.OST_BraceAnalytical)
+                            {
+                                analytical = element as AnalyticalModel;
+                                idElementRevit = analytical.GetElementId().IntegerValue;
+                            }
+                            else
+                            {
+                                analytical = element.GetAnalyticalModel();
+                                idElementRevit = element.Id.IntegerValue;
+                            }
+
+                            #endregion
+
+                            if (analytical != null)
+                            {
+                                IList<Curve> curves = analytical.GetCurves(AnalyticalCurveType.ActiveCurves);
+                                if (curves.Count == 1)
+                                {
+                                    Curve curve = analytical.GetCurve();
+                                    XYZ dot0 = curve.GetEndPoint(0);
+                                    XYZ dot = null;
+                                    Double lengMemeber = curve.Length;
+                                    Double u__ = 0;
+                                    foreach (UV point in one.Points)
+                                    {
+                                        countPts++;
+                                        u__ = point.U / (lengMemeber * 0.3048);
+                                        if (u__ < 0) 
+                                            u__ = 0; // este uz som to videl v logu
+                                        if (u__>1) 
+                                            u__=1;
+
+                                    	dot = curve.Evaluate(u__, true);
+                                        Double x = dot.X * 0.3048;
+                                        Double y = dot.Y * 0.3048;
+                                        Double z = dot.Z * 0.3048;
+                                        SdxPhysicalValue val = new SdxPhysicalValue();
+                                        val.Value = point.V;
+                                        val.ValueXYZ = new XYZ(0, 0, point.V);
+                                        val.IdNode = countPts;
+                                        val.IdRevit = idElementRevit;
+                                        XYZ sum = new XYZ(x, y, z);
+                                        val.Point = dot;
+                                        physicalNew.Add(val);
+
+                                    }
+
+                                }
+                            }
+                            countPts = 0;
+                        }
+                    }
+                }
+
+                #region Strain
+                List<LinearResultType> lineResultTypes = new List<LinearResultType>();
+                LinearResultType type = ConvertBarTypeResultsSdxToResBuilder(idPhysical);
+                lineResultTypes.Add(type);
+                if (type != LinearResultType.LinearResultTypeNull)
+                {
+                    IList<LineGraph> lineGraphs = oResultsPackage.GetLineGraphs(oResultsPackage.ElementIds.ToList(),
+                                                                          idLoadCases,
+                                                                          lineResultTypes,
+                                                                          lineGraphParams);
+                    if (lineGraphs.Count > 0)
+                    {
+                        isFound = true;
+
+                        #region Max, Min
+
+                        SdxLoadCase sdxCase = Project_Header.LoadCase.Single(s => s.Id.Equals(idLoadCase));
+
+                        if (Project_Header.Result[idPhysical].LoadCaseExtremes.Keys.Contains(sdxCase.Id) == true)
+                        {
+                        }
+                        else
+                        {
+                            double min = 0;
+                            double max = 0;
+                            oResultsPackage.GetLineGraphsExtremes(idLoadCases, lineResultTypes, out min, out max);
+                            if (lineResultTypes[0] >= LinearResultType.LinearResultTypeStrainX &&
+                                lineResultTypes[0] <= LinearResultType.LinearResultTypeStrainLTRA)
+                            {
+                                min = min * 0.000001;
+                                max = max * 0.000001;
+                            }
+
+                            if (lineResultTypes[0] == LinearResultType.LinearResultTypeReductionTensile &&
+                                    physicalNew.Id == SdxData.EPhysical.I_LTD_REDUCTION_PERCENTAGE)
+                            {
+                                min = (1 - min)*100;
+                                max = (1 - max)*100;
+                            }
+
+                            SdxResultInfo fff = Project_Header.Result[idPhysical];
+                            SdxExtreme fzjkk = SdxExtreme.Create(fff);
+                            fzjkk.IdLoadCase = sdxCase.Id;
+                            fzjkk.MinValue = min;
+                            fzjkk.Max = max;
+                            fff.LoadCaseExtremes.Add(fzjkk);
+                            Project_Header.Measure[fff.MeasureType].MaxValue = Math.Max(Project_Header.Measure[fff.MeasureType].MaxValue, max);
+                            Project_Header.Measure[fff.MeasureType].MinValue = Math.Min(Project_Header.Measure[fff.MeasureType].MinValue, min);
+                        }
+                        #endregion
+
+                        #region IdRevit
+
+                        int countPts = 0;
+                        foreach (LineGraph one in lineGraphs)
+                        {
+
+                            #region IdRevit
+
+                            Element             element = RevitDocument.GetElement(one.ElementId);
+                            BuiltInCategory     bic = (BuiltInCategory)element.Category.Id.IntegerValue;
+                            BuiltInCategory     bicType = bic;
+                            if (bicType != BuiltInCategory.OST_ColumnAnalytical && bicType != BuiltInCategory.OST_BeamAnalytical && 
+                                bicType != BuiltInCategory.OST_BraceAnalytical && bicType != BuiltInCategory.OST_StructuralColumns &&
+                                bicType != BuiltInCategory.OST_StructuralFraming && bicType != BuiltInCategory.OST_StructuralFoundation &&
+                                bicType != BuiltInCategory.OST_BoundaryConditions) 
+                                    continue;
+
+                            if (bicType == BuiltInCategory.OST_BoundaryConditions)
+                            {
+                                BoundaryConditions boundary = element as BoundaryConditions;
+                                if (boundary.GetBoundaryConditionsType() != BoundaryConditionsType.Line)
+                                    continue;
+
+                                Curve curve = boundary.GetCurve();
+                                XYZ dot = null;
+                                Double lengMemeber = curve.Length;
+                                Double u__ = 0;
+                                foreach (UV point in one.Points)
+                                {
+                                    countPts++;
+                                    u__ = point.U / (lengMemeber * 0.3048);
+                                    if (u__ < 0)
+                                        u__ = 0;
+                                    if (u__ > 1)
+                                        u__ = 1;
+
+                                    dot = curve.Evaluate(u__, true);
+                                    SdxPhysicalValue val = new SdxPhysicalValue();
+                                    val.ValueXYZ = new XYZ(0, 0, point.V);
+                                    val.Value = point.V;
+                                    val.IdNode = countPts;
+                                    val.IdRevit = boundary.HostElement.Id.IntegerValue;
+                                    val.Point = dot;
+                                    physicalNew.Add(val);
+                                }
+                                countPts = 0;
+                                continue;
+                            }
+
+                            AnalyticalModel             analytical = null;
+                            if (bicType == BuiltInCategory.OST_ColumnAnalytical || bicType == BuiltInCategory.OST_BeamAnalytical ||
+                                bicType == BuiltInCategory.OST_BraceAnalytical)
+                            {
+                                analytical = element as AnalyticalModel;
+                                idElementRevit = analytical.GetElementId().IntegerValue;
+                            }
+                            else
+                            {
+                                analytical = element.GetAnalyticalModel();
+                                idElementRevit = element.Id.IntegerValue;
+                            }
+
+                            #endregion
+
+                            if (analytical != null)
+                            {
+                                IList<Curve> curves = analytical.GetCurves(AnalyticalCurveType.ActiveCurves);
+                                if (curves.Count == 1)
+                                {
+                                    Curve curve = analytical.GetCurve();
+                                    XYZ dot = null;
+                                    Double lengMemeber = curve.Length;
+                                    Double u__ = 0;
+                                    foreach (UV point in one.Points)
+                                    {
+                                        countPts++;
+                                        u__ = point.U / (lengMemeber * 0.3048);
+                                        if (u__ < 0)
+                                            u__ = 0; // este uz som to videl v logu
+                                        if (u__ > 1)
+                                            u__ = 1;
+
+                                        dot = curve.Evaluate(u__, true);
+                                        Double x = dot.X * 0.3048;
+                                        Double y = dot.Y * 0.3048;
+                                        Double z = dot.Z * 0.3048;
+                                        SdxPhysicalValue val = new SdxPhysicalValue();
+                                        if (lineResultTypes[0] >= LinearResultType.LinearResultTypeStrainX &&
+                                            lineResultTypes[0] <= LinearResultType.LinearResultTypeStrainLTRA)
+                                            val.Value = point.V * 0.000001;
+                                        else
+                                        {
+                                            if (lineResultTypes[0] == LinearResultType.LinearResultTypeReductionTensile &&
+                                    physicalNew.Id == SdxData.EPhysical.I_LTD_REDUCTION_PERCENTAGE)
+                                            {
+                                                val.Value = (1-point.V)*100;
+                                            }else
+                                                val.Value = point.V;
+                                        }
+
+
+                                        val.ValueXYZ = new XYZ(0, 0, point.V);
+                                        val.IdNode = countPts;
+                                        val.IdRevit = idElementRevit;
+                                        val.Point = dot;
+                                        physicalNew.Add(val);
+                                    }
+
+                                }
+                            }
+                            countPts = 0;
+                        }
+
+                        #endregion
+                    }
+                }
+                #endregion
+
+                #region Internal forces
+
+                int countPoints = 0;
+
+                NodeResultType nodeType = ConvertNodeTypeResultsSdxToResBuilder(idPhysical);
+                if (nodeType != NodeResultType.NodeResultTypeNull)
+                {
+                    IList<NodeResult> nodes = oResultsPackage.GetNodeResults(oResultsPackage.ElementIds.ToList(),
+                                                                          idLoadCases,
+                                                                          nodeType);
+
+                    if (nodes.Count > 0)
+                    {
+                        isFound = true;
+
+
+                        #region Create Max and Min from data
+
+                        SdxLoadCase sdxCase = Project_Header.LoadCase.Single(s => s.Id.Equals(idLoadCase));
+                        if (Project_Header.Result[idPhysical].LoadCaseExtremes.Keys.Contains(sdxCase.Id) == true)
+                        {
+                        }
+                        else
+                        {
+
+                            XYZ                 min                 = new XYZ();
+                            XYZ                 max                 = new XYZ();
+                            oResultsPackage.GetNodeResultsExtremes(idLoadCases, nodeType, out min, out max);
+
+
+                            SdxResultInfo       fff                 = Project_Header.Result[idPhysical];
+                            SdxExtreme          fzjkk               = SdxExtreme.Create(fff);
+                            fzjkk.IdLoadCase = sdxCase.Id;
+
+                            switch (physicalNew.Id)
+                            {
+                                case SdxData.EPhysical.I_EVT_REACTION_FX:
+                                case SdxData.EPhysical.I_EVT_REACTION_MX:
+                                case SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UX:
+                                case SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RX:
+                                    fzjkk.MinValue = min.X;
+                                    fzjkk.Max = max.X;
+                                    break;
+                                case SdxData.EPhysical.I_EVT_REACTION_FY:
+                                case SdxData.EPhysical.I_EVT_REACTION_MY:
+                                case SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UY:
+                                case SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RY:
+                                    fzjkk.MinValue = min.Y;
+                                    fzjkk.Max = max.Y;
+                                    break;
+                                case SdxData.EPhysical.I_EVT_REACTION_FZ:
+                                case SdxData.EPhysical.I_EVT_REACTION_MZ:
+                                case SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UZ:
+                                case SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RZ:
+                                case SdxData.EPhysical.I_LTD_REACTIONS_POINT:
+                                    fzjkk.MinValue = min.Z;
+                                    fzjkk.Max = max.Z;
+                                    break;
+                            }
+                            fff.LoadCaseExtremes.Add(fzjkk);
+                            Project_Header.Measure[fff.MeasureType].MaxValue = Math.Max(Project_Header.Measure[fff.MeasureType].MaxValue, fzjkk.Max);
+                            Project_Header.Measure[fff.MeasureType].MinValue = Math.Min(Project_Header.Measure[fff.MeasureType].MinValue, fzjkk.MinValue);
+                        }
+
+                        #endregion
+                        foreach (NodeResult one in nodes)
+                        {
+                            Element oo = RevitDocument.GetElement(one.ElementId);
+                            if (oo is BoundaryConditions)
+                            {
+                                countPoints++;
+
+                                #region Create Nodes for physical quantities
+                                int idRevitElement = 0;
+                                BoundaryConditions bc = oo as BoundaryConditions;
+                                XYZ dot = new XYZ(bc.Point.X, bc.Point.Y, bc.Point.Z);
+                                if (bc.HostElement != null)
+                                {
+                                    idRevitElement = bc.HostElement.GetElementId().IntegerValue;
+                                }
+                                SdxPhysicalValue val = new SdxPhysicalValue();
+                                switch (physicalNew.Id)
+                                {
+                                    case SdxData.EPhysical.I_EVT_REACTION_FX:
+                                    case SdxData.EPhysical.I_EVT_REACTION_MX:
+                                    case SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UX:
+                                    case SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RX:
+                                        val.Value = one.Value.X;
+                                        break;
+                                    case SdxData.EPhysical.I_EVT_REACTION_FY:
+                                    case SdxData.EPhysical.I_EVT_REACTION_MY:
+                                    case SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UY:
+                                    case SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RY:
+                                        val.Value = one.Value.Y;
+                                        break;
+                                    case SdxData.EPhysical.I_EVT_REACTION_FZ:
+                                    case SdxData.EPhysical.I_EVT_REACTION_MZ:
+                                    case SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UZ:
+                                    case SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RZ:
+                                    case SdxData.EPhysical.I_LTD_REACTIONS_POINT:
+                                        val.Value = one.Value.Z;
+                                        break;
+                                }
+                                val.Point = dot;
+                                val.IdNode = countPoints;
+                                val.IdRevit = 0;
+                                physicalNew.Add(val);
+                                SdxNode fff = SdxNode.Create(null);
+                                fff.IdRevit = 0;
+                                fff.Id = countPoints;
+                                fff.IdRobot = 0;
+                                fff.IdRelative = idRevitElement;
+                                fff.Set(dot.X * 0.3048, dot.Y * 0.3048, dot.Z * 0.3048);
+                                Add(fff);
+
+                                #endregion
+                            }
+                            else
+                            {
+                                BuiltInCategory bic = (BuiltInCategory)oo.Category.Id.IntegerValue;
+                                if (bic == BuiltInCategory.OST_StructuralFoundation)
+                                {
+                                    countPoints++;
+                                    AnalyticalModel am = oo.GetAnalyticalModel();
+                                    if (am.IsSinglePoint())
+                                    {
+                                        XYZ dot = am.GetPoint();
+                                        SdxPhysicalValue val = new SdxPhysicalValue();
+                                        switch (physicalNew.Id)
+                                        {
+                                            case SdxData.EPhysical.I_EVT_REACTION_FX:
+                                            case SdxData.EPhysical.I_EVT_REACTION_MX:
+                                            case SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UX:
+                                            case SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RX:
+                                                val.Value = one.Value.X;
+                                                break;
+                                            case SdxData.EPhysical.I_EVT_REACTION_FY:
+                                            case SdxData.EPhysical.I_EVT_REACTION_MY:
+                                            case SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UY:
+                                            case SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RY:
+                                                val.Value = one.Value.Y;
+                                                break;
+                                            case SdxData.EPhysical.I_EVT_REACTION_FZ:
+                                            case SdxData.EPhysical.I_EVT_REACTION_MZ:
+                                            case SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UZ:
+                                            case SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RZ:
+                                            case SdxData.EPhysical.I_LTD_REACTIONS_POINT:
+                                                val.Value = one.Value.Z;
+                                                break;
+                                        }
+                                        val.Point = dot;
+                                        val.IdNode = countPoints;
+                                        val.IdRevit = 0;
+                                        physicalNew.Add(val);
+                                        SdxNode fff = SdxNode.Create(null);
+                                        fff.IdRevit = 0;
+                                        fff.Id = countPoints;
+                                        fff.IdRobot = 0;
+                                        fff.IdRelative = one.ElementId.IntegerValue;
+                                        fff.Set(dot.X * 0.3048, dot.Y * 0.3048, dot.Z * 0.3048);
+                                        Add(fff);
+                                    }
+                                }
+
+                            }
+                        }
+                    }
+                }
+                #endregion
+
+
+                #region Bar Node results
+
+                type = ConvertBarNodeTypeResultsSdxToResBuilder(idPhysical);
+                if (type != LinearResultType.LinearResultTypeNull)
+                {
+                    IList<BarNodeResult> barNodeResults = oResultsPackage.GetBarNodeResults(oResultsPackage.ElementIds.ToList(),
+                                                                          idLoadCases,
+                                                                          new List<LinearResultType>() { type });
+
+                    if (barNodeResults.Count > 0)
+                    {
+                        int countPts = 0;
+                        isFound = true;
+
+                        //Get Max & Min
+                        #region Create Max, Min
+                        double min=0;double max=0;
+                        Project_Header.GetMinMaxValuesBarsNode(type, oResultsPackage, idLoadCase, out min, out max);
+                        SdxLoadCase sdxCase = Project_Header.LoadCase.Single(s => s.Id.Equals(idLoadCase));
+                        if (Project_Header.Result[idPhysical].LoadCaseExtremes.Keys.Contains(sdxCase.Id) == true)
+                        {
+                            SdxExtreme extremes = Project_Header.Result[idPhysical].LoadCaseExtremes[sdxCase.Id];
+                            extremes.Max      = Math.Max(extremes.Max, max);
+                            extremes.MinValue = Math.Max(extremes.MinValue, min);
+                        }
+                        else
+                        {
+                            SdxResultInfo fff = Project_Header.Result[idPhysical];
+                            SdxExtreme fzjkk = SdxExtreme.Create(fff);
+                            fzjkk.IdLoadCase = sdxCase.Id;
+                            fzjkk.MinValue = min;
+                            fzjkk.Max = max;
+                            fff.LoadCaseExtremes.Add(fzjkk);
+                            Project_Header.Measure[fff.MeasureType].MaxValue = Math.Max(Project_Header.Measure[fff.MeasureType].MaxValue, max);
+                            Project_Header.Measure[fff.MeasureType].MinValue = Math.Min(Project_Header.Measure[fff.MeasureType].MinValue, min);
+
+                        }
+                        #endregion
+
+                        foreach (BarNodeResult one in barNodeResults)
+                        {
+                            countPts++;
+                            Element oo = RevitDocument.GetElement(one.ElementId);
+                            BuiltInCategory bic = (BuiltInCategory)oo.Category.Id.IntegerValue;
+                            BuiltInCategory bicType = bic;
+                            if (bicType != BuiltInCategory.OST_ColumnAnalytical && bicType != BuiltInCategory.OST_BeamAnalytical && 
+                                bicType != BuiltInCategory.OST_BraceAnalytical && bicType != BuiltInCategory.OST_StructuralColumns &&
+                                bicType != BuiltInCategory.OST_StructuralFraming && bicType != BuiltInCategory.OST_StructuralFoundation) 
+                            {
+                                countPts = 0;
+                                continue;
+                            }
+                        	countPoints++;
+                            AnalyticalModel analytical = null;
+                            if (bicType == BuiltInCategory.OST_ColumnAnalytical || bicType == BuiltInCategory.OST_BeamAnalytical ||
+                                bicType == BuiltInCategory.OST_BraceAnalytical)
+                            {
+                                analytical = oo as AnalyticalModel;
+                                idElementRevit = analytical.GetElementId().IntegerValue;
+                            }
+                            else
+                            {
+                                analytical = oo.GetAnalyticalModel();
+                                idElementRevit = oo.Id.IntegerValue;
+                            }
+
+                            if (analytical != null)
+                            {
+                                IList<Curve> curves = analytical.GetCurves(AnalyticalCurveType.ActiveCurves);
+                                if (curves.Count == 1)
+                                {
+                                    Curve curve = analytical.GetCurve();
+                                    XYZ dot0 = curve.GetEndPoint(0);
+                                    XYZ dot = null;
+                                    Double lengMemeber = curve.Length;
+                                    Double u__ = 0;
+                                    u__ = one.X / (lengMemeber * 0.3048);
+                                    if (u__ < 0) u__ = 0;
+                                    if (u__ > 1) u__ = 1;
+
+                                    dot = curve.Evaluate(u__, true);
+
+                                    SdxPhysicalValue val = new SdxPhysicalValue();
+                                    val.Value = one.Value;
+                                    val.ValueXYZ = new XYZ(0, 0, one.Value);
+
+                                    if (type == LinearResultType.LinearResultTypeInternalMomentT12D)
+                                    {
+                                        val.IdNode     = countPoints;
+                                        val.IdRevit    = 0;
+                                    }
+                                    else
+                                    {
+                                        val.IdNode     = countPts;
+                                        val.IdRevit    = idElementRevit;
+                                    }
+                                    val.Point = dot;
+                                    physicalNew.Add(val);
+
+                                    if (type == LinearResultType.LinearResultTypeInternalMomentT12D)
+                                    {
+                                        SdxNode fff = SdxNode.Create(null);
+                                        fff.IdRevit = 0;
+                                        fff.Id = countPoints;
+                                        fff.IdRobot = 0;
+                                        fff.IdRelative = idElementRevit;
+                                        fff.Set(dot.X * 0.3048, dot.Y * 0.3048, dot.Z * 0.3048);
+                                        Add(fff);
+                                    }
+                                }
+                            }
+                            countPts = 0;
+                        }
+                    }
+                }
+                #endregion
+
+                #region Surface Node results
+
+                SurfaceResultType surfType = ConvertSurfNodeTypeResultsSdxToResBuilder(idPhysical);
+                if (surfType != SurfaceResultType.SurfaceResultTypeNull)
+                {
+                    IList<SurfaceNodeResult> surfaceNodeResults = 
+                        oResultsPackage.GetSurfaceNodeResults(oResultsPackage.ElementIds.ToList(),
+                                                              idLoadCases,
+                                                              new List<SurfaceResultType>(){surfType});
+                    if (surfaceNodeResults.Count > 0)
+                    {
+                        int countPoints1 = 0;
+                        isFound = true;
+
+                        // Get Max & Min
+                        #region Create Max, Min
+
+                        double min = 0; double max = 0;
+                        Project_Header.GetMinMaxValuesSurfsNode(surfType, oResultsPackage, idLoadCase, out min, out max);
+
+
+                        // check maxima
+                        SdxLoadCase sdxCase = Project_Header.LoadCase.Single(s => s.Id.Equals(idLoadCase));
+                        if (Project_Header.Result[idPhysical].LoadCaseExtremes.Keys.Contains(sdxCase.Id) == true)
+                        {
+                            // vloz maximum
+                            SdxExtreme extremes = Project_Header.Result[idPhysical].LoadCaseExtremes[sdxCase.Id];
+                            extremes.Max      = Math.Max(extremes.Max, max);
+                            extremes.MinValue = Math.Max(extremes.MinValue, min);
+                        }
+                        else
+                        {
+                            SdxResultInfo       fff     = Project_Header.Result[idPhysical];
+                            SdxExtreme          fzjkk   = SdxExtreme.Create(fff);
+                            fzjkk.IdLoadCase = sdxCase.Id;
+                            fzjkk.MinValue = min;
+                            fzjkk.Max = max;
+                            fff.LoadCaseExtremes.Add(fzjkk);
+                            Project_Header.Measure[fff.MeasureType].MaxValue = Math.Max(Project_Header.Measure[fff.MeasureType].MaxValue, max);
+                            Project_Header.Measure[fff.MeasureType].MinValue = Math.Min(Project_Header.Measure[fff.MeasureType].MinValue, min);
+                        }
+                        #endregion
+
+
+                        foreach (SurfaceNodeResult one in surfaceNodeResults)
+                        {
+                            countPoints++;
+                            countPoints1++;
+
+                            #region Check Relative
+                            Element                 oo      = RevitDocument.GetElement(one.ElementId);
+                            BuiltInCategory         bic     = (BuiltInCategory)oo.Category.Id.IntegerValue;
+                            BuiltInCategory         bicType = bic;
+                            if (bicType != BuiltInCategory.OST_FoundationSlabAnalytical && bicType != BuiltInCategory.OST_FloorAnalytical &&
+                                bicType != BuiltInCategory.OST_WallAnalytical && bicType != BuiltInCategory.OST_StructuralFoundation &&
+                                bicType != (BuiltInCategory)(-2000546) && bicType != (BuiltInCategory)(-2000545) &&
+                                bicType != BuiltInCategory.OST_Floors && bicType != BuiltInCategory.OST_Walls) 
+                                    continue;
+
+                            if (bicType == BuiltInCategory.OST_WallAnalytical || 
+                                bicType == (BuiltInCategory)(-2000546) ||
+                                bicType == BuiltInCategory.OST_FloorAnalytical ||
+                                bicType == BuiltInCategory.OST_FoundationSlabAnalytical ||
+                                bicType == (BuiltInCategory)(-2000545))
+                            {
+                                idElementRevit = (oo as AnalyticalModel).GetElementId().IntegerValue;
+                            }
+                            else
+                            {
+                                idElementRevit = oo.Id.IntegerValue;
+                            }
+
+                            #endregion
+
+                            SdxPhysicalValue val = new SdxPhysicalValue();
+
+                            val.Value      = one.Value;
+                            val.ValueXYZ   = new XYZ(0, 0, one.Value);
+                            val.IdNode     = countPoints;
+                            val.IdRevit    = 0;
+                            XYZ sum = new XYZ(one.X / 0.3048, one.Y / 0.3048, one.Z / 0.3048);
+                            val.Point = sum;
+                            physicalNew.Add(val);
+
+                            if (surfType == SurfaceResultType.SurfaceResultTypeInternalForceNXXYY)
+                            {
+                                SdxNode fff = SdxNode.Create(null);
+                                fff.IdRevit = 0;
+                                fff.Id = countPoints;
+                                fff.IdRobot = 0;
+                                fff.IdRelative = idElementRevit;
+                                fff.Set(sum.X, sum.Y, sum.Z);
+                                Add(fff);
+                            }
+                        }
+                    }
+                }
+                #endregion
+
+
+                if (physicalNew.Id == SdxData.EPhysical.I_RES_OTHER_SURF)
+                {
+                    IList<SurfaceGraph> surfGraphs = oResultsPackage.GetSurfaceGraphs(oResultsPackage.ElementIds.ToList(),
+                                                                               idLoadCases,
+                                                                               new List<string>() { physicalName },
+                                                                               new SurfaceGraphParameters(UnitsSystem.Metric));
+
+
+                    if (surfGraphs.Count > 0)
+                    {
+                        isFound = true;
+                        countPoints = 0;
+
+                        foreach (SurfaceGraph one in surfGraphs)
+                        {
+
+                            #region IdRevit
+
+                            Element         element = RevitDocument.GetElement(one.ElementId);
+                            BuiltInCategory bic = (BuiltInCategory)element.Category.Id.IntegerValue;
+                            BuiltInCategory bicType = bic;
+                            if (bicType == BuiltInCategory.OST_FoundationSlabAnalytical || bicType == BuiltInCategory.OST_FloorAnalytical ||
+                                bicType == BuiltInCategory.OST_WallAnalytical || bicType == BuiltInCategory.OST_StructuralFoundation ||
+                                bicType == (BuiltInCategory)(-2000546) || bicType == (BuiltInCategory)(-2000545) ||
+                                bicType == BuiltInCategory.OST_Floors || bicType == BuiltInCategory.OST_Walls) 
+                            {
+                                if (bicType == BuiltInCategory.OST_WallAnalytical || 
+                                    bicType == (BuiltInCategory)(-2000546) ||
+                                    bicType == BuiltInCategory.OST_FloorAnalytical ||
+                                    bicType == BuiltInCategory.OST_FoundationSlabAnalytical ||
+                                    bicType == (BuiltInCategory)(-2000545))
+                                {
+                                    idElementRevit = (element as AnalyticalModel).GetElementId().IntegerValue;
+                                }
+                                else
+                                {
+                                    idElementRevit = element.Id.IntegerValue;
+                                }
+                            }
+
+                            #endregion
+
+                            Project_Header.Element[idElementRevit].Lcs.BasisX.X = one.LocalCoordinateSystem.BasisX.X;
+                            Project_Header.Element[idElementRevit].Lcs.BasisX.Y = one.LocalCoordinateSystem.BasisX.Y;
+                            Project_Header.Element[idElementRevit].Lcs.BasisX.Z = one.LocalCoordinateSystem.BasisX.Z;
+
+
+                            countPoints = 0;
+                            for(int i=0; i<one.Points.Count; i++)
+                            {
+                                countPoints++;
+                                SdxPhysicalValue val = new SdxPhysicalValue();
+                                val.Value = one.Values[i];
+                                val.ValueXYZ = new XYZ(0, 0, one.Values[i]);
+                                val.IdNode = countPoints;
+                                val.IdRevit = idElementRevit;
+                                XYZ dot = new XYZ(one.Points[i].X / 0.3048, one.Points[i].Y / 0.3048, one.Points[i].Z / 0.3048);
+                                val.Point = dot;
+                                physicalNew.Add(val);
+                            }
+                        }
+                    }
+                }
+                else
+                {
+                    #region Surface Graphs
+                    SurfaceResultType surfaceType = ConvertSurfTypeResultsSdxToResBuilder(idPhysical);
+                    if (surfaceType != SurfaceResultType.SurfaceResultTypeNull)
+                    {
+                        countPoints = 0;
+
+                        IList<SurfaceGraph> surfGraphs = oResultsPackage.GetSurfaceGraphs(oResultsPackage.ElementIds.ToList(),
+                                                                                   idLoadCases,
+                                                                                   new List<SurfaceResultType>() { surfaceType },
+                                                                                   new SurfaceGraphParameters(UnitsSystem.Metric));
+
+
+                        if (surfGraphs.Count > 0)
+                        {
+                            isFound = true;
+
+                            #region Create Max and Min
+
+                            SdxLoadCase sdxCase = Project_Header.LoadCase.Single(s => s.Id.Equals(idLoadCase));
+                            if (Project_Header.Result[idPhysical].LoadCaseExtremes.Keys.Contains(sdxCase.Id) == true)
+                            {
+                            }
+                            else
+                            {
+                                double min = 0;
+                                double max = 0;
+                                oResultsPackage.GetSurfaceGraphsExtremes(idLoadCases, new List<SurfaceResultType>() { surfaceType }, out min, out max);
+                                if (surfaceType >= SurfaceResultType.SurfaceResultTypeStrainX &&
+                                    surfaceType <= SurfaceResultType.SurfaceResultTypeStrainXY) 
+                                {
+                                    min = min*0.000001; 
+                                    max = max*0.000001;
+                                }
+                                SdxResultInfo fff = Project_Header.Result[idPhysical];
+                                SdxExtreme fzjkk = SdxExtreme.Create(fff);
+                                fzjkk.IdLoadCase = sdxCase.Id;
+                                fzjkk.MinValue = min;
+                                fzjkk.Max = max;
+                                fff.LoadCaseExtremes.Add(fzjkk);
+                                Project_Header.Measure[fff.MeasureType].MaxValue = Math.Max(Project_Header.Measure[fff.MeasureType].MaxValue, max);
+                                Project_Header.Measure[fff.MeasureType].MinValue = Math.Min(Project_Header.Measure[fff.MeasureType].MinValue, min);
+                            }
+                            #endregion
+
+                            foreach (SurfaceGraph one in surfGraphs)
+                            {
+
+                                #region IdRevit
+
+                                Element replyElement = RevitDocument.GetElement(one.ElementId);
+                                BuiltInCategory bic = (BuiltInCategory)replyElement.Category.Id.IntegerValue;
+                                BuiltInCategory bicType = bic;
+                                if (bicType == BuiltInCategory.OST_FoundationSlabAnalytical || bicType == BuiltInCategory.OST_FloorAnalytical || 
+                                    bicType == BuiltInCategory.OST_WallAnalytical || bicType == BuiltInCategory.OST_StructuralFoundation || 
+                                    bicType == (BuiltInCategory)(-2000546) || bicType == (BuiltInCategory)(-2000545) ||
+                                    bicType == BuiltInCategory.OST_Floors || bicType == BuiltInCategory.OST_Walls) 
+                                {
+                                    if (bicType == BuiltInCategory.OST_WallAnalytical ||
+                                        bicType == (BuiltInCategory)(-2000546) ||
+                                        bicType == BuiltInCategory.OST_FloorAnalytical ||
+                                        bicType == BuiltInCategory.OST_FoundationSlabAnalytical ||
+                                        bicType == (BuiltInCategory)(-2000545))
+                                    {
+                                        idElementRevit = (replyElement as AnalyticalModel).GetElementId().IntegerValue;
+                                    }
+                                    else
+                                    {
+                                        idElementRevit = replyElement.Id.IntegerValue;
+                                    }
+                                }
+
+                                #endregion
+
+                                Project_Header.Element[idElementRevit].Lcs.BasisX.X = one.LocalCoordinateSystem.BasisX.X;
+                                Project_Header.Element[idElementRevit].Lcs.BasisX.Y = one.LocalCoordinateSystem.BasisX.Y;
+                                Project_Header.Element[idElementRevit].Lcs.BasisX.Z = one.LocalCoordinateSystem.BasisX.Z;
+
+                                countPoints = 0;
+                                for (int i = 0; i < one.Points.Count; i++)
+                                {
+                                    countPoints++;
+                                    SdxPhysicalValue val = new SdxPhysicalValue();
+                                    if (surfaceType >= SurfaceResultType.SurfaceResultTypeStrainX &&
+                                        surfaceType <= SurfaceResultType.SurfaceResultTypeStrainXY)
+                                        val.Value = one.Values[i] * 0.000001;
+                                    else
+                                        val.Value = one.Values[i];
+                                    val.ValueXYZ = new XYZ(0, 0, one.Values[i]);
+                                    val.IdNode = countPoints;
+                                    val.IdRevit = idElementRevit;
+                                    XYZ dot = new XYZ(one.Points[i].X / 0.3048, one.Points[i].Y / 0.3048, one.Points[i].Z / 0.3048);
+                                    val.Point = dot;
+                                    physicalNew.Add(val);
+                                }
+                            }
+                        }
+                    }
+                    else
+                    {
+                        #region Line Surface Graphs
+                        SurfaceResultType lineSurfaceType = ConvertLineSurfTypeResultsSdxToResBuilder(idPhysical);
+                        if (lineSurfaceType != SurfaceResultType.SurfaceResultTypeNull)
+                        {
+                            IList<SurfaceLineGraph> surfLineGraphs = null;
+                            try
+                            {
+                                surfLineGraphs = oResultsPackage.GetSurfaceLineGraphs(oResultsPackage.ElementIds.ToList(),
+                                                                                   idLoadCases,
+                                                                                   new List<SurfaceResultType>() { lineSurfaceType });
+                            }
+                            catch (Exception ax)
+                            {
+                                MessageBox.Show(ax.StackTrace.ToString());
+                            }
+
+                            if (surfLineGraphs != null && surfLineGraphs.Count > 0)
+                            {
+                                isFound = true;
+                                #region  Create Min, Max
+                                SdxLoadCase sdxCase = Project_Header.LoadCase.Single(s => s.Id.Equals(idLoadCase));
+                                if (Project_Header.Result[idPhysical].LoadCaseExtremes.Keys.Contains(sdxCase.Id) == true)
+                                {
+                                    if (lineSurfaceType == SurfaceResultType.SurfaceResultTypeTextCrackWidth)
+                                    {
+                                        double min = 0;
+                                        double max = 0;
+                                        oResultsPackage.GetSurfaceLineGraphsExtremes(idLoadCases, new List<SurfaceResultType>() { lineSurfaceType }, out min, out max);
+                                        SdxExtreme fzjkk = Project_Header.Result[idPhysical].LoadCaseExtremes[sdxCase.Id];
+                                        fzjkk.Max = Math.Max(max, fzjkk.Max);
+                                        fzjkk.MinValue = Math.Max(min, fzjkk.MinValue);
+                                    }
+                                }
+                                else
+                                {
+                                    double min = 0;
+                                    double max = 0;
+                                    oResultsPackage.GetSurfaceLineGraphsExtremes(idLoadCases, new List<SurfaceResultType>() { lineSurfaceType }, out min, out max);
+                                    SdxResultInfo fff =  Project_Header.Result[idPhysical];
+                                    SdxExtreme fzjkk = SdxExtreme.Create(fff);
+                                    fzjkk.IdLoadCase = sdxCase.Id;
+                                    fzjkk.MinValue = min;
+                                    fzjkk.Max = max;
+                                    fff.LoadCaseExtremes.Add(fzjkk);
+                                    Project_Header.Measure[fff.MeasureType].MaxValue = Math.Max(Project_Header.Measure[fff.MeasureType].MaxValue, max);
+                                    Project_Header.Measure[fff.MeasureType].MinValue = Math.Min(Project_Header.Measure[fff.MeasureType].MinValue, min);
+                                }
+                                #endregion
+
+                                foreach (SurfaceLineGraph one in surfLineGraphs)
+                                {
+
+                                    #region IdRevit
+
+                                    Element element = RevitDocument.GetElement(one.ElementId);
+                                    BuiltInCategory bic = (BuiltInCategory)element.Category.Id.IntegerValue;
+                                    BuiltInCategory bicType = bic;
+                                    if (bicType == BuiltInCategory.OST_FoundationSlabAnalytical || bicType == BuiltInCategory.OST_FloorAnalytical || 
+                                        bicType == BuiltInCategory.OST_WallAnalytical || bicType == BuiltInCategory.OST_StructuralFoundation || 
+                                        bicType == (BuiltInCategory)(-2000546) || bicType == (BuiltInCategory)(-2000545) ||
+                                        bicType == BuiltInCategory.OST_Floors || bicType == BuiltInCategory.OST_Walls) 
+                                    {
+                                        if (bicType == BuiltInCategory.OST_WallAnalytical || 
+                                            bicType == (BuiltInCategory)(-2000546) ||
+                                            bicType == BuiltInCategory.OST_FloorAnalytical ||
+                                            bicType == BuiltInCategory.OST_FoundationSlabAnalytical ||
+                                            bicType == (BuiltInCategory)(-2000545))
+                                        {
+                                            idElementRevit = (element as AnalyticalModel).GetElementId().IntegerValue;
+                                        }
+                                        else
+                                        {
+                                            idElementRevit = element.Id.IntegerValue;
+                                        }
+                                    }
+
+                                    #endregion
+
+                                    countPoints = 0;
+                                    for (int i = 0; i < one.Points.Count; i++)
+                                    {
+                                        countPoints++;
+                                        SdxPhysicalValue val = new SdxPhysicalValue();
+                                        val.Value = one.Values[i];
+                                        val.ValueXYZ = new XYZ(0, 0, one.Values[i]);
+                                        val.IdRevit = idElementRevit;
+                                        val.IdNode = countPoints;
+                                        XYZ dot = new XYZ(one.Points[i].X / 0.3048, one.Points[i].Y / 0.3048, one.Points[i].Z / 0.3048);
+                                        val.Point = dot;
+                                        physicalNew.Add(val);
+                                    }
+                                }
+                            }
+                        }
+                        #endregion
+                    }
+                    #endregion
+                }
+            }
+
+            if (isFound)
+            {
+                lock (syncVisualizerRegularData)
+                {
+                    switch (physicalNew.Id)
+                    {
+                        case SdxData.EPhysical.I_RES_OTHER_NODE:
+                        case SdxData.EPhysical.I_RES_OTHER_BAR:
+                        case SdxData.EPhysical.I_RES_OTHER_SURF:
+                            Visualizer_ResultRegularData.Add(idPhysical, physicalNew);
+                            break;
+                        default:
+                            Visualizer_ResultRegularData.Add((int)physicalNew.Id, physicalNew);
+                            break;
+                    }
+                }
+            }
+
+            else
+                if (!Visualizer_IsShowNoResultMessage)
+                {
+                    HandleError(string.Format(Resources.PARSER_ERROR_ResultsIdsNullOrEmpty, oResultsPackage.AnalysisName));
+                    Visualizer_IsShowNoResultMessage = true;
+                }
+
+            progressCallback.OnCompleting -= Downloader_OnCompleting_ResultRegular;
+      }
+    }
+}

@@ -1,0 +1,19 @@
+using System.Windows.Forms;
+
+namespace ResultsExplorer.GridTree
+{
+    public class GridTreeColumn : DataGridViewColumn
+    {
+        public GridTreeColumn() : base()
+        {
+        }
+
+        internal bool IsVisible
+        {
+            get
+            {
+                return base.Visible;
+            }
+        }
+    }
+}

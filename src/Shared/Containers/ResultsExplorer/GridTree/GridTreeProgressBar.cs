@@ -1,0 +1,81 @@
+using System;
+using System.Windows.Forms;
+using System.Drawing;
+
+namespace ResultsExplorer.GridTree
+{
+	public class GridTreeProgressBar : GridTreeTextBoxCell, IGridTreeProgressCell
+	{
+		public GridTreeProgressBar(GridTreeRow row, GridTreeColumn column) :
+			this(row, column, 0)
+		{
+		}
+
+		public GridTreeProgressBar(GridTreeRow row, GridTreeColumn column, double percent)
+			: base(row, column)
+		{
+			this.Value = percent;
+		}
+
+		private const string percentFormat = "{0:0}%";
+
+		protected override void Paint(System.Drawing.Graphics graphics, System.Drawing.Rectangle clipBounds, System.Drawing.Rectangle cellBounds, int rowIndex, System.Windows.Forms.DataGridViewElementStates cellState, object value, object formattedValue, string errorText, System.Windows.Forms.DataGridViewCellStyle cellStyle, System.Windows.Forms.DataGridViewAdvancedBorderStyle advancedBorderStyle, System.Windows.Forms.DataGridViewPaintParts paintParts)
+		{
+			if (Convert.ToInt16(value) == 0 || value == null) value = 0;
+
+			int doubleValue = Convert.ToInt32(value);
+			float percent = doubleValue / 100.0F;
+
+			Brush backGroundForeColor = new SolidBrush(cellStyle.BackColor);
+			Brush backGroundBackColor = new SolidBrush(cellStyle.ForeColor);
+
+			base.Paint(  graphics,
+				 clipBounds,
+				 cellBounds,
+				 rowIndex,
+				 cellState,
+				 value,
+				 formattedValue,
+				 errorText,
+				 cellStyle,
+				 advancedBorderStyle,
+				 paintParts & ~DataGridViewPaintParts.SelectionBackground );
+
+			float textStart, textVert;
+
+			string percentStr = string.Format(percentFormat, doubleValue);
+			GridTreeProgressPainter.GetTextPosition(percentStr, cellBounds, cellStyle, out textStart, out textVert);
+
+			if (percent >= 0)
+			{
+				GridTreeProgressPainter.Paint(graphics, percent, cellBounds);
+				graphics.DrawString(percentStr, cellStyle.Font, backGroundBackColor, textStart, textVert);
+			}
+			else
+			{
+				if (DataGridView.CurrentRow.Index == rowIndex)
+				{
+					graphics.DrawString(percentStr, cellStyle.Font, new SolidBrush(cellStyle.SelectionForeColor), textStart, textVert);
+				}
+				else
+				{
+					graphics.DrawString(percentStr, cellStyle.Font, backGroundBackColor, textStart, textVert);
+				}
+			}
+		}
+
+		#region IGridTreeProgressCell Members
+
+		public void SetProgress(double percent)
+		{
+			this.Value = percent;
+		}
+
+		public double GetProgress()
+		{
+			return (double)Value;
+		}
+
+		#endregion
+	}
+}
