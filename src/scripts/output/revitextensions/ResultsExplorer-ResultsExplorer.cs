@@ -1,10 +1,43 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System;
+using Autodesk.Revit.DB;
+using System;
+using System.Globalization;
+using System.Linq.Expressions;
+using System.Reflection;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System;
+using System.Globalization;
+using Autodesk.Revit.DB;
+using System;
+using Autodesk.Revit.DB;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using System.Collections.Generic;
+using System;
+using System.IO;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB;
+using System;
+using System.Diagnostics;
+using System.Collections.Generic;
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Threading;
+
 #pragma warning disable
 
 ////////////////////////////////////////////////////////////////////////////////
 // File: SdxElement.cs
 ////////////////////////////////////////////////////////////////////////////////
-using System.Collections.Generic;
-using System.Globalization;
 
 namespace ResultsExplorer.Sdx
 {
@@ -62,8 +95,6 @@ namespace ResultsExplorer.Sdx
 ////////////////////////////////////////////////////////////////////////////////
 // File: SdxExtreme.cs
 ////////////////////////////////////////////////////////////////////////////////
-using System;
-using Autodesk.Revit.DB;
 
 namespace ResultsExplorer.Sdx
 {
@@ -104,10 +135,6 @@ namespace ResultsExplorer.Sdx
 ////////////////////////////////////////////////////////////////////////////////
 // File: SdxItem.cs
 ////////////////////////////////////////////////////////////////////////////////
-using System;
-using System.Globalization;
-using System.Linq.Expressions;
-using System.Reflection;
 
 namespace ResultsExplorer.Sdx
 {
@@ -289,9 +316,6 @@ namespace ResultsExplorer.Sdx
 ////////////////////////////////////////////////////////////////////////////////
 // File: SdxList.cs
 ////////////////////////////////////////////////////////////////////////////////
-using System;
-using System.Collections;
-using System.Collections.Generic;
 
 namespace ResultsExplorer.Sdx
 {
@@ -455,9 +479,6 @@ namespace ResultsExplorer.Sdx
 ////////////////////////////////////////////////////////////////////////////////
 // File: SdxLoadCase.cs
 ////////////////////////////////////////////////////////////////////////////////
-using System;
-using System.Globalization;
-using Autodesk.Revit.DB;
 
 namespace ResultsExplorer.Sdx
 {
@@ -523,8 +544,6 @@ namespace ResultsExplorer.Sdx
 ////////////////////////////////////////////////////////////////////////////////
 // File: SdxMeasureUnits.cs
 ////////////////////////////////////////////////////////////////////////////////
-using System;
-using Autodesk.Revit.DB;
 
 namespace ResultsExplorer.Sdx
 {
@@ -578,9 +597,6 @@ namespace ResultsExplorer.Sdx
 ////////////////////////////////////////////////////////////////////////////////
 // File: SdxModelItem.cs
 ////////////////////////////////////////////////////////////////////////////////
-using System.Collections.Generic;
-using System.Linq;
-using Autodesk.Revit.DB;
 
 namespace ResultsExplorer.Sdx
 {
@@ -703,10 +719,6 @@ namespace ResultsExplorer.Sdx
 ////////////////////////////////////////////////////////////////////////////////
 // File: SdxPhysical.cs
 ////////////////////////////////////////////////////////////////////////////////
-using System.Collections.Generic;
-using System;
-using System.IO;
-using Autodesk.Revit.DB;
 
 namespace ResultsExplorer.Sdx
 {
@@ -791,7 +803,6 @@ namespace ResultsExplorer.Sdx
 ////////////////////////////////////////////////////////////////////////////////
 // File: SdxPhysicalValue.cs
 ////////////////////////////////////////////////////////////////////////////////
-using Autodesk.Revit.DB;
 
 namespace ResultsExplorer.Sdx
 {
@@ -842,7 +853,6 @@ namespace ResultsExplorer.Sdx
 ////////////////////////////////////////////////////////////////////////////////
 // File: SdxResultInfo.cs
 ////////////////////////////////////////////////////////////////////////////////
-using Autodesk.Revit.DB;
 
 namespace ResultsExplorer.Sdx
 {
@@ -958,9 +968,6 @@ namespace ResultsExplorer.Sdx
 ////////////////////////////////////////////////////////////////////////////////
 // File: SdxStructure.cs
 ////////////////////////////////////////////////////////////////////////////////
-using System;
-using System.Diagnostics;
-using System.Collections.Generic;
 
 namespace ResultsExplorer.Sdx
 {
@@ -1127,12 +1134,6 @@ namespace ResultsExplorer.Sdx
 ////////////////////////////////////////////////////////////////////////////////
 // File: SdxWorker.cs
 ////////////////////////////////////////////////////////////////////////////////
-using System;
-using System.Collections.Generic;
-using System.Globalization;
-using System.Reflection;
-using System.Runtime.InteropServices;
-using System.Threading;
 
 namespace ResultsExplorer.Sdx
 {
