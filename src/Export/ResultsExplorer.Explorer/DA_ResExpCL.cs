@@ -14,7 +14,6 @@ using System.Windows.Input;
 //
 using ResultsExplorer.Avf;
 using ResultsExplorer.Dialog;
-using ResultsExplorer.Plot;
 using ResultsExplorer.Properties;
 using ResultsExplorer.Sdx;
 //
@@ -23,12 +22,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.DB.ResultsBuilder;
 using Autodesk.Revit.DB.ResultsBuilder.RemoteResults;
-using Autodesk.Revit.Structural;
-using Autodesk.Revit.Structural.Enums;
-using Autodesk.Revit.Structural.Results;
-using Autodesk.Revit.Structural.StructuralMemberResults;
-using StructuralRibbon;
-using RevitHelpers;
+using static RevitHelpers;
 //
 using System.Windows.Forms;
 

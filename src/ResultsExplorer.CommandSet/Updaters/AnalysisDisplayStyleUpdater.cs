@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using ResultsExplorer.Explorer;
-using ResultsExplorer.Extensions;
 using System;
 using System.Diagnostics;
 using System.Windows.Forms;

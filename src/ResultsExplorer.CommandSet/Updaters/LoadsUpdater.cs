@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using ResultsExplorer.Explorer;
-using ResultsExplorer.Extensions;
 using ResultsExplorer.Sdx;
 using System;
 using System.Diagnostics;

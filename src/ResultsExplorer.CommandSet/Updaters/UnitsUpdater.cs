@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using ResultsExplorer.Explorer;
-using ResultsExplorer.Extensions;
 using System;
 using System.Diagnostics;
 using System.Windows.Forms;

@@ -10,7 +10,6 @@ using ResultsExplorer.Properties;
 using System.IO;
 using Autodesk.Revit.DB.ResultsBuilder;
 using Autodesk.Revit.DB.ResultsBuilder.RemoteResults;
-using ResultsExplorer.Forms.Item;
 
 namespace ResultsExplorer.Explorer
 {

@@ -17,10 +17,8 @@ using ResultsExplorer.Avf;
 using ResultsExplorer.Dialog;
 
 using Timer = System.Timers.Timer;
-using Autodesk.Revit.ResultsExplorer;
 using ResultsExplorer.Forms;
 using ResultsExplorer.Sdx;
-using ResultsExplorer.Utilities;
 using ResultsExplorer.Explorer;
 
 namespace ResultsExplorer.Explorer

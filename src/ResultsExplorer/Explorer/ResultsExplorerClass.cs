@@ -11,7 +11,7 @@ using Autodesk.Revit.DB.Analysis;
 using Autodesk.Revit.DB.ResultsBuilder;
 using Autodesk.Revit.DB.ResultsBuilder.RemoteResults;
 
-using ResultsExplorer.Controls.VerificationTablePanel;
+using static ResultsExplorer.Controls.VerificationTablePanel;
 
 using ResultsExplorer.Avf;
 using ResultsExplorer.Forms;

@@ -241,7 +241,7 @@ namespace ResultsExplorer.Sdx
                             SdxResultInfo ri = SdxResultInfo.Create(Result);
                             ri.Physical = p;
                             ri.IdPhysical = i;
-                            ri.HasEnvelope = SdxHeader.HasEnvelope(ri.Physical);
+                            ri.HasEnvelope = HasEnvelope(ri.Physical);
                             ri.MeasureType = (int) SdxData.PhysicalMeasure[ri.Physical];
                             Result.Add(ri);
                         }

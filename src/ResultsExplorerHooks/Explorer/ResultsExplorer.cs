@@ -3,8 +3,6 @@ using Autodesk.Revit.DB.Analysis;
 using Autodesk.Revit.DB.Extensibility;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
-using ResultsBuilder.SqliteIntegration;
-using ResultsExplorer.Avf.Helpers;
 using ResultsExplorer.Dialog;
 using ResultsExplorer.Properties;
 using ResultsExplorer.Sdx;

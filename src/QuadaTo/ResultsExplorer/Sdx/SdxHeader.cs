@@ -9,7 +9,7 @@ namespace ResultsExplorer.Sdx
   /// <summary>
   /// A .NET class to represent an SDX header information.
   /// </summary>
-  public class SdxHeader : SdxMultiFormatItem
+  public partial class SdxHeader : SdxMultiFormatItem
   {
     #region Constructor Methods
     private SdxHeader(SdxItem parent, string nodeName)

@@ -12,9 +12,7 @@ using ResultsExplorer.Sdx;
 using ResultsExplorer.Forms;
 
 using ResultsExplorer.Dialog;
-using ResultsExplorer.Xml;
 using REX.Common.Geometry;
-using REX.Common.Timing;
 
 namespace ResultsExplorer.Explorer
 {

@@ -3,7 +3,6 @@ using Res = Autodesk.Revit.DB.ResultsBuilder;
 using System.Windows.Forms;
 using ResultsExplorer.Sdx;
 using ResultsExplorer.Avf;
-using ResultsExplorer.Usm;
 using Autodesk.Revit.DB.ResultsBuilder;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure; 
