@@ -228,5 +228,68 @@ namespace ResultsExplorer.Sdx
       }
     }
     #endregion
+
+    #region Static, Reinforcement and Arbitrary Methods
+    public void GetTreeForStaticAnalysis(List<KeyValuePair<SdxData.EGroup, List<KeyValuePair<SdxData.EMeasure, List<SdxData.EPhysical>>>>> data, ICollection<MeasurementDescription> measurements)
+    {
+      // Physicals absent from Result are dropped later by GetTree.
+      foreach (SdxData.EGroup group in new[] { SdxData.EGroup.I_VG_REACTIONS, SdxData.EGroup.I_VG_RESULT_BAR, SdxData.EGroup.I_VG_RESULT_SURFACE, SdxData.EGroup.I_VG_RESULT_DEFORMATION })
+      {
+        List<SdxData.EPhysical> physicals;
+        if (!SdxData.Physical.TryGetValue(group, out physicals))
+          continue;
+
+        var measures = new List<KeyValuePair<SdxData.EMeasure, List<SdxData.EPhysical>>>();
+        foreach (SdxData.EPhysical physical in physicals)
+        {
+          SdxData.EMeasure measure;
+          // envelope variants (max/min) are added under their simple result; reinforcement has its own tree
+          if (SdxData.GetResultFromIdEnvelope((int)physical) != physical || !SdxData.PhysicalMeasure.TryGetValue(physical, out measure) ||
+              measure == SdxData.EMeasure.I_UT_REINF_AREA_BAR || measure == SdxData.EMeasure.I_UT_REINF_AREA_SURFACE || measure == SdxData.EMeasure.I_UT_REINF_TRANS_DENSITY)
+            continue;
+
+          AddToTreeMeasure(measures, measure, physical);
+        }
+
+        if (measures.Count > 0)
+          data.Add(new KeyValuePair<SdxData.EGroup, List<KeyValuePair<SdxData.EMeasure, List<SdxData.EPhysical>>>>(group, measures));
+      }
+    }
+
+    public void GetTreeForReinforcement(List<MeasurementDescription> bars, List<MeasurementDescription> surfaces, List<KeyValuePair<SdxData.EGroup, List<KeyValuePair<SdxData.EMeasure, List<SdxData.EPhysical>>>>> data)
+    {
+      var measures = new List<KeyValuePair<SdxData.EMeasure, List<SdxData.EPhysical>>>();
+      foreach (MeasurementDescription m in bars.Where(m => SdxData.ResultBarToPhysical.ContainsKey(m.Name)))
+        AddToTreeMeasure(measures, SdxData.PhysicalMeasure[SdxData.ResultBarToPhysical[m.Name]], SdxData.ResultBarToPhysical[m.Name]);
+      foreach (MeasurementDescription m in surfaces.Where(m => SdxData.ResultSurfaceToPhysical.ContainsKey(m.Name)))
+        AddToTreeMeasure(measures, SdxData.PhysicalMeasure[SdxData.ResultSurfaceToPhysical[m.Name]], SdxData.ResultSurfaceToPhysical[m.Name]);
+
+      if (measures.Count > 0)
+        data.Add(new KeyValuePair<SdxData.EGroup, List<KeyValuePair<SdxData.EMeasure, List<SdxData.EPhysical>>>>(SdxData.EGroup.I_VG_RESULT_REINFORCEMENT, measures));
+    }
+
+    public void GetTreeForArbitraryResults(List<MeasurementDescription> node, List<MeasurementDescription> bar, List<MeasurementDescription> surf, List<KeyValuePair<SdxData.EGroup, List<KeyValuePair<SdxData.EMeasure, List<SdxData.EPhysical>>>>> data)
+    {
+      // one physical per measurement; GetTree gives each its measurement name
+      var measures = new List<KeyValuePair<SdxData.EMeasure, List<SdxData.EPhysical>>>();
+      if (node.Count > 0)
+        measures.Add(new KeyValuePair<SdxData.EMeasure, List<SdxData.EPhysical>>(SdxData.EMeasure.I_UT_OTHER_VECTOR, Enumerable.Repeat(SdxData.EPhysical.I_RES_OTHER_NODE, node.Count).ToList()));
+      if (bar.Count > 0)
+        measures.Add(new KeyValuePair<SdxData.EMeasure, List<SdxData.EPhysical>>(SdxData.EMeasure.I_UT_OTHER_BAR, Enumerable.Repeat(SdxData.EPhysical.I_RES_OTHER_BAR, bar.Count).ToList()));
+      if (surf.Count > 0)
+        measures.Add(new KeyValuePair<SdxData.EMeasure, List<SdxData.EPhysical>>(SdxData.EMeasure.I_UT_OTHER_SURFACE, Enumerable.Repeat(SdxData.EPhysical.I_RES_OTHER_SURF, surf.Count).ToList()));
+
+      if (measures.Count > 0)
+        data.Add(new KeyValuePair<SdxData.EGroup, List<KeyValuePair<SdxData.EMeasure, List<SdxData.EPhysical>>>>(SdxData.EGroup.I_VG_OTHER, measures));
+    }
+
+    private static void AddToTreeMeasure(List<KeyValuePair<SdxData.EMeasure, List<SdxData.EPhysical>>> measures, SdxData.EMeasure measure, SdxData.EPhysical physical)
+    {
+      int index = measures.FindIndex(m => m.Key == measure);
+      if (index < 0)
+        measures.Add(new KeyValuePair<SdxData.EMeasure, List<SdxData.EPhysical>>(measure, new List<SdxData.EPhysical>()));
+      measures[index < 0 ? measures.Count - 1 : index].Value.Add(physical);
+    }
+    #endregion
   }
 }

@@ -291,6 +291,9 @@ namespace ResultsExplorer.Sdx
 
             
             I_RES_DEFORMATION = 3500,
+            I_RES_NODE_DEFORMED_LOCATION = I_RES_DEFORMATION,
+            I_RES_DEFORM_TRANSLATION = I_RES_DEFORMATION,
+            I_RES_DENSITY_ENERGY_DISSIP = 3600,
 
             I_RES_OTHER_NODE = 4000,
             I_RES_OTHER_BAR = 5000,
@@ -373,6 +376,10 @@ namespace ResultsExplorer.Sdx
             I_UT_REINF_AREA_BAR = 1009,                        //m2
             I_UT_REINF_AREA_SURFACE = 1010,                    //m2/m
             I_UT_REINF_TRANS_DENSITY = 1011,                   //m2/m
+            I_UT_REBAR_DIAMETER = 1012,                        //m
+            I_UT_MESH_CODE = 1013,                             //-
+            I_UT_REBAR_NUMBER = 1014,                          //-
+            I_UT_REBAR_SPACING = 1015,                         //m
             
             //------------------------------------------ 15XX ------------------------------------------
 
@@ -400,6 +407,7 @@ namespace ResultsExplorer.Sdx
             /// Deformation magnitude.
             /// </summary>
             I_UT_DEFORMATION = 3500,
+            I_UT_LENGTH = I_UT_DEFORMATION,
 
             //------------------------------------------ 40XX ------------------------------------------
 
@@ -413,6 +421,10 @@ namespace ResultsExplorer.Sdx
             //------------------------------------------ 70XX ------------------------------------------
 
             I_UT_OTHER_SCALAR = 7000
+        }
+        public enum EMeasureCivil
+        {
+            I_UT_DENSITY_ED = 3600                             //J/m3
         }
         #endregion
 
