@@ -432,7 +432,7 @@ namespace ResultsExplorer.Explorer
                     Dialog_ResultsForm.SetVerificationState(2, dict_VerificationState[result]);
                     if (!result)
                     {
-                        Dialog_ResultsForm.SetVerificationBreak(2, Properties.Resources.Dialog_Verification_NoResults);
+                        Dialog_ResultsForm.SetVerificationBreak(3, Properties.Resources.Dialog_Verification_NoResults);
                     }
                 }
             }

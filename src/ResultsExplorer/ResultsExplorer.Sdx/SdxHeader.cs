@@ -163,8 +163,9 @@ namespace ResultsExplorer.Sdx
                 package.GetLineGraphsExtremes(new List<ElementId> { LoadCase[0].Id },
                     new List<LinearResultType> { LinearResultType.ReductionFactor }, out min, out max);
 
-                min *= (1 - min) * 100;
-                max *= (1 - max) * 100;
+                double minFactor = min;
+                min = (1 - max) * 100;
+                max = (1 - minFactor) * 100;
                 extreme.MinValue = min;
                 extreme.Max = max;
                 

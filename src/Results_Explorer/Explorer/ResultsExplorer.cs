@@ -575,7 +575,7 @@ namespace ResultsExplorer.Explorer
                         {
                             SdxExtreme extremes = Project_Header.Result[idPhysical].LoadCaseExtremes[sdxCase.Id];
                             extremes.Max      = Math.Max(extremes.Max, max);
-                            extremes.MinValue = Math.Max(extremes.MinValue, min);
+                            extremes.MinValue = Math.Min(extremes.MinValue, min);
                         }
                         else
                         {
@@ -697,7 +697,7 @@ namespace ResultsExplorer.Explorer
                             // vloz maximum
                             SdxExtreme extremes = Project_Header.Result[idPhysical].LoadCaseExtremes[sdxCase.Id];
                             extremes.Max      = Math.Max(extremes.Max, max);
-                            extremes.MinValue = Math.Max(extremes.MinValue, min);
+                            extremes.MinValue = Math.Min(extremes.MinValue, min);
                         }
                         else
                         {
@@ -963,7 +963,7 @@ namespace ResultsExplorer.Explorer
                                         oResultsPackage.GetSurfaceLineGraphsExtremes(idLoadCases, new List<SurfaceResultType>() { lineSurfaceType }, out min, out max);
                                         SdxExtreme fzjkk = Project_Header.Result[idPhysical].LoadCaseExtremes[sdxCase.Id];
                                         fzjkk.Max = Math.Max(max, fzjkk.Max);
-                                        fzjkk.MinValue = Math.Max(min, fzjkk.MinValue);
+                                        fzjkk.MinValue = Math.Min(min, fzjkk.MinValue);
                                     }
                                 }
                                 else

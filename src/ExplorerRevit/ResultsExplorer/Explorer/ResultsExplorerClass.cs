@@ -238,6 +238,11 @@ namespace ResultsExplorer.Explorer
             // initialize results queues
             eventHighPriorityQueue = new Queue<ResultsExplorerClass.InternalEvent>();
             eventLowPriorityQueue = new Queue<ResultsExplorerClass.InternalEvent>();
+            // Start the internal event queue
+            signalInternalEventFinished = new ManualResetEvent(true);
+            QueueTimer = new System.Timers.Timer(InternalTimerPeriod);
+            QueueTimer.Elapsed += InternalTimer_Elapsed;
+            QueueTimer.Start();
             // Create dialogue
             Dialog_ResultsForm = new AvfSelectResultForm();
             Dialog_DataSet = new DialogDataSet();
@@ -705,6 +710,8 @@ namespace ResultsExplorer.Explorer
             ResultsAccess.PackagesDeleted += ResultsAccess_PackagesDeleted;
             ResultsAccess.PackagesModified -= ResultsAccess_PackedModified;
             ResultsAccess.PackagesModified += ResultsAccess_PackedModified;
+            ResultsProvidersEventsManager.ProviderEvent -= ResultsProvidersEventsManager_ProviderEvent;
+            ResultsProvidersEventsManager.ProviderEvent += ResultsProvidersEventsManager_ProviderEvent;
             toRefreshView = RevitView != view ? true : false;
             RevitView = view;
             Dialog_TryToInvoke(new System.Action(Dialog_SetCaption));
