@@ -4,7 +4,7 @@ namespace ResultsExplorer.GridTree
 {
     public class GridTreeColumn : DataGridViewColumn
     {
-        public GridTreeColumn() : base()
+        public GridTreeColumn() : base(new DataGridViewTextBoxCell())
         {
         }
 
