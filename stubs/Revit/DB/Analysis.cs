@@ -104,7 +104,6 @@ namespace Autodesk.Revit.DB.Analysis
   {
     internal AnalysisDisplayLegend(SpatialFieldManager manager) : base(BuiltInCategory.OST_AnalysisResults, "Legend") { Manager = manager; }
     internal SpatialFieldManager Manager { get; }
-    public XYZ Position => Manager.LegendPosition;
   }
 
   /// <summary>The analysis results shown in one view.</summary>
@@ -142,7 +141,6 @@ namespace Autodesk.Revit.DB.Analysis
     public View View { get; }
     public int NumberOfMeasurements { get; }
     public XYZ LegendPosition { get; set; } = XYZ.Zero;
-    public string LegendText { get; set; }
     public AnalysisDisplayLegend GetLegend() => legend ?? (legend = Document.Add(new AnalysisDisplayLegend(this)));
 
     public void SetMeasurementNames(IList<string> measurementNames) => names = Checked(measurementNames);

@@ -2,7 +2,6 @@
 // and the updater registry that transactions notify.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Autodesk.Revit.DB.Structure;
 
@@ -26,12 +25,10 @@ namespace Autodesk.Revit.DB
       ActiveView = AddView("{3D}");
     }
 
-    private static int documentCount;
     private string pathName;
     private bool closed;
 
     internal Guid DocumentGuid { get; } = Guid.NewGuid();
-    internal int DocumentId { get; } = ++documentCount;
     internal IEnumerable<Element> Elements => elements.Values;
     internal void Close() => closed = true;
 
@@ -41,12 +38,11 @@ namespace Autodesk.Revit.DB
       get => closed ? throw new Exceptions.InvalidObjectException("The document is closed.") : pathName;
       internal set => pathName = value;
     }
-    public string Title => Path.GetFileNameWithoutExtension(PathName);
-    public bool IsValidObject => !closed;
+
     public DisplayUnit DisplayUnitSystem { get; }
     public Settings Settings { get; } = new Settings();
     public View ActiveView { get; internal set; }
-    public bool IsModifiable => OpenTransaction != null;
+    internal bool IsModifiable => OpenTransaction != null;
 
     public Element GetElement(ElementId id)
     {
@@ -57,7 +53,6 @@ namespace Autodesk.Revit.DB
     }
 
     public Units GetUnits() => units;
-    public void SetUnits(Units newUnits) => units = newUnits;
 
     public ICollection<ElementId> Delete(ElementId elementId)
     {
@@ -115,13 +110,13 @@ namespace Autodesk.Revit.DB
       return LinkAnalytical(physical, new AnalyticalModel(BuiltInCategory.OST_IsolatedFoundationAnalytical, physical, null, null, point));
     }
 
-    /// <summary>A support of the given kind on an analytical model, at a point (feet).</summary>
-    public BoundaryConditions AddSupport(AnalyticalModel host, XYZ point, BoundaryConditionsType type = BoundaryConditionsType.Point)
-      => Add(new BoundaryConditions("Boundary Conditions", type, host, point));
+    /// <summary>A support on an analytical model: at a point (feet), or along a line when one is given.</summary>
+    public BoundaryConditions AddSupport(AnalyticalModel host, XYZ point, Line line = null)
+      => Add(new BoundaryConditions("Boundary Conditions", host, point, line));
 
     public LoadCase AddLoadCase(string name) => Add(new LoadCase(name));
     public LoadCombination AddLoadCombination(string name, LoadCombinationType type) => Add(new LoadCombination(name, type));
-    public View AddView(string name) => Add(new View3D(name));
+    public View AddView(string name) => Add(new View(name));
 
     private AnalyticalModel LinkAnalytical(Element physical, AnalyticalModel model)
     {
@@ -145,7 +140,6 @@ namespace Autodesk.Revit.DB
     public Transaction(Document document, string name) : this(document) { Name = name; }
 
     public string Name { get; private set; }
-    public TransactionStatus GetStatus() => status;
     private TransactionStatus status = TransactionStatus.Uninitialized;
 
     public TransactionStatus Start()
@@ -157,6 +151,7 @@ namespace Autodesk.Revit.DB
     }
 
     public TransactionStatus Start(string name) { Name = name; return Start(); }
+    public void SetName(string name) => Name = name;
 
     public TransactionStatus Commit()
     {
@@ -190,7 +185,6 @@ namespace Autodesk.Revit.DB
   public class AddInId
   {
     public AddInId(Guid value) { Value = value; }
-    public Guid GetGUID() => Value;
     internal Guid Value { get; }
   }
 
@@ -238,6 +232,8 @@ namespace Autodesk.Revit.DB
     public Document GetDocument() => document;
     public ICollection<ElementId> GetAddedElementIds() => added;
     public ICollection<ElementId> GetDeletedElementIds() => deleted;
+    /// <summary>The stand-in's updaters trigger on additions and deletions only, so no modified element is reported.</summary>
+    public ICollection<ElementId> GetModifiedElementIds() => new List<ElementId>();
   }
 
   /// <summary>Keeps the updaters and their triggers; runs an updater after a commit that added or deleted elements that match its triggers.</summary>

@@ -151,22 +151,14 @@ namespace Autodesk.Revit.DB
     internal Floor(BuiltInCategory category, string name) : base(category, name) { }
   }
 
-  public enum ViewType { Undefined, FloorPlan, CeilingPlan, Elevation, Section, ThreeD, Schedule, DrawingSheet }
-
+  /// <summary>A 3D view looking down from (1, -1, 1) towards (-1, 1, -1).</summary>
   public class View : Element
   {
-    internal View(string name, ViewType viewType) : base(BuiltInCategory.OST_Views, name) { ViewType = viewType; }
+    internal View(string name) : base(BuiltInCategory.OST_Views, name) { }
 
-    public ViewType ViewType { get; }
     public XYZ ViewDirection { get; internal set; } = new XYZ(-1, 1, -1).Normalize();
-    public XYZ UpDirection { get; internal set; } = new XYZ(1, -1, -2).Normalize() * -1;
+    public XYZ UpDirection { get; internal set; } = new XYZ(-1, 1, 2).Normalize();
     public XYZ RightDirection => UpDirection.CrossProduct(ViewDirection);
-    public ElementId AnalysisDisplayStyleId { get; set; } = ElementId.InvalidElementId;
-  }
-
-  public class View3D : View
-  {
-    internal View3D(string name) : base(name, ViewType.ThreeD) { }
   }
 
   public abstract class ElementFilter
@@ -179,13 +171,6 @@ namespace Autodesk.Revit.DB
     private readonly Type type;
     public ElementClassFilter(Type type) { this.type = type; }
     internal override bool Passes(Element element) => type.IsInstanceOfType(element);
-  }
-
-  public class ElementCategoryFilter : ElementFilter
-  {
-    private readonly BuiltInCategory category;
-    public ElementCategoryFilter(BuiltInCategory category) { this.category = category; }
-    internal override bool Passes(Element element) => element.BuiltInCategory == category;
   }
 
   public class LogicalOrFilter : ElementFilter
@@ -211,10 +196,8 @@ namespace Autodesk.Revit.DB
 
     public FilteredElementCollector WherePasses(ElementFilter filter) { elements = elements.Where(filter.Passes).ToList(); return this; }
     public FilteredElementCollector OfClass(Type type) => WherePasses(new ElementClassFilter(type));
-    public FilteredElementCollector OfCategory(BuiltInCategory category) => WherePasses(new ElementCategoryFilter(category));
     public IList<Element> ToElements() => elements.ToList();
     public ICollection<ElementId> ToElementIds() => elements.Select(e => e.Id).ToList();
-    public Element FirstElement() => elements.FirstOrDefault();
     public IEnumerator<Element> GetEnumerator() => elements.GetEnumerator();
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
   }

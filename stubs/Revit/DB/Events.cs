@@ -1,6 +1,5 @@
 // Stand-in for part of the Revit API (Autodesk.Revit.DB.Events): arguments of the document events.
 using System;
-using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB.Events
 {
@@ -11,7 +10,6 @@ namespace Autodesk.Revit.DB.Events
   {
     internal DocumentOpenedEventArgs(Document document) { Document = document; }
     public Document Document { get; }
-    public RevitAPIEventStatus Status => RevitAPIEventStatus.Succeeded;
   }
 
   public class DocumentCreatedEventArgs : EventArgs
@@ -26,36 +24,20 @@ namespace Autodesk.Revit.DB.Events
     public Document Document { get; }
   }
 
-  public class DocumentClosedEventArgs : EventArgs
-  {
-    internal DocumentClosedEventArgs(int documentId) { DocumentId = documentId; }
-    public int DocumentId { get; }
-  }
+  public class DocumentClosedEventArgs : EventArgs { }
 
   public class DocumentSavedAsEventArgs : EventArgs
   {
-    internal DocumentSavedAsEventArgs(Document document, string originalPath) { Document = document; OriginalPath = originalPath; }
+    internal DocumentSavedAsEventArgs(Document document) { Document = document; }
     public Document Document { get; }
-    public string OriginalPath { get; }
     public RevitAPIEventStatus Status => RevitAPIEventStatus.Succeeded;
   }
 
   public class DocumentChangedEventArgs : EventArgs
   {
     private readonly Document document;
-    private readonly ICollection<ElementId> added, deleted, modified;
-    internal DocumentChangedEventArgs(Document document, UndoOperation operation, ICollection<ElementId> added, ICollection<ElementId> deleted, ICollection<ElementId> modified)
-    {
-      this.document = document;
-      Operation = operation;
-      this.added = added;
-      this.deleted = deleted;
-      this.modified = modified;
-    }
+    internal DocumentChangedEventArgs(Document document, UndoOperation operation) { this.document = document; Operation = operation; }
     public UndoOperation Operation { get; }
     public Document GetDocument() => document;
-    public ICollection<ElementId> GetAddedElementIds() => added;
-    public ICollection<ElementId> GetDeletedElementIds() => deleted;
-    public ICollection<ElementId> GetModifiedElementIds() => modified;
   }
 }

@@ -7,7 +7,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 {
   public class FieldBuilder
   {
-    internal FieldBuilder(string name, Type type) { Field = new Field(name, type); }
+    internal FieldBuilder() { Field = new Field(); }
     internal Field Field { get; }
     public FieldBuilder SetUnitType(UnitType unitType) { Field.UnitType = unitType; return this; }
   }
@@ -19,7 +19,9 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
     public SchemaBuilder SetSchemaName(string name) { schema.SchemaName = name; return this; }
     public FieldBuilder AddSimpleField(string fieldName, Type fieldType)
     {
-      var builder = new FieldBuilder(fieldName, fieldType);
+      if (fieldType != typeof(double))
+        throw new ArgumentException("Only double fields are kept.");
+      var builder = new FieldBuilder();
       schema.Fields.Add(fieldName, builder.Field);
       return builder;
     }
@@ -28,10 +30,8 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
   public class Field
   {
-    internal Field(string name, Type type) { FieldName = name; ValueType = type; }
-    public string FieldName { get; }
-    public Type ValueType { get; }
-    public UnitType UnitType { get; internal set; } = UnitType.UT_Undefined;
+    internal Field() { }
+    internal UnitType UnitType { get; set; } = UnitType.UT_Undefined;
     public bool CompatibleDisplayUnitType(DisplayUnitType displayUnit) => UnitTable.Compatible(UnitType, displayUnit);
   }
 
@@ -42,7 +42,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
     internal Schema(Guid guid) { GUID = guid; }
 
     public Guid GUID { get; }
-    public string SchemaName { get; internal set; }
+    internal string SchemaName { get; set; }
     public Field GetField(string fieldName) => Fields.TryGetValue(fieldName, out Field f) ? f : null;
     public static void EraseSchemaAndAllEntities(Schema schema, bool overrideWriteAccessWithUserPermission) => Registered.Remove(schema.GUID);
   }

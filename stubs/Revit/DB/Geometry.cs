@@ -32,8 +32,6 @@ namespace Autodesk.Revit.DB
     public double GetLength() => Math.Sqrt(DotProduct(this));
     public double DistanceTo(XYZ o) => Subtract(o).GetLength();
     public XYZ Normalize() { double l = GetLength(); return l < 1e-12 ? new XYZ() : Divide(l); }
-    public bool IsAlmostEqualTo(XYZ o) => IsAlmostEqualTo(o, 1e-9);
-    public bool IsAlmostEqualTo(XYZ o, double tolerance) => DistanceTo(o) <= tolerance;
 
     public static XYZ operator +(XYZ a, XYZ b) => a.Add(b);
     public static XYZ operator -(XYZ a, XYZ b) => a.Subtract(b);
@@ -52,17 +50,15 @@ namespace Autodesk.Revit.DB
     public UV(double u, double v) { U = u; V = v; }
     public double U { get; }
     public double V { get; }
-    public static UV Zero => new UV();
+    public double DistanceTo(UV o) => Math.Sqrt((U - o.U) * (U - o.U) + (V - o.V) * (V - o.V));
+    public static UV operator +(UV a, UV b) => new UV(a.U + b.U, a.V + b.V);
+    public static UV operator *(double f, UV a) => new UV(a.U * f, a.V * f);
     public override string ToString() => FormattableString.Invariant($"({U}, {V})");
   }
 
   /// <summary>Affine transform; the bases are the columns: global = x*BasisX + y*BasisY + z*BasisZ + Origin.</summary>
   public class Transform
   {
-    public Transform(Transform source)
-    {
-      BasisX = source.BasisX; BasisY = source.BasisY; BasisZ = source.BasisZ; Origin = source.Origin;
-    }
     private Transform() { }
 
     /// <summary>A new identity transform each time (callers change it).</summary>
@@ -72,15 +68,6 @@ namespace Autodesk.Revit.DB
     public XYZ BasisY { get; set; }
     public XYZ BasisZ { get; set; }
     public XYZ Origin { get; set; }
-
-    public XYZ OfVector(XYZ v) => BasisX * v.X + BasisY * v.Y + BasisZ * v.Z;
-    public XYZ OfPoint(XYZ p) => OfVector(p) + Origin;
-
-    public Transform Multiply(Transform right)
-    {
-      return new Transform { BasisX = OfVector(right.BasisX), BasisY = OfVector(right.BasisY), BasisZ = OfVector(right.BasisZ), Origin = OfPoint(right.Origin) };
-    }
-    public static Transform operator *(Transform a, Transform b) => a.Multiply(b);
   }
 
   public class BoundingBoxXYZ
@@ -215,10 +202,10 @@ namespace Autodesk.Revit.DB
     }
 
     internal IList<XYZ> Outline { get; }
-    public XYZ Origin { get; }
-    public XYZ XVector { get; }
-    public XYZ YVector { get; }
-    public XYZ FaceNormal { get; }
+    internal XYZ Origin { get; }
+    internal XYZ XVector { get; }
+    internal XYZ YVector { get; }
+    internal XYZ FaceNormal { get; }
     public override XYZ Evaluate(UV point) => Origin + XVector * point.U + YVector * point.V;
 
     public override BoundingBoxUV GetBoundingBox()
@@ -240,12 +227,7 @@ namespace Autodesk.Revit.DB
   public class Options
   {
     public bool ComputeReferences { get; set; }
-    public bool IncludeNonVisibleObjects { get; set; }
-    public ViewDetailLevel DetailLevel { get; set; }
-    public View View { get; set; }
   }
-
-  public enum ViewDetailLevel { Undefined, Coarse, Medium, Fine }
 
   /// <summary>The geometry of an element: its curves and faces.</summary>
   public class GeometryElement : IEnumerable<GeometryObject>

@@ -63,11 +63,14 @@ namespace Autodesk.Revit.DB.ResultsBuilder.RemoteResults
       foreach (MeasurementDescription m in remote.Measurements)
         local.AddMeasurement(new MeasurementDescription(m.Name, m.ResultType, m.UnitType, m.DisplayUnitType, m.DependencyType));
       List<ElementId> elements = remote.ElementIds.ToList();
-      progress?.Invoke(0);
-      for (int i = 0; i < elements.Count; i++)
+      using (ResultsProvidersEventsManager.Run(ResultsProviderOperationType.DownloadResultsPackage))
       {
-        local.Results.AddRange(remote.Results.Where(r => r.ElementId == elements[i]));
-        progress?.Invoke(100 * (i + 1) / elements.Count);
+        progress?.Invoke(0);
+        for (int i = 0; i < elements.Count; i++)
+        {
+          local.Results.AddRange(remote.Results.Where(r => r.ElementId == elements[i]));
+          progress?.Invoke(100 * (i + 1) / elements.Count);
+        }
       }
       AddPackage(local);
       return local;
@@ -107,9 +110,38 @@ namespace Autodesk.Revit.DB.ResultsBuilder.RemoteResults
     public ResultsProviderMessage Message { get; }
   }
 
-  /// <summary>Events of the remote results providers (no provider of the stand-in raises them).</summary>
+  public enum ResultsProviderOperationType { DownloadResultsPackage, ModifyResultsPackageContent }
+
+  /// <summary>Events of the remote results providers (the stand-in's providers raise none) and the count of operations running.</summary>
   public static class ResultsProvidersEventsManager
   {
+    private static readonly Dictionary<ResultsProviderOperationType, int> running = new Dictionary<ResultsProviderOperationType, int>();
+
     public static event EventHandler<ResultsProviderEventArgs> ProviderEvent;
+
+    /// <summary>How many operations of the kind are running now.</summary>
+    public static int GetAsyncOperationCounter(ResultsProviderOperationType operation)
+    {
+      lock (running)
+        return running.TryGetValue(operation, out int n) ? n : 0;
+    }
+
+    internal static IDisposable Run(ResultsProviderOperationType operation) => new Operation(operation);
+
+    private class Operation : IDisposable
+    {
+      private readonly ResultsProviderOperationType type;
+      public Operation(ResultsProviderOperationType type)
+      {
+        this.type = type;
+        lock (running)
+          running[type] = GetAsyncOperationCounter(type) + 1;
+      }
+      public void Dispose()
+      {
+        lock (running)
+          running[type]--;
+      }
+    }
   }
 }

@@ -46,7 +46,7 @@ namespace Autodesk.Revit.DB.ResultsBuilder
 
     internal Enum Type { get; }
     public ElementId ElementId { get; }
-    public ElementId LoadCaseId { get; }
+    internal ElementId LoadCaseId { get; }
     public string Name { get; }
     internal bool IsFor(ICollection<ElementId> elementIds, ICollection<ElementId> loadCaseIds)
       => (elementIds == null || elementIds.Contains(ElementId)) && loadCaseIds.Any(l => SameLoadCase(l, LoadCaseId));
@@ -77,13 +77,16 @@ namespace Autodesk.Revit.DB.ResultsBuilder
     public double GetBottomMinValue() => BottomPoints.Min(p => p.V);
   }
 
-  /// <summary>Values at points (m) of a surface.</summary>
+  /// <summary>Values at points (m) of a surface, given in the surface's local coordinate system.</summary>
   public class SurfaceGraph : PackageResult
   {
     // host side
-    public SurfaceGraph(ElementId elementId, ElementId loadCaseId, SurfaceResultType resultType, IList<XYZ> points, IList<double> values) : base(elementId, loadCaseId, resultType, null) { Points = points; Values = values; }
-    public SurfaceGraph(ElementId elementId, ElementId loadCaseId, string name, IList<XYZ> points, IList<double> values) : base(elementId, loadCaseId, SurfaceResultType.None, name) { Points = points; Values = values; }
+    public SurfaceGraph(ElementId elementId, ElementId loadCaseId, SurfaceResultType resultType, IList<XYZ> points, IList<double> values, Transform localCoordinateSystem = null)
+      : base(elementId, loadCaseId, resultType, null) { Points = points; Values = values; LocalCoordinateSystem = localCoordinateSystem ?? Transform.Identity; }
+    public SurfaceGraph(ElementId elementId, ElementId loadCaseId, string name, IList<XYZ> points, IList<double> values, Transform localCoordinateSystem = null)
+      : base(elementId, loadCaseId, SurfaceResultType.None, name) { Points = points; Values = values; LocalCoordinateSystem = localCoordinateSystem ?? Transform.Identity; }
     public SurfaceResultType ResultType => (SurfaceResultType)Type;
+    public Transform LocalCoordinateSystem { get; }
     public IList<XYZ> Points { get; }
     public IList<double> Values { get; }
   }
@@ -147,33 +150,37 @@ namespace Autodesk.Revit.DB.ResultsBuilder
   public class BarNodeResultEnvelope : PackageResult
   {
     // host side
-    public BarNodeResultEnvelope(ElementId elementId, ElementId loadCaseId, LinearResultType resultType, double x, double topValue, double bottomValue)
-      : base(elementId, loadCaseId, resultType, null) { X = x; TopValue = topValue; BottomValue = bottomValue; }
+    public BarNodeResultEnvelope(ElementId elementId, ElementId loadCaseId, LinearResultType resultType, double x, double maxValue, double minValue)
+      : base(elementId, loadCaseId, resultType, null) { X = x; MaxValue = maxValue; MinValue = minValue; }
     public LinearResultType ResultType => (LinearResultType)Type;
     public double X { get; }
-    public double TopValue { get; }
-    public double BottomValue { get; }
+    public double MaxValue { get; }
+    public double MinValue { get; }
   }
 
-  /// <summary>A value at a point (m) of a surface.</summary>
+  /// <summary>A value at a point (X, Y, Z in m) of a surface.</summary>
   public class SurfaceNodeResult : PackageResult
   {
     // host side
-    public SurfaceNodeResult(ElementId elementId, ElementId loadCaseId, SurfaceResultType resultType, XYZ point, double value) : base(elementId, loadCaseId, resultType, null) { Point = point; Value = value; }
+    public SurfaceNodeResult(ElementId elementId, ElementId loadCaseId, SurfaceResultType resultType, XYZ point, double value) : base(elementId, loadCaseId, resultType, null) { X = point.X; Y = point.Y; Z = point.Z; Value = value; }
     public SurfaceResultType ResultType => (SurfaceResultType)Type;
-    public XYZ Point { get; }
+    public double X { get; }
+    public double Y { get; }
+    public double Z { get; }
     public double Value { get; }
   }
 
   public class SurfaceNodeResultEnvelope : PackageResult
   {
     // host side
-    public SurfaceNodeResultEnvelope(ElementId elementId, ElementId loadCaseId, SurfaceResultType resultType, XYZ point, double topValue, double bottomValue)
-      : base(elementId, loadCaseId, resultType, null) { Point = point; TopValue = topValue; BottomValue = bottomValue; }
+    public SurfaceNodeResultEnvelope(ElementId elementId, ElementId loadCaseId, SurfaceResultType resultType, XYZ point, double maxValue, double minValue)
+      : base(elementId, loadCaseId, resultType, null) { X = point.X; Y = point.Y; Z = point.Z; MaxValue = maxValue; MinValue = minValue; }
     public SurfaceResultType ResultType => (SurfaceResultType)Type;
-    public XYZ Point { get; }
-    public double TopValue { get; }
-    public double BottomValue { get; }
+    public double X { get; }
+    public double Y { get; }
+    public double Z { get; }
+    public double MaxValue { get; }
+    public double MinValue { get; }
   }
 
   public class LineGraphParameters
@@ -230,7 +237,8 @@ namespace Autodesk.Revit.DB.ResultsBuilder
     /// <summary>Adds results; a package already in a document's access raises PackagesModified.</summary>
     public void AddResults(params PackageResult[] results)
     {
-      Results.AddRange(results);
+      using (ResultsProvidersEventsManager.Run(ResultsProviderOperationType.ModifyResultsPackageContent))
+        Results.AddRange(results);
       Owner?.RaiseModified(this);
     }
 

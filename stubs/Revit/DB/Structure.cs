@@ -8,7 +8,7 @@ namespace Autodesk.Revit.DB.Structure
   public enum StructuralType { NonStructural, Beam, Brace, Column, Footing, UnknownFraming }
   public enum AnalyticalCurveType { BaseCurve, ActiveCurves, RigidLinkHead, RigidLinkTail, RawCurves, ApproximatedCurves }
   public enum AnalyticalCurveSelector { StartPoint, EndPoint, WholeCurve }
-  public enum BoundaryConditionsType { Point, Line, Area }
+  public enum BoundaryConditionsType { Point, Line }
   public enum LoadCombinationType { Combination, Envelope, Linear }
 
   /// <summary>
@@ -92,24 +92,24 @@ namespace Autodesk.Revit.DB.Structure
 
   public class AnalyticalModelSelector
   {
-    public AnalyticalModelSelector(Curve curve, AnalyticalCurveSelector selector) { Curve = curve; Selector = selector; }
-    public Curve Curve { get; }
-    public AnalyticalCurveSelector Selector { get; }
+    public AnalyticalModelSelector(Curve curve, AnalyticalCurveSelector selector) { Curve = curve; }
+    internal Curve Curve { get; }
   }
 
   /// <summary>A support: at a point of, or along, the analytical model that hosts it.</summary>
   public class BoundaryConditions : Element
   {
-    private readonly BoundaryConditionsType type;
-    internal BoundaryConditions(string name, BoundaryConditionsType type, AnalyticalModel host, XYZ point)
+    private readonly Line line;
+    internal BoundaryConditions(string name, AnalyticalModel host, XYZ point, Line line)
       : base(BuiltInCategory.OST_BoundaryConditions, name)
     {
-      this.type = type;
       HostElement = host;
       Point = point;
-      Location = new LocationPoint(point, 0);
+      this.line = line;
+      Location = line == null ? (Location)new LocationPoint(point, 0) : new LocationCurve(line);
     }
-    public BoundaryConditionsType GetBoundaryConditionsType() => type;
+    public BoundaryConditionsType GetBoundaryConditionsType() => line == null ? BoundaryConditionsType.Point : BoundaryConditionsType.Line;
+    public Curve GetCurve() => line;
     public AnalyticalModel HostElement { get; }
     public XYZ Point { get; }
   }

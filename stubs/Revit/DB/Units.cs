@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-  public enum UnitSystem { Metric, Imperial }
+  internal enum UnitSystem { Metric, Imperial }
 
   internal static class UnitTable
   {
@@ -187,7 +187,6 @@ namespace Autodesk.Revit.DB
     public DisplayUnitType DisplayUnits { get; set; }
     public UnitSymbolType UnitSymbol { get; set; }
     public double Accuracy { get; set; } = 0.01;
-    public bool UseDefault { get; set; }
 
     /// <summary>UST_NONE and the symbol of the current display unit, when it has one.</summary>
     public IList<UnitSymbolType> GetValidUnitSymbols()
@@ -203,9 +202,9 @@ namespace Autodesk.Revit.DB
   public class Units
   {
     private readonly Dictionary<UnitType, FormatOptions> options = new Dictionary<UnitType, FormatOptions>();
-    public Units(UnitSystem unitSystem) { UnitSystem = unitSystem; }
+    internal Units(UnitSystem unitSystem) { UnitSystem = unitSystem; }
 
-    public UnitSystem UnitSystem { get; }
+    internal UnitSystem UnitSystem { get; }
 
     public FormatOptions GetFormatOptions(UnitType unitType)
     {
@@ -214,6 +213,7 @@ namespace Autodesk.Revit.DB
       return f;
     }
 
+    // host side: a document's display units can be changed
     public void SetFormatOptions(UnitType unitType, FormatOptions options)
     {
       if (!UnitTable.Compatible(unitType, options.DisplayUnits))
@@ -234,8 +234,6 @@ namespace Autodesk.Revit.DB
         throw new ArgumentException(currentDisplayUnit + " and " + desiredDisplayUnit + " do not measure the same quantity.");
       return value * from.SI / to.SI;
     }
-
-    public static bool IsValidDisplayUnit(UnitType unitType, DisplayUnitType displayUnit) => UnitTable.Compatible(unitType, displayUnit);
 
     /// <summary>The name used for the unit in type catalogs: the enum name without its prefix.</summary>
     public static string GetTypeCatalogString(DisplayUnitType displayUnit) => displayUnit.ToString().Substring(4);

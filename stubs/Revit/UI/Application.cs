@@ -38,10 +38,6 @@ namespace Autodesk.Revit.UI
   /// <summary>The running application with the document shown in its active window.</summary>
   public class UIApplication
   {
-    // host side
-    public UIApplication(ControlledApplication application) { Application = application; }
-
-    public ControlledApplication Application { get; }
     public UIDocument ActiveUIDocument { get; private set; }
 
     /// <summary>host side: shows a document in the active window (null: none is open).</summary>
@@ -50,15 +46,10 @@ namespace Autodesk.Revit.UI
 
   public class UIDocument
   {
-    public UIDocument(Document document) { Document = document; }
+    internal UIDocument(Document document) { Document = document; }
     public Document Document { get; }
     public Selection.Selection Selection { get; } = new Selection.Selection();
-
-    public View ActiveView
-    {
-      get => Document.ActiveView;
-      set => Document.ActiveView = value;
-    }
+    public View ActiveView => Document.ActiveView;
   }
 
   /// <summary>The application as an add-in's IExternalApplication sees it while starting and shutting down.</summary>
@@ -73,9 +64,8 @@ namespace Autodesk.Revit.UI
     /// <summary>host side: makes the view active in its document and raises ViewActivated.</summary>
     public void ActivateView(View view)
     {
-      View previous = view.Document.ActiveView;
       view.Document.ActiveView = view;
-      ViewActivated?.Invoke(this, new ViewActivatedEventArgs(view.Document, previous, view));
+      ViewActivated?.Invoke(this, new ViewActivatedEventArgs(view.Document, view));
     }
   }
 }
@@ -86,6 +76,7 @@ namespace Autodesk.Revit.UI.Selection
   {
     private List<ElementId> ids = new List<ElementId>();
     public ICollection<ElementId> GetElementIds() => ids.ToList();
+    // host side: what the user selected
     public void SetElementIds(ICollection<ElementId> elementIds) => ids = elementIds.ToList();
   }
 }
@@ -94,9 +85,8 @@ namespace Autodesk.Revit.UI.Events
 {
   public class ViewActivatedEventArgs : EventArgs
   {
-    internal ViewActivatedEventArgs(Document document, View previous, View current) { Document = document; PreviousActiveView = previous; CurrentActiveView = current; }
+    internal ViewActivatedEventArgs(Document document, View current) { Document = document; CurrentActiveView = current; }
     public Document Document { get; }
-    public View PreviousActiveView { get; }
     public View CurrentActiveView { get; }
   }
 }
@@ -130,11 +120,11 @@ namespace Autodesk.Revit.ApplicationServices
     #region host side
     public void RaiseDocumentOpened(Document document) => DocumentOpened?.Invoke(this, new DocumentOpenedEventArgs(document));
     public void RaiseDocumentCreated(Document document) => DocumentCreated?.Invoke(this, new DocumentCreatedEventArgs(document));
+    /// <summary>Gives the document its new path and raises DocumentSavedAs.</summary>
     public void RaiseDocumentSavedAs(Document document, string newPath)
     {
-      string original = document.PathName;
       document.PathName = newPath;
-      DocumentSavedAs?.Invoke(this, new DocumentSavedAsEventArgs(document, original));
+      DocumentSavedAs?.Invoke(this, new DocumentSavedAsEventArgs(document));
     }
 
     /// <summary>Raises DocumentClosing, closes the document (its members then throw InvalidObjectException) and raises DocumentClosed.</summary>
@@ -142,12 +132,11 @@ namespace Autodesk.Revit.ApplicationServices
     {
       DocumentClosing?.Invoke(this, new DocumentClosingEventArgs(document));
       document.Close();
-      DocumentClosed?.Invoke(this, new DocumentClosedEventArgs(document.DocumentId));
+      DocumentClosed?.Invoke(this, new DocumentClosedEventArgs());
     }
 
-    /// <summary>Raises DocumentChanged after a committed transaction that added, deleted or modified the given elements.</summary>
-    public void RaiseDocumentChanged(Document document, ICollection<ElementId> added, ICollection<ElementId> deleted, ICollection<ElementId> modified)
-      => DocumentChanged?.Invoke(this, new DocumentChangedEventArgs(document, UndoOperation.TransactionCommitted, added, deleted, modified));
+    /// <summary>Raises DocumentChanged as after a committed transaction.</summary>
+    public void RaiseDocumentChanged(Document document) => DocumentChanged?.Invoke(this, new DocumentChangedEventArgs(document, UndoOperation.TransactionCommitted));
     #endregion
   }
 }
@@ -160,14 +149,12 @@ namespace Autodesk.Revit.Attributes
   [AttributeUsage(AttributeTargets.Class)]
   public class TransactionAttribute : Attribute
   {
-    public TransactionAttribute(TransactionMode mode) { Mode = mode; }
-    public TransactionMode Mode { get; }
+    public TransactionAttribute(TransactionMode mode) { }
   }
 
   [AttributeUsage(AttributeTargets.Class)]
   public class RegenerationAttribute : Attribute
   {
-    public RegenerationAttribute(RegenerationOption option) { Option = option; }
-    public RegenerationOption Option { get; }
+    public RegenerationAttribute(RegenerationOption option) { }
   }
 }

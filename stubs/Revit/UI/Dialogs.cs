@@ -76,9 +76,9 @@ namespace Autodesk.Revit.UI
 
   public class TaskDialog
   {
-    public TaskDialog(string title) { Title = title; }
+    private readonly string title;
+    public TaskDialog(string title) { this.title = title; }
 
-    public string Title { get; }
     public bool TitleAutoPrefix { get; set; } = true;
     public TaskDialogIcon MainIcon { get; set; }
     public TaskDialogCommonButtons CommonButtons { get; set; }
@@ -87,7 +87,7 @@ namespace Autodesk.Revit.UI
     /// <summary>Writes the dialog to the console and answers its first common button (Close when it has none).</summary>
     public TaskDialogResult Show()
     {
-      Console.WriteLine("[TaskDialog] " + (TitleAutoPrefix ? "Revit - " : "") + Title + ": " + MainInstruction);
+      Console.WriteLine("[TaskDialog] " + (TitleAutoPrefix ? "Revit - " : "") + title + ": " + MainInstruction);
       var order = new[]
       {
         (TaskDialogCommonButtons.Ok, TaskDialogResult.Ok), (TaskDialogCommonButtons.Yes, TaskDialogResult.Yes), (TaskDialogCommonButtons.No, TaskDialogResult.No),
@@ -101,10 +101,9 @@ namespace Autodesk.Revit.UI
 
   public class ContextualHelp
   {
-    public ContextualHelp(ContextualHelpType helpType, string helpPath) { HelpType = helpType; HelpPath = helpPath; }
-
-    public ContextualHelpType HelpType { get; }
-    public string HelpPath { get; }
+    private readonly ContextualHelpType helpType;
+    private readonly string helpPath;
+    public ContextualHelp(ContextualHelpType helpType, string helpPath) { this.helpType = helpType; this.helpPath = helpPath; }
 
     // host side: the topics launched so far
     public static IList<string> LaunchedTopics { get; } = new List<string>();
@@ -112,8 +111,8 @@ namespace Autodesk.Revit.UI
     public void Launch()
     {
       lock (LaunchedTopics)
-        LaunchedTopics.Add(HelpPath);
-      Console.WriteLine("[Help] " + HelpType + ": " + HelpPath);
+        LaunchedTopics.Add(helpPath);
+      Console.WriteLine("[Help] " + helpType + ": " + helpPath);
     }
   }
 }
