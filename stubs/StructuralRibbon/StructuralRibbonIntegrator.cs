@@ -1,0 +1,96 @@
+// Stand-in for StructuralRibbon.dll (Autodesk.Revit.UI.StructuralRibbon): keeps the panels and buttons an add-in puts on the
+// ribbon - name, text, position, assembly path, class to run, enabled - for the host to show. The ribbon is not drawn.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.UI.StructuralRibbon
+{
+  public class StructuralRibbonPanel
+  {
+    internal StructuralRibbonPanel(string name, string text, int position) { Name = name; Text = text; Position = position; }
+    public string Name { get; }
+    // host side: what the panel shows
+    public string Text { get; }
+    public int Position { get; }
+    public IList<StructuralRibbonButton> Buttons { get; } = new List<StructuralRibbonButton>();
+  }
+
+  // host side: a button as an add-in defined it; pressing it runs ClassName (an IExternalCommand) from AssemblyPath
+  public class StructuralRibbonButton
+  {
+    internal StructuralRibbonButton() { }
+    public string Tab { get; internal set; }
+    public string Name { get; internal set; }
+    public string Text { get; internal set; }
+    public int Position { get; internal set; }
+    public string AssemblyPath { get; internal set; }
+    public string ClassName { get; internal set; }
+    public string ToolTip { get; internal set; }
+    public string HelpTopic { get; internal set; }
+    public bool Enabled { get; internal set; } = true;
+  }
+
+  public static class StructuralRibbonIntegrator
+  {
+    private static readonly List<StructuralRibbonPanel> panels = new List<StructuralRibbonPanel>();
+
+    /// <summary>Ties the ribbon to the application that starts; panels and buttons of an earlier start are dropped.</summary>
+    public static void Startup(UIControlledApplication application)
+    {
+      Application = application;
+      panels.Clear();
+    }
+
+    /// <summary>The panel of that name on the Analyze tab, made when it is not there yet.</summary>
+    public static StructuralRibbonPanel AnalyzePanel(string name, string text, int position)
+    {
+      StructuralRibbonPanel panel = panels.FirstOrDefault(p => p.Name == name);
+      if (panel == null)
+      {
+        panel = new StructuralRibbonPanel(name, text, position);
+        panels.Add(panel);
+        panels.Sort((a, b) => a.Position.CompareTo(b.Position));
+      }
+      return panel;
+    }
+
+    /// <summary>Adds a button (or redefines the one of that name) to a panel made by AnalyzePanel. Images are not kept.</summary>
+    public static void PushButton(string tab, string panelName, string name, string text, int position, string assemblyPath, string className,
+      object smallImage, object largeImage, string toolTip, string longDescription, string videoText, string helpTopic)
+    {
+      StructuralRibbonPanel panel = panels.FirstOrDefault(p => p.Name == panelName)
+        ?? throw new ArgumentException("No panel " + panelName + "; make it with AnalyzePanel first.");
+      StructuralRibbonButton button = Find(name);
+      if (button == null)
+      {
+        button = new StructuralRibbonButton { Name = name };
+        panel.Buttons.Add(button);
+      }
+      button.Tab = tab;
+      button.Text = text;
+      button.Position = position;
+      button.AssemblyPath = assemblyPath;
+      button.ClassName = className;
+      button.ToolTip = toolTip;
+      button.HelpTopic = helpTopic;
+      var sorted = panel.Buttons.OrderBy(b => b.Position).ToList();
+      panel.Buttons.Clear();
+      foreach (var b in sorted)
+        panel.Buttons.Add(b);
+    }
+
+    public static void EnableItem(string name, bool enable)
+    {
+      StructuralRibbonButton button = Find(name);
+      if (button != null)
+        button.Enabled = enable;
+    }
+
+    private static StructuralRibbonButton Find(string name) => panels.SelectMany(p => p.Buttons).FirstOrDefault(b => b.Name == name);
+
+    // host side: the application last started and the panels made since
+    public static UIControlledApplication Application { get; private set; }
+    public static IList<StructuralRibbonPanel> Panels => panels.AsReadOnly();
+  }
+}
