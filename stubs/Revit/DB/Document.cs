@@ -13,7 +13,7 @@ namespace Autodesk.Revit.DB
   {
     private readonly SortedDictionary<int, Element> elements = new SortedDictionary<int, Element>();
     private int nextId = 100000;
-    private Units units;
+    private readonly Units units;
     internal Transaction OpenTransaction;
 
     // host side
@@ -54,6 +54,8 @@ namespace Autodesk.Revit.DB
 
     public Units GetUnits() => units;
 
+    // host side
+    /// <summary>Deletes an element with what depends on it (its analytical model, the supports it hosts); returns their ids.</summary>
     public ICollection<ElementId> Delete(ElementId elementId)
     {
       var deleted = new List<ElementId>();
@@ -61,16 +63,17 @@ namespace Autodesk.Revit.DB
       {
         deleted.Add(elementId);
         OpenTransaction?.Deleted.Add(e);
-        foreach (var dependent in elements.Values.Where(d => d.AnalyticalModelId == elementId || (d as AnalyticalModel)?.PhysicalElement == e
-          || (d as BoundaryConditions)?.HostElement == e).ToList())
+        foreach (var dependent in elements.Values.Where(d => (d as AnalyticalModel)?.PhysicalElement == e || (d as BoundaryConditions)?.HostElement == e).ToList())
           deleted.AddRange(Delete(dependent.Id));
       }
       return deleted;
     }
 
+    internal void Restore(Element element) => elements.Add(element.Id.IntegerValue, element);
+
     #region host side: filling the document
     /// <summary>Adds an element; it gets the next id. Inside an open transaction the updaters see it when it commits.</summary>
-    public T Add<T>(T element) where T : Element
+    internal T Add<T>(T element) where T : Element
     {
       element.Document = this;
       element.Id = new ElementId(nextId++);
@@ -95,8 +98,7 @@ namespace Autodesk.Revit.DB
     /// <summary>A floor (OST_Floors), wall (OST_Walls) or foundation slab (OST_StructuralFoundation) over a planar outline (feet), with its analytical model, which is returned.</summary>
     public AnalyticalModel AddSurface(BuiltInCategory physicalCategory, string name, IList<XYZ> outline)
     {
-      Element physical = physicalCategory == BuiltInCategory.OST_Walls ? new Wall(name) : (Element)new Floor(physicalCategory, name);
-      Add(physical);
+      var physical = Add(new Element(physicalCategory, name));
       var category = physicalCategory == BuiltInCategory.OST_Walls ? BuiltInCategory.OST_WallAnalytical
         : physicalCategory == BuiltInCategory.OST_Floors ? BuiltInCategory.OST_FloorAnalytical : BuiltInCategory.OST_FoundationSlabAnalytical;
       return LinkAnalytical(physical, new AnalyticalModel(category, physical, null, new PlanarFace(outline), null));
@@ -127,7 +129,7 @@ namespace Autodesk.Revit.DB
     #endregion
   }
 
-  public enum TransactionStatus { Uninitialized, Started, RolledBack, Committed, Pending, Error, Proceed }
+  public enum TransactionStatus { Uninitialized, Started, RolledBack, Committed }
 
   /// <summary>Groups changes of a document; committing tells the registered updaters what was added and deleted.</summary>
   public class Transaction : IDisposable
@@ -137,9 +139,8 @@ namespace Autodesk.Revit.DB
     internal readonly List<Element> Deleted = new List<Element>();
 
     public Transaction(Document document) { this.document = document; }
-    public Transaction(Document document, string name) : this(document) { Name = name; }
 
-    public string Name { get; private set; }
+    internal string Name { get; private set; }
     private TransactionStatus status = TransactionStatus.Uninitialized;
 
     public TransactionStatus Start()
@@ -150,7 +151,6 @@ namespace Autodesk.Revit.DB
       return status = TransactionStatus.Started;
     }
 
-    public TransactionStatus Start(string name) { Name = name; return Start(); }
     public void SetName(string name) => Name = name;
 
     public TransactionStatus Commit()
@@ -159,7 +159,8 @@ namespace Autodesk.Revit.DB
         throw new InvalidOperationException("The transaction has not been started.");
       document.OpenTransaction = null;
       status = TransactionStatus.Committed;
-      UpdaterRegistry.OnCommitted(document, Added, Deleted);
+      // what was added and deleted again within the transaction is neither
+      UpdaterRegistry.OnCommitted(document, Added.Where(e => document.GetElement(e.Id) == e).ToList(), Deleted.Where(e => !Added.Contains(e)).ToList());
       return status;
     }
 
@@ -170,6 +171,8 @@ namespace Autodesk.Revit.DB
       document.OpenTransaction = null;
       foreach (Element e in Added.Where(e => document.GetElement(e.Id) == e))
         document.Delete(e.Id);
+      foreach (Element e in Deleted.Where(e => !Added.Contains(e)))
+        document.Restore(e);
       return status = TransactionStatus.RolledBack;
     }
 
@@ -180,7 +183,7 @@ namespace Autodesk.Revit.DB
     }
   }
 
-  public enum ChangePriority { Annotations, DetailComponents, FloorsRoofsStructuralWalls, FreeStandingComponents, GridsLevelsReferencePlanes, MEPAccessoriesFittingsSegmentsWires, MEPFixtures, MEPSystems, Rebar, RoomsSpacesZones, Structure, Views }
+  public enum ChangePriority { Annotations, FloorsRoofsStructuralWalls, Structure, Views }
 
   public class AddInId
   {
@@ -191,8 +194,8 @@ namespace Autodesk.Revit.DB
   public class UpdaterId
   {
     public UpdaterId(AddInId addInId, Guid guid) { AddInId = addInId; Guid = guid; }
-    public AddInId AddInId { get; }
-    public Guid Guid { get; }
+    internal AddInId AddInId { get; }
+    internal Guid Guid { get; }
     public override bool Equals(object obj) => obj is UpdaterId o && o.Guid == Guid && o.AddInId.Value == AddInId.Value;
     public override int GetHashCode() => Guid.GetHashCode();
   }

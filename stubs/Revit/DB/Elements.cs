@@ -8,7 +8,7 @@ namespace Autodesk.Revit.DB
 {
   public partial class Element
   {
-    // host side: elements are made by Document.Add* and get their id when added
+    // elements are made by the host side's Document.Add* methods and get their id when added
     internal Element(BuiltInCategory category, string name)
     {
       BuiltInCategory = category;
@@ -67,13 +67,8 @@ namespace Autodesk.Revit.DB
   public class Category
   {
     private readonly Dictionary<ElementId, bool> visibility = new Dictionary<ElementId, bool>();
-    internal Category(BuiltInCategory category)
-    {
-      Id = new ElementId((int)category);
-      Name = category.ToString().Substring(4);
-    }
+    internal Category(BuiltInCategory category) { Id = new ElementId((int)category); }
     public ElementId Id { get; }
-    public string Name { get; }
     public bool get_Visible(View view) => !visibility.TryGetValue(view.Id, out bool v) || v;
     public void set_Visible(View view, bool visible) => visibility[view.Id] = visible;
   }
@@ -97,18 +92,16 @@ namespace Autodesk.Revit.DB
     public Categories Categories { get; } = new Categories();
   }
 
-  public enum StorageType { None, Integer, Double, String, ElementId }
+  public enum StorageType { None, Double }
 
   public class Parameter
   {
-    // host side
-    public Parameter(double value) { StorageType = StorageType.Double; value_ = value; HasValue = true; }
+    private readonly double value;
+    internal Parameter(double value) { this.value = value; }
 
-    private double value_;
-    public StorageType StorageType { get; }
-    public bool HasValue { get; private set; }
-    public double AsDouble() => value_;
-    public bool Set(double value) { value_ = value; HasValue = true; return true; }
+    public StorageType StorageType => StorageType.Double;
+    public bool HasValue => true;
+    public double AsDouble() => value;
   }
 
   public abstract class Location { }
@@ -120,7 +113,7 @@ namespace Autodesk.Revit.DB
     public double Rotation { get; }
   }
 
-  public class LocationCurve : Location
+  internal class LocationCurve : Location
   {
     internal LocationCurve(Curve curve) { Curve = curve; }
     public Curve Curve { get; }
@@ -133,22 +126,6 @@ namespace Autodesk.Revit.DB
       StructuralType = structuralType;
     }
     public StructuralType StructuralType { get; }
-  }
-
-  /// <summary>A wall or floor (physical surface element).</summary>
-  public class HostObject : Element
-  {
-    internal HostObject(BuiltInCategory category, string name) : base(category, name) { }
-  }
-
-  public class Wall : HostObject
-  {
-    internal Wall(string name) : base(BuiltInCategory.OST_Walls, name) { }
-  }
-
-  public class Floor : HostObject
-  {
-    internal Floor(BuiltInCategory category, string name) : base(category, name) { }
   }
 
   /// <summary>A 3D view looking down from (1, -1, 1) towards (-1, 1, -1).</summary>

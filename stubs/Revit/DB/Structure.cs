@@ -5,11 +5,11 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB.Structure
 {
-  public enum StructuralType { NonStructural, Beam, Brace, Column, Footing, UnknownFraming }
-  public enum AnalyticalCurveType { BaseCurve, ActiveCurves, RigidLinkHead, RigidLinkTail, RawCurves, ApproximatedCurves }
+  public enum StructuralType { NonStructural, Beam, Brace, Column, Footing }
+  public enum AnalyticalCurveType { BaseCurve, ActiveCurves }
   public enum AnalyticalCurveSelector { StartPoint, EndPoint, WholeCurve }
   public enum BoundaryConditionsType { Point, Line }
-  public enum LoadCombinationType { Combination, Envelope, Linear }
+  public enum LoadCombinationType { Linear, Envelope }
 
   /// <summary>
   /// The analytical model of a physical element: a bar (one line), a surface (a planar face, given as a solid with one face)
