@@ -7,12 +7,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 
 using Autodesk.Revit.DB.ResultsBuilder.RemoteResults;
-using Autodesk.Revit.DB.ResultsBuilder.RemoteResults.Measurements;
-using Autodesk.Revit.DB.ResultsBuilder.RemoteResults.GeometryData;
-using Autodesk.Revit.DB.ResultsBuilder.RemoteResults.GeometryData.Types;
 using Autodesk.Revit.DB.ResultsBuilder;
-using Autodesk.Revit.DB.ResultsBuilder.RemoteResults.AnalyticalModelData;
-using Autodesk.Revit.DB.ResultsBuilder.RemoteResults.AnalyticalModelData.Types;
 using Autodesk.Revit.DB.Analysis;
 
 namespace ResultsExplorer.Sdx

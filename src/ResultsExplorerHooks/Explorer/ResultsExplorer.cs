@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Analysis;
-using Autodesk.Revit.DB.Extensibility;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using ResultsExplorer.Dialog;
