@@ -1,0 +1,19 @@
+namespace ResultsExplorer.Dialog
+{
+  public class DialogDataSet
+  {
+    #region Construction
+
+    public DialogDataSet()
+    {}
+
+    #endregion
+
+    #region Redaction
+
+    public DialogDataProject Project { get; set; }
+    public DialogDataView View { get; set; }
+
+    #endregion
+  }
+}
