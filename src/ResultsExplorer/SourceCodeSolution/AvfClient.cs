@@ -105,6 +105,11 @@ namespace ResultsExplorer.Avf
     private Dictionary<string, ElementId> definedStyles = null;
 
     /// <summary>
+    /// Text type of the legends and vector values of the add-in's display styles.
+    /// </summary>
+    private ElementId textNoteTypeId = ElementId.InvalidElementId;
+
+    /// <summary>
     /// Primitives drawn by the add-in, per spatial field manager (UniqueId): index to the false physical it shows
     /// (I_FLS_NULL for results).
     /// </summary>
@@ -118,7 +123,6 @@ namespace ResultsExplorer.Avf
     {
       MaxDiagramLength = 0;
       IsLegendPositionSet = false;
-      TextNoteTypeId = ElementId.InvalidElementId;
     }
 
     #endregion
@@ -131,11 +135,6 @@ namespace ResultsExplorer.Avf
     public double MaxDiagramLength { get; private set; }
 
     public bool IsLegendPositionSet { get; set; }
-
-    /// <summary>
-    /// Text type of the legends of the add-in's display styles.
-    /// </summary>
-    public ElementId TextNoteTypeId { get; private set; }
 
     #endregion
 
@@ -297,14 +296,14 @@ namespace ResultsExplorer.Avf
       {
         if (types.Count == 0)
         {
-          TextNoteTypeId = ElementId.InvalidElementId;
+          textNoteTypeId = ElementId.InvalidElementId;
           return;
         }
         type = types[0].Duplicate(Resources.String_ResultsExplorer) as TextNoteType;
       }
 
       type.get_Parameter(BuiltInParameter.TEXT_SIZE).Set(LegendTextSize);
-      TextNoteTypeId = type.Id;
+      textNoteTypeId = type.Id;
     }
 
     /// <summary>
@@ -650,8 +649,8 @@ namespace ResultsExplorer.Avf
       var vector = new AnalysisDisplayVectorSettings();
       vector.VectorPosition = AnalysisDisplayStyleVectorPosition.FromDataPoint;
       vector.VectorTextType = visualization == EVisualization.VECTOR ? AnalysisDisplayStyleVectorTextType.ShowAll : AnalysisDisplayStyleVectorTextType.ShowNone;
-      if (TextNoteTypeId != ElementId.InvalidElementId)
-        vector.TextTypeId = TextNoteTypeId;
+      if (textNoteTypeId != ElementId.InvalidElementId)
+        vector.TextTypeId = textNoteTypeId;
       return AnalysisDisplayStyle.CreateAnalysisDisplayStyle(document, name, vector, colors, legend);
     }
 
@@ -665,10 +664,10 @@ namespace ResultsExplorer.Avf
       legend.ShowDataDescription = true;
       legend.ShowDataName = true;
       legend.ShowUnits = true;
-      if (TextNoteTypeId != ElementId.InvalidElementId)
+      if (textNoteTypeId != ElementId.InvalidElementId)
       {
-        legend.TextTypeId = TextNoteTypeId;
-        legend.HeadingTextTypeId = TextNoteTypeId;
+        legend.TextTypeId = textNoteTypeId;
+        legend.HeadingTextTypeId = textNoteTypeId;
       }
       return legend;
     }
