@@ -244,7 +244,7 @@ namespace ResultsExplorer.Sdx
         {
           SdxData.EMeasure measure;
           // envelope variants (max/min) are added under their simple result; reinforcement has its own tree
-          if (SdxData.GetResultFromIdEnvelope((int)physical) != physical || !SdxData.PhysicalMeasure.TryGetValue(physical, out measure) ||
+          if (SdxData.GetResultFromIdEnvelope((int)physical) != SdxData.EPhysical.I_NULL || !SdxData.PhysicalMeasure.TryGetValue(physical, out measure) ||
               measure == SdxData.EMeasure.I_UT_REINF_AREA_BAR || measure == SdxData.EMeasure.I_UT_REINF_AREA_SURFACE || measure == SdxData.EMeasure.I_UT_REINF_TRANS_DENSITY)
             continue;
 
