@@ -263,7 +263,8 @@ namespace ResultsExplorer.Avf
     }
 
     /// <summary>
-    /// Names of the document's display styles usable for each display kind: the add-in's defaults first.
+    /// Names of the document's display styles usable for each display kind: the add-in's defaults for the kind, then
+    /// the other styles of the document that draw such data.
     /// </summary>
     public Dictionary<EVisualization, List<string>> GetDefinedStylesByVisualization(Document document)
     {
@@ -276,7 +277,7 @@ namespace ResultsExplorer.Avf
       {
         List<string> names = defaults.Where(pair => pair.Value.Key == visualization && styles.Any(style => style.Name == pair.Key))
           .Select(pair => pair.Key).ToList();
-        names.AddRange(styles.Where(style => IsStyleOf(style, visualization) && !names.Contains(style.Name)).Select(style => style.Name));
+        names.AddRange(styles.Where(style => IsStyleOf(style, visualization) && !defaults.ContainsKey(style.Name)).Select(style => style.Name));
 
         if (names.Count > 0)
           result.Add(visualization, names);
