@@ -278,8 +278,11 @@ namespace Autodesk.Revit.DB.Analysis
   public enum AnalysisDisplayStyleVectorOrientation { Linear, Radial, InsideTowardOutside }
   public enum AnalysisDisplayStyleVectorPosition { FromDataPoint, ToDataPoint, DataPointAtMiddle }
 
+  public enum AnalysisDisplayStyleVectorTextType { ShowAll, ShowPredefined, ShowNone }
+
   public class AnalysisDisplayVectorSettings
   {
+    public AnalysisDisplayStyleVectorTextType VectorTextType { get; set; }
     public double ArrowheadScale { get; set; } = 1;
     public int ArrowLineWeight { get; set; } = 1;
     public double Rounding { get; set; } = 0.01;
@@ -312,6 +315,8 @@ namespace Autodesk.Revit.DB.Analysis
       => Create(document, name, colorSettings, legendSettings, s => s.diagram = diagramSettings);
     public static AnalysisDisplayStyle CreateAnalysisDisplayStyle(Document document, string name, AnalysisDisplayMarkersAndTextSettings markerSettings, AnalysisDisplayColorSettings colorSettings, AnalysisDisplayLegendSettings legendSettings)
       => Create(document, name, colorSettings, legendSettings, s => s.markers = markerSettings);
+    public static AnalysisDisplayStyle CreateAnalysisDisplayStyle(Document document, string name, AnalysisDisplayDeformedShapeSettings deformedShapeSettings, AnalysisDisplayColorSettings colorSettings, AnalysisDisplayLegendSettings legendSettings)
+      => Create(document, name, colorSettings, legendSettings, s => s.deformed = deformedShapeSettings);
     public static AnalysisDisplayStyle CreateAnalysisDisplayStyle(Document document, string name, AnalysisDisplayVectorSettings vectorSettings, AnalysisDisplayColorSettings colorSettings, AnalysisDisplayLegendSettings legendSettings)
       => Create(document, name, colorSettings, legendSettings, s => s.vector = vectorSettings);
 
@@ -326,10 +331,10 @@ namespace Autodesk.Revit.DB.Analysis
       return document.Add(style);
     }
 
-    public static bool IsNameUnique(Document document, string name) => FindByName(document, name) == null;
-    /// <summary>The document's style of that name (null when there is none).</summary>
-    public static AnalysisDisplayStyle FindByName(Document document, string name)
-      => document.Elements.OfType<AnalysisDisplayStyle>().FirstOrDefault(s => s.Name == name);
+    public static bool IsNameUnique(Document document, string name) => FindByName(document, name) == ElementId.InvalidElementId;
+    /// <summary>The id of the document's style of that name (InvalidElementId when there is none).</summary>
+    public static ElementId FindByName(Document document, string name)
+      => document.Elements.OfType<AnalysisDisplayStyle>().FirstOrDefault(s => s.Name == name)?.Id ?? ElementId.InvalidElementId;
 
     private AnalysisDisplayColoredSurfaceSettings surface;
     private AnalysisDisplayDiagramSettings diagram;
@@ -341,6 +346,7 @@ namespace Autodesk.Revit.DB.Analysis
     public bool HasDiagramSettings() => diagram != null;
     public bool HasMarkersAndTextSettings() => markers != null;
     public bool HasVectorSettings() => vector != null;
+    public bool HasDeformedShapeSettings() => deformed != null;
 
     public AnalysisDisplayColorSettings GetColorSettings() => color;
     public void SetColorSettings(AnalysisDisplayColorSettings settings) => color = settings;

@@ -9,7 +9,7 @@ namespace Autodesk.Revit.DB
     OST_FloorsAnalyticalGeometry = -2000546,
     OST_WallsAnalyticalGeometry = -2000545,
     OST_Walls = -2100000,
-    OST_Floors, OST_StructuralColumns, OST_StructuralFraming, OST_StructuralFoundation, OST_BoundaryConditions, OST_LoadCases, OST_Views, OST_AnalysisDisplayStyle, OST_AnalysisResults,
+    OST_Floors, OST_StructuralColumns, OST_StructuralFraming, OST_StructuralFoundation, OST_BoundaryConditions, OST_LoadCases, OST_Views, OST_AnalysisDisplayStyle, OST_TextNotes, OST_AnalysisResults,
     OST_ColumnAnalytical, OST_BeamAnalytical, OST_BraceAnalytical, OST_FloorAnalytical, OST_WallAnalytical, OST_FoundationSlabAnalytical,
     OST_IsolatedFoundationAnalytical, OST_WallFoundationAnalytical,
     OST_AnalyticalLocalSystemSymbol, OST_AnalyticalLocalWSystemSymbol, OST_AnalyticalShadingSymbol,
@@ -20,6 +20,7 @@ namespace Autodesk.Revit.DB
   public enum BuiltInParameter
   {
     INVALID = -1,
+    TEXT_SIZE = -1010109,
     STRUCTURAL_BEND_DIR_ANGLE = -1100000,
     STRUCTURAL_BEAM_END1_SECONDARY_OFFSET,
     LEGEND_OFFSET_FROM_BUBBLE,

@@ -23,6 +23,7 @@ namespace Autodesk.Revit.DB
       DisplayUnitSystem = displayUnitSystem;
       units = new Units(displayUnitSystem == DisplayUnit.METRIC ? UnitSystem.Metric : UnitSystem.Imperial);
       ActiveView = AddView("{3D}");
+      Add(new TextNoteType("Text", 2.5 / 304.8));
     }
 
     private string pathName;

@@ -96,12 +96,17 @@ namespace Autodesk.Revit.DB
 
   public class Parameter
   {
-    private readonly double value;
+    private double value;
     internal Parameter(double value) { this.value = value; }
 
     public StorageType StorageType => StorageType.Double;
     public bool HasValue => true;
     public double AsDouble() => value;
+    public bool Set(double value)
+    {
+      this.value = value;
+      return true;
+    }
   }
 
   public abstract class Location { }
@@ -177,5 +182,23 @@ namespace Autodesk.Revit.DB
     public ICollection<ElementId> ToElementIds() => elements.Select(e => e.Id).ToList();
     public IEnumerator<Element> GetEnumerator() => elements.GetEnumerator();
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+  }
+
+  public abstract class ElementType : Element
+  {
+    internal ElementType(BuiltInCategory category, string name) : base(category, name) { }
+    /// <summary>A copy of this type under a new name, added to the document.</summary>
+    public abstract ElementType Duplicate(string name);
+  }
+
+  /// <summary>A text type; every document has one ("Text") when it is made.</summary>
+  public class TextNoteType : ElementType
+  {
+    internal TextNoteType(string name, double size) : base(BuiltInCategory.OST_TextNotes, name)
+    {
+      Parameters[BuiltInParameter.TEXT_SIZE] = new Parameter(size);
+    }
+
+    public override ElementType Duplicate(string name) => Document.Add(new TextNoteType(name, get_Parameter(BuiltInParameter.TEXT_SIZE).AsDouble()));
   }
 }

@@ -98,6 +98,8 @@ namespace Autodesk.Revit.DB
     public abstract IList<XYZ> Tessellate();
     /// <summary>Whether this curve meets another; where they meet is given in <paramref name="results"/>.</summary>
     public abstract SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results);
+    /// <summary>The nearest point of the curve.</summary>
+    public abstract IntersectionResult Project(XYZ point);
   }
 
   public class Line : Curve
@@ -118,6 +120,12 @@ namespace Autodesk.Revit.DB
     public override double Length => start.DistanceTo(end);
     public override XYZ Evaluate(double parameter, bool normalized) => start + (end - start) * (normalized ? parameter : parameter / Length);
     public override IList<XYZ> Tessellate() => new List<XYZ> { start, end };
+
+    public override IntersectionResult Project(XYZ point)
+    {
+      double t = Math.Max(0, Math.Min(Length, (point - start).DotProduct(Direction)));
+      return new IntersectionResult(Evaluate(t, false)) { Parameter = t };
+    }
 
     public override SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results)
     {
@@ -144,6 +152,10 @@ namespace Autodesk.Revit.DB
   {
     internal IntersectionResult(XYZ point) { XYZPoint = point; }
     public XYZ XYZPoint { get; }
+    /// <summary>Surface parameters of a point projected onto a face.</summary>
+    public UV UVPoint { get; internal set; }
+    /// <summary>Curve parameter (length from the start) of a point projected onto a curve.</summary>
+    public double Parameter { get; internal set; }
   }
 
   /// <summary>Base of the stand-in's arrays: a size, an indexer, enumeration and a forward iterator.</summary>
@@ -185,6 +197,8 @@ namespace Autodesk.Revit.DB
     public abstract XYZ Evaluate(UV point);
     public abstract BoundingBoxUV GetBoundingBox();
     public abstract EdgeArrayArray EdgeLoops { get; }
+    /// <summary>The nearest point of the face's plane.</summary>
+    public abstract IntersectionResult Project(XYZ point);
   }
 
   public class PlanarFace : Face
@@ -207,6 +221,12 @@ namespace Autodesk.Revit.DB
     internal XYZ YVector { get; }
     internal XYZ FaceNormal { get; }
     public override XYZ Evaluate(UV point) => Origin + XVector * point.U + YVector * point.V;
+
+    public override IntersectionResult Project(XYZ point)
+    {
+      var uv = new UV((point - Origin).DotProduct(XVector), (point - Origin).DotProduct(YVector));
+      return new IntersectionResult(Evaluate(uv)) { UVPoint = uv };
+    }
 
     public override BoundingBoxUV GetBoundingBox()
     {
