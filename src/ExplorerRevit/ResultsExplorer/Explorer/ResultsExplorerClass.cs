@@ -250,7 +250,7 @@ namespace ResultsExplorer.Explorer
             OnEvent_SetResultsDialogEventsHandlers(true);
             Dialog_IsVerificationPanelSet = false;
             isModelChanged = false;
-            Dialog_ResultsForm.Show(this);
+            Dialog_ResultsForm.Show(Handle == IntPtr.Zero ? null : this);
         }
 
         /// <summary>
