@@ -422,7 +422,7 @@ namespace ResultsExplorer.Avf
         bool isVector = !isDeformation && (display == SdxData.EDisplaType.VECTOR || data.IsPhysicalMeasureVector(i));
         XYZ direction = data.PhysicalMeasureVector(i);
 
-        int resultIndex = Visualization_RegisterResult(sfm, data.PhysicalMeasureName(i), data.PhysicalMeasureUnits(i), data.PhysicalMeasureUnitName(i),
+        int resultIndex = Visualization_RegisterResult(sfm, data.PhysicalMeasureName(i), data.PhysicalMeasureId(i), data.PhysicalMeasureUnits(i), data.PhysicalMeasureUnitName(i),
           data.PhysicalMeasureStyleName(i), display == SdxData.EDisplaType.MAP ? 1.0 : Visualization_GetScale(data, i, isDeformation));
 
         for (int j = 0; j < parts; j++)
@@ -727,15 +727,16 @@ namespace ResultsExplorer.Avf
     }
 
     /// <summary>
-    /// Registers the result schema named so in the manager, or gives the registered one the new units, style and scale.
+    /// Registers the result schema of a result (name, and its physical id as description) in the manager, or gives the
+    /// registered one the new units, style and scale. Results of the same name (a bar's Fz, a reaction's Fz) keep their own schemas.
     /// </summary>
-    private static int Visualization_RegisterResult(SpatialFieldManager sfm, string name, List<KeyValuePair<string, double>> units, string unitName,
+    private static int Visualization_RegisterResult(SpatialFieldManager sfm, string name, string id, List<KeyValuePair<string, double>> units, string unitName,
       string styleName, double scale)
     {
       if (units == null || units.Count == 0)
         units = new List<KeyValuePair<string, double>> { new KeyValuePair<string, double>(unitName ?? string.Empty, 1.0) };
 
-      var schema = new AnalysisResultSchema(name, string.Empty);
+      var schema = new AnalysisResultSchema(name, id);
       schema.SetUnits(units.Select(unit => unit.Key).ToList(), units.Select(unit => unit.Value).ToList());
       schema.CurrentUnits = Math.Max(0, units.FindIndex(unit => unit.Key == unitName));
       schema.Scale = scale;
@@ -746,7 +747,7 @@ namespace ResultsExplorer.Avf
 
       foreach (int index in sfm.GetRegisteredResults())
       {
-        if (sfm.GetResultSchema(index).Name == name)
+        if (sfm.GetResultSchema(index).Name == name && sfm.GetResultSchema(index).Description == id)
         {
           sfm.SetResultSchema(index, schema);
           return index;
@@ -813,7 +814,7 @@ namespace ResultsExplorer.Avf
       Reference reference, XYZ point, XYZ vector, string styleName)
     {
       string name = GetFriendlyName(falsePhysical.ToString());
-      int resultIndex = Visualization_RegisterResult(sfm, name, null, string.Empty, styleName, 1.0);
+      int resultIndex = Visualization_RegisterResult(sfm, name, falsePhysical.ToString(), null, string.Empty, styleName, 1.0);
 
       return Visualization_AddPrimitive(sfm, geometry, reference, new List<XYZ> { point },
         new List<IList<XYZ>> { Enumerable.Repeat(vector, sfm.NumberOfMeasurements).ToList() }, null, resultIndex, falsePhysical);
