@@ -214,7 +214,7 @@ namespace ResultsExplorer.Explorer
 
                 #region Strain
                 List<LinearResultType> lineResultTypes = new List<LinearResultType>();
-                LinearResultType type = ConvertBarTypeResultsSdxToResBuilder(idPhysical);
+                LinearResultType type = ConvertBarTypeResultsSdxToResBuilder(idPhysical) == LinearResultType.LinearResultTypeNull ? LinearResultType.LinearResultTypeNull : SdxData.PhysicalTooLinearResult[(SdxData.EPhysical)idPhysical];
                 lineResultTypes.Add(type);
                 if (type != LinearResultType.LinearResultTypeNull)
                 {
@@ -835,7 +835,7 @@ namespace ResultsExplorer.Explorer
                 else
                 {
                     #region Surface Graphs
-                    SurfaceResultType surfaceType = ConvertSurfTypeResultsSdxToResBuilder(idPhysical);
+                    SurfaceResultType surfaceType = ConvertSurfTypeResultsSdxToResBuilder(idPhysical) == SurfaceResultType.SurfaceResultTypeNull ? SurfaceResultType.SurfaceResultTypeNull : SdxData.PhysicalToSurfaceResult[(SdxData.EPhysical)idPhysical];
                     if (surfaceType != SurfaceResultType.SurfaceResultTypeNull)
                     {
                         countPoints = 0;

@@ -59,7 +59,7 @@ namespace ResultsExplorer.Explorer
             RESULTS_BUILDER.LineGraphParameters lineGraphParameters = new RESULTS_BUILDER.LineGraphParameters(RESULTS_BUILDER.UnitsSystem.English);
             int wallElementIDNumber = -1;
             List<RESULTS_BUILDER.LinearResultType> barSelect = new List<RESULTS_BUILDER.LinearResultType>();
-            RESULTS_BUILDER.LinearResultType convertedBarResultType = ConvertBarTypeResultsEnvelopeSdxToResBuilder(idPhysical);
+            RESULTS_BUILDER.LinearResultType convertedBarResultType = ConvertBarTypeResultsEnvelopeSdxToResBuilder(idPhysical) == RESULTS_BUILDER.LinearResultType.None ? RESULTS_BUILDER.LinearResultType.None : SdxData.PhysicalTooLinearResult[SdxData.GetResultFromIdEnvelope(idPhysical)];
             barSelect.Add(convertedBarResultType);
             if (convertedBarResultType != RESULTS_BUILDER.LinearResultType.None)
             {
@@ -133,7 +133,7 @@ namespace ResultsExplorer.Explorer
                                         double fraction = 0;
                                         commaNodeIndex = 0;
 
-                                        foreach (UV p in resultEnvelopeType == SdxData.EEnvelopeType.I_ENV_BOTTOM ? lineEnv.BottomPoints : lineEnv.TopPoints)
+                                        foreach (UV p in resultEnvelopeType == SdxData.EEnvelopeType.I_ENV_BOTTOM ? lineEnv.TopPoints : lineEnv.BottomPoints)
                                         {
                                             commaNodeIndex++;
                                             fraction = p.U / (len * 0.3048);
@@ -570,7 +570,7 @@ namespace ResultsExplorer.Explorer
             }
 
             // GET SURFACE PROPERTIES ///////////////////////
-            RESULTS_BUILDER.SurfaceResultType convertedSurfaceResultType = ConvertSurfTypeResultsEnvelopeSdxToResBuilder(idPhysical);
+            RESULTS_BUILDER.SurfaceResultType convertedSurfaceResultType = ConvertSurfTypeResultsEnvelopeSdxToResBuilder(idPhysical) == RESULTS_BUILDER.SurfaceResultType.None ? RESULTS_BUILDER.SurfaceResultType.None : SdxData.PhysicalToSurfaceResult[SdxData.GetResultFromIdEnvelope(idPhysical)];
             if (convertedSurfaceResultType != RESULTS_BUILDER.SurfaceResultType.None)
             {
                 commaBarNodeIndex = 0;
