@@ -99,7 +99,8 @@ namespace ResultsManager
 
     /// <summary>
     /// Runs an action with ActiveActionKey set to <paramref name="key"/> while it runs: through the external event (in API
-    /// context, when the application is idle) when <paramref name="external"/>, else at once. The list is refreshed from
+    /// context, when the application is idle, inside a transaction of the manager's document) when <paramref name="external"/>,
+    /// else at once. The list is refreshed from
     /// <paramref name="document"/> afterwards when one is given.
     /// </summary>
     public void TotalEventsExecute(string key, Action action, object document, bool external)
@@ -126,7 +127,14 @@ namespace ResultsManager
             return;
           next = actions.Dequeue();
         }
-        Execute(next.Key, next.Value);
+        // in API context the manager's actions change the document inside a transaction of their own (named by the key)
+        using (var transaction = new Transaction(Document))
+        {
+          transaction.SetName(next.Key);
+          transaction.Start();
+          Execute(next.Key, next.Value);
+          transaction.Commit();
+        }
       }
     }
 
