@@ -35,6 +35,7 @@ namespace ResultsExplorer.Addin
             if (ResultsExplorerClass.IsCreated())
             {
                 currentResultsDef = ResultsExplorerClass.Create().GuidToResultsManger();
+                ResultsExplorerClass.Instance.ResultsManager_AddSelectedResultsHandler();
             }
             Result result = command.Execute(commandData, currentResultsDef);
 
