@@ -13,14 +13,15 @@ namespace ResultsExplorer.Tests
   /// </summary>
   internal class SdxModel
   {
-    public readonly Document Doc = new Document(@"C:\models\frame.rvt");
+    public readonly Document Doc;
     public readonly AnalyticalModel Bar1, Bar2, Slab;
     public readonly LoadCase Dead, Live;
     public readonly LoadCombination Envelope;
     public readonly ResultsPackage Package;
 
-    public SdxModel(bool remote = false)
+    public SdxModel(bool remote = false, string path = @"C:\models\frame.rvt")
     {
+      Doc = new Document(path);
       Bar1 = Doc.AddBar(StructuralType.Beam, "B1", new XYZ(0, 0, 10), new XYZ(20, 0, 10));
       Bar2 = Doc.AddBar(StructuralType.Beam, "B2", new XYZ(20, 0, 10), new XYZ(20, 20, 10));
       Slab = Doc.AddSurface(BuiltInCategory.OST_Floors, "S1", new[] { new XYZ(0, 0, 10), new XYZ(20, 0, 10), new XYZ(20, 20, 10), new XYZ(0, 20, 10) });
