@@ -159,11 +159,12 @@ namespace ResultsExplorer.Tests
     }
 
     [Fact]
-    public void ViewActivatedShowsTheViewInTheCaption()
+    public void ExplorerOpensOnTheActiveViewAndFollowsTheViewActivated()
     {
       using (var addin = new AddinHost())
       using (var host = OpenExplorer("view"))
       {
+        Assert.Contains("{3D}", host.Form.Text);
         addin.App.ActivateView(host.Model.Doc.AddView("Level 2"));
         Assert.True(host.Pump(() => ExternalEvent.RunPending(host.App) == 0 && host.Form.Text.Contains("Level 2")), host.Form.Text);
       }
