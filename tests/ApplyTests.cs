@@ -100,6 +100,7 @@ namespace ResultsExplorer.Tests
         Assert.Equal(1, moment.Scale);
         Assert.Equal(AnalysisDisplayStyle.FindByName(model.Doc, Result(Row(host, P.I_FRT_DETAILED_MXX)).Style), moment.AnalysisDisplayStyleId);
         Assert.StartsWith("Model: Frame, Analysis: Static, Load case: Dead", Manager(host).GetMeasurementDescriptions().Single());
+        Assert.NotEqual(XYZ.Zero.ToString(), Manager(host).LegendPosition.ToString());
 
         // other results and the global axes replace them: reactions as vectors at the supports on their bars, the stress in MPa
         host.Find<CheckBox>("chkGlobalSystem").Checked = true;
