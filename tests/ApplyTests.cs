@@ -121,6 +121,20 @@ namespace ResultsExplorer.Tests
     }
 
     [Fact]
+    public void ASelectedElementLimitsApplyToItsResultsAndTheNodesItHosts()
+    {
+      using (ExplorerHost host = Open(new SdxModel(path: @"C:\models\selection.rvt"), "Dead"))
+      {
+        host.App.ActiveUIDocument.Selection.SetElementIds(new[] { host.Model.Bar2.GetElementId() });
+        IList<SpatialFieldPrimitive> drawn = Apply(host, P.I_EVT_FORCE_BAR_FZ, P.I_EVT_REACTION_FZ);
+
+        Assert.Equal(new[] { host.Model.Bar2.Id, host.Model.Bar2.Id }, drawn.Select(p => p.Reference.ElementId));
+        Assert.Equal(60, Vectors(drawn[0]).Single().Z);
+        Assert.Equal(new[] { 1d, 7 }, Values(drawn[1]));
+      }
+    }
+
+    [Fact]
     public void EnvelopeCombinationDrawsItsMaximumAndMinimum()
     {
       using (ExplorerHost host = Open(new SdxModel(path: @"C:\models\envelope.rvt"), "Env"))
