@@ -12,6 +12,7 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Analysis;
 using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.StructuralRibbon;
 
 namespace Example
 {
@@ -33,12 +34,17 @@ namespace Example
     public MainWindow(UIApplication uiApplication, string assemblyPath, Type notStarted)
     {
       this.uiApplication = uiApplication;
-      Text = "Revit (example host) - " + uiApplication.ActiveUIDocument.Document.Title;
+      Text = "Revit (example host) - " + System.IO.Path.GetFileName(uiApplication.ActiveUIDocument.Document.PathName);
       Size = new Size(900, 600);
       Controls.Add(avf);
       Controls.Add(ribbon);
       Controls.Add(status);
-      if (notStarted != null)
+      if (notStarted == null)
+      {
+        foreach (StructuralRibbonButton b in StructuralRibbonIntegrator.Panels.SelectMany(p => p.Buttons))
+          AddButton(b.Text.Replace("\n", " "), b.AssemblyPath, b.ClassName, () => b.Enabled);
+      }
+      else
       {
         foreach (FieldInfo f in notStarted.GetFields(BindingFlags.Public | BindingFlags.Static).Where(f => f.IsLiteral && f.Name.StartsWith("COMMAND_")))
           AddButton(CultureInfo.InvariantCulture.TextInfo.ToTitleCase(f.Name.Substring(8).Replace('_', ' ').ToLowerInvariant()),
@@ -109,15 +115,15 @@ namespace Example
 
     private static string Describe(Document doc)
     {
-      if (doc == null || !doc.IsValidObject)
+      if (doc == null)
         return "No document is open.";
       var s = new StringBuilder();
       SpatialFieldManager sfm = SpatialFieldManager.GetSpatialFieldManager(doc.ActiveView);
       s.Append("Active view: " + doc.ActiveView.Name + "\r\n");
       if (sfm == null)
         return s.Append("It has no spatial field manager: no results are shown.\r\n").ToString();
-      s.Append("Measurements: " + string.Join(", ", sfm.GetMeasurementNames().Zip(sfm.GetMeasurementDescriptions(), (n, d) => n + " (" + d + ")")) + "\r\n");
-      s.Append("Legend: " + (sfm.LegendText ?? "") + " at " + Xyz(sfm.LegendPosition) + "\r\n");
+      s.Append("Measurements (legend): " + string.Join(", ", sfm.GetMeasurementNames().Zip(sfm.GetMeasurementDescriptions(), (n, d) => n + ": " + d)) + "\r\n");
+      s.Append("Legend at " + Xyz(sfm.LegendPosition) + "\r\n");
       foreach (int i in sfm.GetRegisteredResults())
       {
         AnalysisResultSchema r = sfm.GetResultSchema(i);

@@ -69,7 +69,7 @@ namespace Example
               Count(t, 5);
               if (t[2] != "local" && t[2] != "remote")
                 throw new FormatException("a package is local or remote");
-              package = new ResultsPackage(Guid.NewGuid(), doc.Title, t[1], Parse<ResultsPackageTypes>(t[3]),
+              package = new ResultsPackage(Guid.NewGuid(), Path.GetFileNameWithoutExtension(path), t[1], Parse<ResultsPackageTypes>(t[3]),
                 DateTime.Parse(t[4], CultureInfo.InvariantCulture));
               packages.Add(new KeyValuePair<ResultsPackage, bool>(package, t[2] == "remote"));
               break;

@@ -40,7 +40,7 @@ namespace Example
 
       var application = new ControlledApplication(ProductType.Structure, LanguageType.English_USA);
       var controlled = new UIControlledApplication(application);
-      var uiApplication = new UIApplication(application);
+      var uiApplication = new UIApplication();
       bool started = Start(addIn, controlled);
       uiApplication.SetActiveDocument(doc);
       application.RaiseDocumentOpened(doc);
