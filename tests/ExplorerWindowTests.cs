@@ -1,25 +1,200 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.ResultsBuilder;
+using Autodesk.Revit.DB.ResultsBuilder.RemoteResults;
 using Autodesk.Revit.UI;
+using ResultsExplorer.Controls;
+using ResultsExplorer.Dialog;
+using ResultsExplorer.Explorer;
+using ResultsExplorer.GridTree;
 using Xunit;
 
 namespace ResultsExplorer.Tests
 {
+  /// <summary>
+  /// The explorer window (jobs 3, 4, 6, 8, 11, 12) driven as a user drives it: through ResultsCmd, its combo boxes, buttons and
+  /// grid rows, with Revit's idle time played by ExplorerHost.Pump.
+  /// </summary>
   [Collection("WinForms")]
   public class ExplorerWindowTests
   {
+    public ExplorerWindowTests()
+    {
+      // every test reads its own document: drop what earlier explorers cached by document path
+      ResultsExplorerClass.DataCacheProject = null;
+      ResultsExplorerClass.DataCacheView = null;
+      ResultsExplorerClass.DataCacheVerification = null;
+    }
+
+    /// <summary>A second analysis of the model, one hour newer than the first, with a bar Fz for Dead (kN values).</summary>
+    static ResultsPackage AddPackage(SdxModel model, string analysis, double hours, string modelName = "Frame")
+    {
+      var package = new ResultsPackage(Guid.NewGuid(), modelName, analysis, ResultsPackageTypes.StaticAnalysis, model.Package.CreationTime.AddHours(hours));
+      package.AddMeasurement(new MeasurementDescription("Fz", MeasurementResultType.LinearDisplacement, UnitType.UT_Force, DisplayUnitType.DUT_KILONEWTONS));
+      package.AddResults(new LineGraph(model.Bar1.Id, model.Dead.Id, LinearResultType.Fz, new[] { new UV(0, -12000), new UV(6, 18000) }));
+      ResultsAccess.CreateResultsAccess(model.Doc).AddPackage(package);
+      return package;
+    }
+
+    static ExplorerHost Open(SdxModel model)
+    {
+      var host = new ExplorerHost(model);
+      Assert.Equal(Result.Succeeded, host.Open());
+      Assert.True(host.Pump(() => host.Form != null && host.Find<ComboBox>("cboLoadCase").Items.Count > 0 && host.Find<Panel>("panelGrid").Visible));
+      return host;
+    }
+
+    static string Items(ExplorerHost host, string combo) => string.Join("|", host.Find<ComboBox>(combo).Items.Cast<object>());
+
+    /// <summary>Chooses a combo item as a user does and waits until the window has followed.</summary>
+    static void Choose(ExplorerHost host, string combo, string item, Func<bool> done)
+    {
+      ComboBox box = host.Find<ComboBox>(combo);
+      box.SelectedIndex = box.Items.IndexOf(item);
+      Assert.True(host.Pump(done), combo + " " + item);
+    }
+
+    static IEnumerable<GridTreeRow> Rows(GridTreeRow parent) => parent.Children.Cast<GridTreeRow>().SelectMany(r => new[] { r }.Concat(Rows(r)));
+
+    static GridTreeRow Row(ExplorerHost host, string parent, string text)
+      => Rows(host.Find<GridTreeView>("gridTreeView").Root).First(r => (string)r.Cells[0].Value == text && (string)r.Parent.Cells[0].Value == parent);
+
+    /// <summary>Result, style, unit, scale, max, min of a row as the grid shows them.</summary>
+    static string Cells(GridTreeRow row) => string.Join(" ; ", row.Cells.Cast<DataGridViewCell>().Select(c => c.Value));
+
     [Fact]
     public void ResultsCmdOpensTheExplorerOnTheDocumentWithItsModelsAnalysesAndLoadCases()
     {
-      using (var host = new ExplorerHost())
+      var model = new SdxModel();
+      AddPackage(model, "Static 2", 1);
+      using (ExplorerHost host = Open(model))
       {
-        Assert.Equal(Result.Succeeded, host.Open());
-        Assert.True(host.Pump(() => host.Form != null && host.Find<ComboBox>("cboLoadCase").Items.Count > 0));
+        VerificationTablePanel.VerificationData steps = host.Find<VerificationTablePanel>("panelDovecote").GetData();
+        Assert.Equal(4, steps.State.Count(s => s == VerificationTablePanel.VerificationState.Verified));
+        Assert.False(host.Find<VerificationTablePanel>("panelDovecote").Visible);
+        Assert.EndsWith("frame - {3D}", host.Form.Text);
 
-        Assert.Equal("Frame", host.Find<ComboBox>("cboModel").Text);
-        Assert.Equal("Static", host.Find<ComboBox>("cboAnalysis").Text);
-        Assert.Equal("Dead|Live|Env", string.Join("|", host.Find<ComboBox>("cboLoadCase").Items.Cast<object>()));
+        Assert.Equal("Frame", Items(host, "cboModel"));
+        Assert.Equal("Static 2|Static", Items(host, "cboAnalysis"));
+        Assert.Equal("Static 2", host.Find<ComboBox>("cboAnalysis").Text);
+        Assert.Equal("Dead|Live|Env", Items(host, "cboLoadCase"));
+        Assert.Equal("Fz ; Results Explorer - Diagram ; (Default) kN ; 1 ; 18 ; -12", Cells(Row(host, "Forces", "Fz")));
       }
+    }
+
+    [Fact]
+    public void ChoosingAnAnalysisAndALoadCaseFillsTheResultsTree()
+    {
+      var model = new SdxModel();
+      AddPackage(model, "Static 2", 1);
+      using (ExplorerHost host = Open(model))
+      {
+        var grid = host.Find<GridTreeView>("gridTreeView");
+        // Static 2 has no results for Live; Static has them, with extremes once they are downloaded
+        Choose(host, "cboLoadCase", "Live", () => grid.Root.Children.Count == 0);
+        Choose(host, "cboAnalysis", "Static", () => grid.Root.Children.Count == 3);
+        Assert.Equal("Live", host.Find<ComboBox>("cboLoadCase").Text);
+        Assert.Equal("Reactions,Reaction forces,Fx,Fy,Fz,Bar results,Forces,Fz,Surface results,Linear moments,Mxx",
+          string.Join(",", Rows(grid.Root).Select(r => r.Cells[0].Value)));
+        Assert.Equal("Fz ; Results Explorer - Diagram ; (Default) kN ; 1 ; N/A ; N/A", Cells(Row(host, "Forces", "Fz")));
+
+        Choose(host, "cboLoadCase", "Dead", () => Cells(Row(host, "Reaction forces", "Fz")).EndsWith("0.06 ; 0.04"));
+        Assert.Equal("Fz ; Results Explorer - Vector ; (Default) kN ; 1 ; 0.06 ; 0.04", Cells(Row(host, "Reaction forces", "Fz")));
+        // surface results have no scale
+        Assert.Equal("Mxx ; Results Explorer - Color map ; (Default) kN-m/m ;  ; 0 ; 0", Cells(Row(host, "Linear moments", "Mxx")));
+        var styles = (GridTreeComboBox)Row(host, "Forces", "Fz").Cells[1];
+        Assert.Contains("Results Explorer - Moment diagram", styles.Items.Cast<string>());
+      }
+    }
+
+    [Fact]
+    public void RemoteResultsDownloadWithProgressWhenApplied()
+    {
+      var model = new SdxModel(remote: true);
+      using (ExplorerHost host = Open(model))
+      {
+        GridTreeRow fz = Row(host, "Reaction forces", "Fz");
+        var cell = (GridTreeNode)fz.Cells[0];
+        Assert.Equal(0, cell.GetProgress());
+        Assert.Equal("N/A", fz.Cells[4].Value);
+
+        fz.Parent.Expand();
+        fz.SetCheck(cell, 0, true);
+        host.Find<Button>("btnOk").PerformClick();
+        Assert.True(host.Pump(() => cell.GetProgress() == 100 && (string)fz.Cells[4].Value == "0.06"));
+
+        var progress = (ToolStripProgressBar)host.Find<StatusStrip>("statusMain").Items["progressStatus"];
+        Assert.Equal(2, progress.Maximum);
+        Assert.Equal(2, progress.Value);
+        Assert.Equal("0.04", fz.Cells[5].Value);
+        Assert.NotNull(ResultsAccess.CreateResultsAccess(model.Doc).GetResultsPackage(model.Package.GUID));
+      }
+    }
+
+    [Fact]
+    public void AddingAndDeletingAPackageUpdatesTheWindow()
+    {
+      var model = new SdxModel();
+      using (ExplorerHost host = Open(model))
+      {
+        ResultsPackage added = AddPackage(model, "Static 2", 1);
+        Assert.True(host.Pump(() => Items(host, "cboAnalysis") == "Static 2|Static"));
+
+        ResultsAccess.CreateResultsAccess(model.Doc).DeletePackage(added.GUID);
+        Assert.True(host.Pump(() => Items(host, "cboAnalysis") == "Static"));
+      }
+    }
+
+    [Fact]
+    public void HelpLaunchesTheExplorersHelpTopic()
+    {
+      using (ExplorerHost host = Open(new SdxModel()))
+      {
+        int launched = ContextualHelp.LaunchedTopics.Count;
+        host.Find<Button>("btnHelp").PerformClick();
+        Assert.Equal("CONC_RESULTS_EXPLORER_DIALOG", ContextualHelp.LaunchedTopics.Skip(launched).Single());
+      }
+    }
+
+    [Fact]
+    public void NarrowModeSwitchesAndTheWindowRemembersItsModeSizeAndPlace()
+    {
+      var model = new SdxModel();
+      int narrowWidth;
+      System.Drawing.Rectangle wide;
+      using (ExplorerHost host = Open(model))
+      {
+        var grid = host.Find<GridTreeView>("gridTreeView");
+        if (host.Find<Button>("btnNarrowMode").Text == "<")
+          Toggle(host, ">");
+        narrowWidth = host.Form.Width;
+        Assert.Equal(1, grid.Columns.Cast<DataGridViewColumn>().Count(c => c.Visible));
+
+        Toggle(host, "<");
+        Assert.True(grid.Columns.Cast<DataGridViewColumn>().All(c => c.Visible));
+        Assert.True(host.Form.Width > narrowWidth);
+        host.Form.Location = new System.Drawing.Point(40, 50);
+        wide = host.Form.Bounds;
+      }
+
+      using (ExplorerHost host = Open(model))
+      {
+        Assert.Equal("<", host.Find<Button>("btnNarrowMode").Text);
+        Assert.Equal(wide, host.Form.Bounds);
+        Assert.True(host.Find<GridTreeView>("gridTreeView").Columns.Cast<DataGridViewColumn>().All(c => c.Visible));
+
+        Toggle(host, ">");
+        Assert.Equal(narrowWidth, host.Form.Width);
+      }
+    }
+
+    static void Toggle(ExplorerHost host, string text)
+    {
+      host.Find<Button>("btnNarrowMode").PerformClick();
+      Assert.True(host.Pump(() => host.Find<Button>("btnNarrowMode").Text == text));
     }
   }
 }
