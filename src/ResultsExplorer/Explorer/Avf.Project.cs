@@ -394,8 +394,9 @@ namespace ResultsExplorer.Explorer
             }
             finally
             {
-                if (isChangedProject)
+                if (isChangedProject && Dialog_IsVisible())
                 {
+                    lock (syncDialogDataSet) Dialog_DataSet.Project = null; // the shown analysis or model is gone: fill the dialog anew
                     Dialog_OnChangedDocumentView(doc, RevitView);
                 }
             }
