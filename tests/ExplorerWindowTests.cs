@@ -191,6 +191,123 @@ namespace ResultsExplorer.Tests
       }
     }
 
+    // Rules the jobs rest on
+
+    [Fact]
+    public void UnitsOfferTheDefaultFirstAndAChosenUnitRescalesTheExtremes()
+    {
+      using (ExplorerHost host = Open(new SdxModel()))
+      {
+        Row(host, "Bar results", "Forces").Expand();
+        var unit = (GridTreeComboBox)Row(host, "Forces", "Fz").Cells[2];
+        Assert.Equal("(Default) kN,N,daN,kN,MN,kip,kgf,Tf,lb", string.Join(",", unit.Items.Cast<string>()));
+
+        unit.Value = "N";
+        unit.ValueChanged();
+        Assert.Equal("Fz ; Results Explorer - Diagram ; N ; 1 ; 7 ; -5", Cells(Row(host, "Forces", "Fz")));
+        unit.Value = "daN";
+        unit.ValueChanged();
+        Assert.Equal("0.7 ; -0.5", string.Join(" ; ", Row(host, "Forces", "Fz").Cells[4].Value, Row(host, "Forces", "Fz").Cells[5].Value));
+      }
+    }
+
+    [Fact]
+    public void AnEnvelopeLoadCaseShowsMaxAndMinUnderEachResult()
+    {
+      using (ExplorerHost host = Open(new SdxModel()))
+      {
+        Choose(host, "cboLoadCase", "Env", () => Rows(host.Find<GridTreeView>("gridTreeView").Root).Any(r => (string)r.Cells[0].Value == "Max"));
+        GridTreeRow fz = Row(host, "Forces", "Fz");
+        Assert.Equal("Max,Min", string.Join(",", fz.Children.Cast<GridTreeRow>().Select(r => r.Cells[0].Value)));
+        Assert.Null(fz.Cells[1].Value);
+        var max = (DialogGridTreeResult)fz.Children[0].GetDataObject();
+        Assert.True(max.IsEnvelope && max.IsPhysical);
+        Assert.Equal("Results Explorer - Diagram", fz.Children[1].Cells[1].Value);
+      }
+    }
+
+    [Fact]
+    public void ADocumentWithoutResultsStopsTheVerificationAtTheModels()
+    {
+      var model = new SdxModel();
+      ResultsAccess.CreateResultsAccess(model.Doc).DeletePackage(model.Package.GUID);
+      using (var host = new ExplorerHost(model))
+      {
+        host.Open();
+        var panel = host.Find<VerificationTablePanel>("panelDovecote");
+        Assert.True(host.Pump(() => panel.Visible && panel.GetData().State[1] == VerificationTablePanel.VerificationState.Failed));
+        Assert.Equal(VerificationTablePanel.VerificationState.Info, panel.GetData().State[2]);
+        Assert.Equal("No analysis results were found for the analytical model.", panel.GetData().Text[2]);
+        Assert.Equal(VerificationTablePanel.VerificationState.Hidden, panel.GetData().State[3]);
+        Assert.False(host.Find<Panel>("panelGrid").Visible);
+      }
+    }
+
+    [Fact]
+    public void DeletingTheShownAnalysisShowsTheNextOneAndDeletingTheLastClosesTheWindow()
+    {
+      var model = new SdxModel();
+      ResultsPackage other = AddPackage(model, "Static 2", -1);
+      var access = ResultsAccess.CreateResultsAccess(model.Doc);
+      using (ExplorerHost host = Open(model))
+      {
+        Assert.Equal("Static", host.Find<ComboBox>("cboAnalysis").Text);
+        access.DeletePackage(model.Package.GUID);
+        Assert.True(host.Pump(() => Items(host, "cboAnalysis") == "Static 2" && Rows(host.Find<GridTreeView>("gridTreeView").Root).Count() == 3));
+        Assert.Equal("Fz ; Results Explorer - Diagram ; (Default) kN ; 1 ; 18 ; -12", Cells(Row(host, "Forces", "Fz")));
+
+        access.DeletePackage(other.GUID);
+        Assert.True(host.Pump(() => host.Form == null));
+      }
+    }
+
+    [Fact]
+    public void AStatusChangeOfTheShownPackageMarksTheResultsOutOfDate()
+    {
+      var model = new SdxModel();
+      using (ExplorerHost host = Open(model))
+      {
+        ToolStripItem status = host.Find<StatusStrip>("statusMain").Items["lblStatus"];
+        Assert.Equal("Ready", status.Text);
+        model.Package.SetResultsStatus(ResultsStatus.InProgress);
+        Assert.Equal("Results out of date", status.Text);
+        model.Package.SetResultsStatus(ResultsStatus.Completed);
+        Assert.Equal("Ready", status.Text);
+      }
+    }
+
+    [Fact]
+    public void ResultsAddedToTheShownPackageAppearWithTheNextLoadCase()
+    {
+      var model = new SdxModel();
+      ResultsPackage package = AddPackage(model, "Static 2", 1);
+      using (ExplorerHost host = Open(model))
+      {
+        var grid = host.Find<GridTreeView>("gridTreeView");
+        Assert.Equal("Bar results", string.Join(",", grid.Root.Children.Cast<GridTreeRow>().Select(r => r.Cells[0].Value)));
+        package.AddMeasurement(new MeasurementDescription("MXX", MeasurementResultType.SurfaceDisplacement, UnitType.UT_LinearMoment, DisplayUnitType.DUT_KILONEWTON_METERS_PER_METER));
+        package.AddResults(new SurfaceGraph(model.Slab.Id, model.Live.Id, SurfaceResultType.MXX, new[] { new XYZ(0, 0, 3) }, new double[] { 5 }));
+
+        Choose(host, "cboLoadCase", "Live", () => grid.Root.Children.Count == 2);
+        Assert.Equal("Bar results,Surface results", string.Join(",", grid.Root.Children.Cast<GridTreeRow>().Select(r => r.Cells[0].Value)));
+      }
+    }
+
+    [Fact]
+    public void ADescriptorAddedOrRemovedUpdatesTheAnalyses()
+    {
+      var model = new SdxModel();
+      var remote = new ResultsPackage(Guid.NewGuid(), "Frame", "Cloud", ResultsPackageTypes.StaticAnalysis, model.Package.CreationTime.AddHours(2));
+      var access = RemoteResultsAccess.CreateRemoteResultsAccess(model.Doc);
+      using (ExplorerHost host = Open(model))
+      {
+        access.AddDescriptor(new ResultsPackageDescriptor(remote));
+        Assert.True(host.Pump(() => Items(host, "cboAnalysis") == "Cloud|Static"));
+        access.RemoveDescriptor(remote.GUID);
+        Assert.True(host.Pump(() => Items(host, "cboAnalysis") == "Static"));
+      }
+    }
+
     static void Toggle(ExplorerHost host, string text)
     {
       host.Find<Button>("btnNarrowMode").PerformClick();
