@@ -194,20 +194,20 @@ namespace ResultsExplorer.Tests
     // Rules the jobs rest on
 
     [Fact]
-    public void UnitsOfferTheDefaultFirstAndAChosenUnitRescalesTheExtremes()
+    public void UnitsOfferTheDocumentsUnitFirstAndAChosenUnitRescalesTheExtremes()
     {
-      using (ExplorerHost host = Open(new SdxModel()))
+      var model = new SdxModel();
+      model.Doc.GetUnits().SetFormatOptions(UnitType.UT_Force, new FormatOptions(DisplayUnitType.DUT_NEWTONS));
+      using (ExplorerHost host = Open(model))
       {
         Row(host, "Bar results", "Forces").Expand();
         var unit = (GridTreeComboBox)Row(host, "Forces", "Fz").Cells[2];
-        Assert.Equal("(Default) kN,N,daN,kN,MN,kip,kgf,Tf,lb", string.Join(",", unit.Items.Cast<string>()));
+        Assert.Equal("(Default) N,N,daN,kN,MN,kip,kgf,Tf,lb", string.Join(",", unit.Items.Cast<string>()));
+        Assert.Equal("Fz ; Results Explorer - Diagram ; (Default) N ; 1 ; 7 ; -5", Cells(Row(host, "Forces", "Fz")));
 
-        unit.Value = "N";
-        unit.ValueChanged();
-        Assert.Equal("Fz ; Results Explorer - Diagram ; N ; 1 ; 7 ; -5", Cells(Row(host, "Forces", "Fz")));
         unit.Value = "daN";
         unit.ValueChanged();
-        Assert.Equal("0.7 ; -0.5", string.Join(" ; ", Row(host, "Forces", "Fz").Cells[4].Value, Row(host, "Forces", "Fz").Cells[5].Value));
+        Assert.Equal("Fz ; Results Explorer - Diagram ; daN ; 1 ; 0.7 ; -0.5", Cells(Row(host, "Forces", "Fz")));
       }
     }
 
