@@ -43,7 +43,8 @@ namespace ResultsExplorer.Tests
     {
       var host = new ExplorerHost(model);
       Assert.Equal(Result.Succeeded, host.Open());
-      Assert.True(host.Pump(() => host.Form != null && host.Find<ComboBox>("cboLoadCase").Items.Count > 0 && host.Find<Panel>("panelGrid").Visible));
+      // the window is filled once the results tree of the first load case is shown
+      Assert.True(host.Pump(() => host.Form != null && host.Find<Panel>("panelGrid").Visible && host.Find<GridTreeView>("gridTreeView").Root.Children.Count > 0));
       return host;
     }
 
