@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Analysis;
 using Autodesk.Revit.DB.ResultsBuilder;
-using Autodesk.Revit.UI;
 using ResultsExplorer.Dialog;
 using ResultsExplorer.GridTree;
 using Xunit;
@@ -31,32 +30,31 @@ namespace ResultsExplorer.Tests
       {
         cases.SelectedItem = loadCase;
         // the grid shows the envelope's results once the load case has changed
-        Assert.True(host.Pump(() => Rows(host).Any(r => Result(r).IsEnvelope == (loadCase == "Env") && Result(r).IsPhysical)));
+        Assert.True(host.Pump(() => Rows(host).Any(r => Item(r).IsEnvelope == (loadCase == "Env") && Item(r).IsPhysical)));
       }
       foreach (GridTreeRow row in Rows(host).Where(r => r.IsParent).ToList())
         row.Expand();
       return host;
     }
 
-    static DialogGridTreeResult Result(GridTreeRow row) => (DialogGridTreeResult)row.GetDataObject();
+    static DialogGridTreeResult Item(GridTreeRow row) => (DialogGridTreeResult)row.GetDataObject();
 
     static IEnumerable<GridTreeRow> Rows(ExplorerHost host) => All(host.Find<GridTreeView>("gridTreeView").Root);
 
     static IEnumerable<GridTreeRow> All(GridTreeRow row) => row.Children.Cast<GridTreeRow>().SelectMany(c => new[] { c }.Concat(All(c)));
 
-    static GridTreeRow Row(ExplorerHost host, P physical) => Rows(host).Single(r => Result(r).IdPhysical == (int)physical);
+    static GridTreeRow Row(ExplorerHost host, P physical) => Rows(host).Single(r => Item(r).IdPhysical == (int)physical);
 
     /// <summary>Checks the results as a user does, leaves the others unchecked, and clicks Apply.</summary>
     static IList<SpatialFieldPrimitive> Apply(ExplorerHost host, params P[] physicals)
     {
-      foreach (GridTreeRow row in Rows(host).Where(r => Result(r).IsPhysical && Result(r).IsChecked != physicals.Contains((P)Result(r).IdPhysical)).ToList())
+      foreach (GridTreeRow row in Rows(host).Where(r => Item(r).IsPhysical && Item(r).IsChecked != physicals.Contains((P)Item(r).IdPhysical)).ToList())
         row.SetCheck((GridTreeNode)row.Cells[0], 0, true);
       SpatialFieldManager before = Manager(host);
       int drawn = before == null ? -1 : before.Primitives.Count == 0 ? -1 : before.Primitives.Max(p => p.Index);
       host.Find<Button>("btnOk").PerformClick();
       Assert.True(host.Pump(() => Manager(host) != null && (physicals.Length == 0 && !host.Find<CheckBox>("chkGlobalSystem").Checked
         ? Manager(host).Primitives.Count == 0 : Manager(host).Primitives.Any(p => p.Index > drawn))));
-      host.Pump(() => false, 300);
       return Manager(host).Primitives;
     }
 
@@ -98,7 +96,7 @@ namespace ResultsExplorer.Tests
         Assert.Equal(2 * 0.1 * 20 / 7, force.Scale, 9);
         Assert.Equal(0.001, moment.GetUnitMultipliers()[moment.CurrentUnits]);
         Assert.Equal(1, moment.Scale);
-        Assert.Equal(AnalysisDisplayStyle.FindByName(model.Doc, Result(Row(host, P.I_FRT_DETAILED_MXX)).Style), moment.AnalysisDisplayStyleId);
+        Assert.Equal(AnalysisDisplayStyle.FindByName(model.Doc, Item(Row(host, P.I_FRT_DETAILED_MXX)).Style), moment.AnalysisDisplayStyleId);
         Assert.StartsWith("Model: Frame, Analysis: Static, Load case: Dead", Manager(host).GetMeasurementDescriptions().Single());
         Assert.NotEqual(XYZ.Zero.ToString(), Manager(host).LegendPosition.ToString());
 
