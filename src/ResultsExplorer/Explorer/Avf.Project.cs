@@ -491,6 +491,8 @@ namespace ResultsExplorer.Explorer
 
             if (model != null) header.ReadResultsBuilder(model, RevitDocument);
             else header.ReadResultsFromCloud(descriptor, RevitDocument);
+            Project_Structure = SdxStructure.Create();
+            Project_Structure.Element.Node = header.Node;
 
             error = string.Empty;
             return true;
