@@ -147,6 +147,45 @@ namespace ResultsExplorer.Tests
       }
     }
 
+    [Fact]
+    public void DeformationDrawsTheDisplacedPointsOfABarAndASlab()
+    {
+      // Dead deforms bar B1 and the slab: axial / membrane deformations (a surface's on its layers, not a map) and the
+      // displacements of their points (m, global axes); kept for the physical elements, by whose ids the explorer keys both
+      var model = new SdxModel(path: @"C:\models\deformation.rvt");
+      ElementId beam = model.Bar1.GetElementId(), floor = model.Slab.GetElementId();
+      model.Package.AddMeasurement(new MeasurementDescription(LinearResultType.AxialDeformation.ToString(), MeasurementResultType.LinearDisplacement, UnitType.UT_Length, DisplayUnitType.DUT_MILLIMETERS));
+      model.Package.AddMeasurement(new MeasurementDescription(SurfaceResultType.MembraneStrainDeformation.ToString(), MeasurementResultType.TopBottomSurface, UnitType.UT_Length, DisplayUnitType.DUT_MILLIMETERS));
+      var corners = new[] { new XYZ(0, 0, 10 * Ft), new XYZ(20 * Ft, 0, 10 * Ft), new XYZ(20 * Ft, 20 * Ft, 10 * Ft) };
+      model.Package.AddResults(new LineGraph(beam, model.Dead.Id, LinearResultType.AxialDeformation, new[] { new UV(0, 0), new UV(20 * Ft, 0.001) }),
+        new SurfaceLineGraph(floor, model.Dead.Id, SurfaceResultType.MembraneStrainDeformation, corners, new[] { 0, 0.001, 0.002 }));
+      double[][] bar = { new[] { 0, 0.001 }, new[] { 0d, 0 }, new[] { 0, -0.003 } }, slab = { new[] { 0d, 0, 0 }, new[] { 0d, 0, 0 }, new[] { 0, 0.001, -0.004 } };
+      for (int d = 0; d < 3; d++)
+      {
+        var linear = new[] { LinearResultType.LinearResultTypeDisplacementX, LinearResultType.LinearResultTypeDisplacementY, LinearResultType.LinearResultTypeDisplacementZ }[d];
+        var surface = new[] { SurfaceResultType.SurfaceResultTypeDisplacementX, SurfaceResultType.SurfaceResultTypeDisplacementY, SurfaceResultType.SurfaceResultTypeDisplacementZ }[d];
+        model.Package.AddMeasurement(new MeasurementDescription(linear.ToString(), MeasurementResultType.MeasurementResultTypeBar, UnitType.UT_Length, DisplayUnitType.DUT_MILLIMETERS));
+        model.Package.AddMeasurement(new MeasurementDescription(surface.ToString(), MeasurementResultType.MeasurementResultTypeSurf, UnitType.UT_Length, DisplayUnitType.DUT_MILLIMETERS));
+        model.Package.AddResults(new LineGraph(beam, model.Dead.Id, linear, new[] { new UV(0, bar[d][0]), new UV(20 * Ft, bar[d][1]) }),
+          new SurfaceGraph(floor, model.Dead.Id, surface, corners, slab[d]));
+      }
+      using (ExplorerHost host = Open(model, "Dead"))
+      {
+        DialogGridTreeResult row = Item(Row(host, P.I_RES_DEFORMATION));
+        Assert.Equal((int)ResultsExplorer.Sdx.SdxData.EGroup.I_VG_RESULT_DEFORMATION, row.IdGroup);
+        Assert.Equal(0.004, row.MaxValue, 9);
+
+        IList<SpatialFieldPrimitive> drawn = Apply(host, P.I_RES_DEFORMATION);
+
+        Assert.Equal(new[] { model.Bar1.Id, model.Slab.Id }, drawn.Select(p => p.Reference.ElementId));
+        Assert.Equal(new[] { 0, 20d }, ((FieldDomainPointsByParameter)drawn[0].Points).Parameters.ToArray(), new Tolerance());
+        Assert.Equal(new[] { XYZ.Zero, new XYZ(0.001, 0, -0.003) }, Vectors(drawn[0]), new Tolerance());
+        Assert.Equal(new[] { new UV(0, 0), new UV(20, 0), new UV(20, 20) }, ((FieldDomainPointsByUV)drawn[1].Points).Points, new Tolerance());
+        Assert.Equal(new[] { XYZ.Zero, new XYZ(0, 0, 0.001), new XYZ(0, 0, -0.004) }, Vectors(drawn[1]), new Tolerance());
+        Assert.Equal(0.1 * 20 / 0.004, Schema(host, drawn[0]).Scale, 6);
+      }
+    }
+
     class Tolerance : IEqualityComparer<double>, IEqualityComparer<UV>, IEqualityComparer<XYZ>
     {
       public bool Equals(XYZ a, XYZ b) => a.DistanceTo(b) < 1e-9;

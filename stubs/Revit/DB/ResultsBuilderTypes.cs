@@ -1,8 +1,12 @@
 // Stand-in for part of the Revit API (Autodesk.Revit.DB.ResultsBuilder): the enumerations of result kinds and package types.
-// LinearResultType and SurfaceResultType: each name the add-in uses once, so ToString() gives back the name it keys its
-// tables with; None and ...Null are 0, bar stresses Smax..ShearZ are 1015..1023, surface stresses SXX..TYY are 20..24.
+// LinearResultType and SurfaceResultType: each name the add-in keys its tables with has a value of its own, so ToString()
+// gives back that name; None and ...Null are 0, bar stresses Smax..ShearZ are 1015..1023, surface stresses SXX..TYY are 20..24.
+// The displacement of a bar's or surface's points along the global axes, from which a deformation is drawn, is named three
+// ways by the add-in's files (DisplacementXGlobal, LinearResultTypeDisplacementX / SurfaceResultTypeDisplacementX,
+// PlateDisplacementLocUx / DeformationX); such names share a value (none is a key of the add-in's tables).
 // MeasurementResultType, MeasurementDependencyType and NodeResultType: the add-in's files name one kind of measurement in
 // several ways (e.g. bar diagrams as LinearDisplacement, LineGraph, Linear, Bar, LocationOnCurve); such names share a value.
+// MeasurementResultTypeBar / MeasurementResultTypeSurf are the displacement components of a deformation, not diagrams or maps.
 using System;
 
 namespace Autodesk.Revit.DB.ResultsBuilder
@@ -13,7 +17,8 @@ namespace Autodesk.Revit.DB.ResultsBuilder
     Fx = 1, Fy, Fz, Mx, My, Mz, Ux, Uy, Uz, Rx, Ry, Rz,
     ForceX, ForceY, ForceZ, MomentX, MomentY, MomentZ, DispX, DispY, DispZ,
     DisplacementXGlobal, DisplacementYGlobal, DisplacementZGlobal,
-    LinearResultTypeDisplacementX, LinearResultTypeDisplacementY, LinearResultTypeDisplacementZ,
+    LinearResultTypeDisplacementX = DisplacementXGlobal, LinearResultTypeDisplacementY, LinearResultTypeDisplacementZ,
+    PlateDisplacementLocUx = DisplacementXGlobal, PlateDisplacementLocUy, PlateDisplacementLocUz,
     AnalyzedElementForceX, AnalyzedElementForceY, AnalyzedElementForceZ, AnalyzedElementMomentX, AnalyzedElementMomentY, AnalyzedElementMomentZ,
     AnalyzedDisplacementX, AnalyzedDisplacementY, AnalyzedDisplacementZ,
     AnalyzedReactionForceX, AnalyzedReactionForceY, AnalyzedReactionForceZ, AnalyzedReactionMomentX, AnalyzedReactionMomentY, AnalyzedReactionMomentZ,
@@ -28,7 +33,6 @@ namespace Autodesk.Revit.DB.ResultsBuilder
     LinearTimeDependentBar, ConcentratedTimeDependentBar, LinearTimeDependentReaction, LinearTimeDependentReductionFactor,
     LineLoadForceZ, PointLoadForceZ,
     LinearResultTypeStrainX, LinearResultTypeStrainLTRA, LinearResultTypeReductionTensile, LinearResultTypeInternalMomentT12D,
-    PlateDisplacementLocUx, PlateDisplacementLocUy, PlateDisplacementLocUz,
     PlateInternalForceLocNx, PlateInternalForceLocNy, PlateInternalForceLocNxy, PlateInternalForceLocMx, PlateInternalForceLocMy, PlateInternalForceLocMxy,
     PlateMaximumShearStressXz, PlateMaximumShearStressYz,
     PlateVmMax, PlateVmMaxY, PlateVmMaxZ, PlateVmMin, PlateVmMinY, PlateVmMinZ, PlateVmMisesType3AlongX,
@@ -44,8 +48,8 @@ namespace Autodesk.Revit.DB.ResultsBuilder
     ReactionForceX, ReactionForceY, ReactionForceZ, ReactionMomentX, ReactionMomentY, ReactionMomentZ, ReactionDisplacement,
     AnalyzedReactionForceX, AnalyzedReactionForceY, AnalyzedReactionForceZ, AnalyzedReactionMomentX, AnalyzedReactionMomentY, AnalyzedReactionMomentZ,
     ForceX, ForceY, ForceXY, MomentX, MomentY, MomentXY, DispX, DispY, DispZ,
-    DisplacementXGlobal, DisplacementYGlobal, DisplacementZGlobal, DeformationX, DeformationY, DeformationZ,
-    SurfaceResultTypeDisplacementX, SurfaceResultTypeDisplacementY, SurfaceResultTypeDisplacementZ,
+    DisplacementXGlobal, DisplacementYGlobal, DisplacementZGlobal, DeformationX = DisplacementXGlobal, DeformationY, DeformationZ,
+    SurfaceResultTypeDisplacementX = DisplacementXGlobal, SurfaceResultTypeDisplacementY, SurfaceResultTypeDisplacementZ,
     MembraneStrainDeformation, ShearStrainDeformation, BendingStrainDeformation, ElementForce, ElementStress, ElementSurfaceVector,
     SurfReinf, LoadValueSurface, PointLoadValueSurface, LinearReaction, PointLoadForceZ,
     LinearTimeDependentSurface, ConcentratedTimeDependentSurface, ConcentratedTimeDependentReaction,
@@ -75,17 +79,19 @@ namespace Autodesk.Revit.DB.ResultsBuilder
     /// <summary>Values at nodes (supports, points).</summary>
     Reaction = 1, NodeReaction = 1, Location = 1, Point = 1, Vector = 1,
     /// <summary>Diagrams along bars.</summary>
-    LinearDisplacement = 2, LineGraph = 2, Linear = 2, Bar = 2, LocationOnCurve = 2, MeasurementResultTypeBar = 2, Diagram = 2,
+    LinearDisplacement = 2, LineGraph = 2, Linear = 2, Bar = 2, LocationOnCurve = 2, Diagram = 2,
     /// <summary>Values at the ends of bars (bar reactions).</summary>
     LinearReaction = 3, Line = 3, Curve = 3, ConcentratedBar = 3,
     /// <summary>Maps over surfaces.</summary>
-    SurfaceDisplacement = 4, Surface = 4, Shell = 4, LocationOnPanel = 4, MeasurementResultTypeSurf = 4, Surface2D = 4,
+    SurfaceDisplacement = 4, Surface = 4, Shell = 4, LocationOnPanel = 4, Surface2D = 4,
     /// <summary>Values at surface nodes (surface reactions).</summary>
     SurfaceReaction = 5, SurfaceGraph = 5,
     /// <summary>Graphs along lines on surfaces (edges, openings, top/bottom layers).</summary>
     SurfaceLineGraph = 6, TopBottomSurface = 6, SurfOpening = 6, Surface1D = 6,
     SurfaceVector = 7,
-    SurfaceDiagram = 8
+    SurfaceDiagram = 8,
+    /// <summary>Displacements of the points along bars / over surfaces (the components of a deformation).</summary>
+    MeasurementResultTypeBar = 9, MeasurementResultTypeSurf = 10
   }
 
   public enum MeasurementDependencyType

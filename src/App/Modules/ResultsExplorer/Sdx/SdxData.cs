@@ -690,6 +690,9 @@ namespace ResultsExplorer.Sdx
             {LinearResultType.Rx.ToString(), EPhysical.I_EVT_ROTATION_BAR_RX},
             {LinearResultType.Ry.ToString(), EPhysical.I_EVT_ROTATION_BAR_RY},
             {LinearResultType.Rz.ToString(), EPhysical.I_EVT_ROTATION_BAR_RZ},
+            {LinearResultType.AxialDeformation.ToString(), EPhysical.I_RES_DEFORMATION},
+            {LinearResultType.ShearXZDeformation.ToString(), EPhysical.I_RES_DEFORMATION},
+            {LinearResultType.ShearYZDeformation.ToString(), EPhysical.I_RES_DEFORMATION},
             {LinearResultType.AsTop.ToString(), EPhysical.I_REINF_BAR_AS_TOP},
             {LinearResultType.AsBottom.ToString(), EPhysical.I_REINF_BAR_AS_BOTTOM},
             {LinearResultType.AsLeft.ToString(), EPhysical.I_REINF_BAR_AS_LEFT},
@@ -736,6 +739,9 @@ namespace ResultsExplorer.Sdx
             {SurfaceResultType.Rx.ToString(), EPhysical.I_EVT_DISPLACEMENT_NODE_RX },
             {SurfaceResultType.Ry.ToString(), EPhysical.I_EVT_DISPLACEMENT_NODE_RY },
             {SurfaceResultType.Rz.ToString(), EPhysical.I_EVT_DISPLACEMENT_NODE_RZ },
+            {SurfaceResultType.MembraneStrainDeformation.ToString(), EPhysical.I_RES_DEFORMATION },
+            {SurfaceResultType.ShearStrainDeformation.ToString(), EPhysical.I_RES_DEFORMATION },
+            {SurfaceResultType.BendingStrainDeformation.ToString(), EPhysical.I_RES_DEFORMATION },
             {SurfaceResultType.AxxTop.ToString(), EPhysical.I_AREA_AX_TOP},
             {SurfaceResultType.AxxBottom.ToString(), EPhysical.I_AREA_AX_BOTTOM},
             {SurfaceResultType.AyyTop.ToString(), EPhysical.I_AREA_AY_TOP},
@@ -1398,7 +1404,8 @@ namespace ResultsExplorer.Sdx
              {EPhysical.I_LTD_REDUCTION_FACTORS,LinearResultType.LinearReductionFactorForLiveLoad.ToString()},
              {EPhysical.I_LTD_REDUCTION_PERCENTAGE,"ReductionPercentage"},
              {EPhysical.I_LTD_LOAD_SURF_FZ,SurfaceResultType.LoadValueSurface.ToString()+"surf"},
-             {EPhysical.I_LTD_POINT_LOAD_SURF_FZ, SurfaceResultType.PointLoadValueSurface.ToString()+"surf"}
+             {EPhysical.I_LTD_POINT_LOAD_SURF_FZ, SurfaceResultType.PointLoadValueSurface.ToString()+"surf"},
+             {EPhysical.I_RES_DEFORMATION,"Deformation"}
         };
         public static Dictionary<EPhysical, string> PhysicaName { get { return physicalName; } }
 
