@@ -147,12 +147,15 @@ namespace ResultsExplorer.Tests
       }
     }
 
-    [Fact]
-    public void DeformationDrawsTheDisplacedPointsOfABarAndASlab()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void DeformationDrawsTheDisplacedPointsOfABarAndASlab(bool remote)
     {
       // Dead deforms bar B1 and the slab: axial / membrane deformations (a surface's on its layers, not a map) and the
-      // displacements of their points (m, global axes); kept for the physical elements, by whose ids the explorer keys both
-      var model = new SdxModel(path: @"C:\models\deformation.rvt");
+      // displacements of their points (m, global axes); kept for the physical elements, by whose ids the explorer keys both;
+      // a remote descriptor of the package reads the same and is downloaded on Apply
+      var model = new SdxModel(remote, remote ? @"C:\models\deformation-remote.rvt" : @"C:\models\deformation.rvt");
       ElementId beam = model.Bar1.GetElementId(), floor = model.Slab.GetElementId();
       model.Package.AddMeasurement(new MeasurementDescription(LinearResultType.AxialDeformation.ToString(), MeasurementResultType.LinearDisplacement, UnitType.UT_Length, DisplayUnitType.DUT_MILLIMETERS));
       model.Package.AddMeasurement(new MeasurementDescription(SurfaceResultType.MembraneStrainDeformation.ToString(), MeasurementResultType.TopBottomSurface, UnitType.UT_Length, DisplayUnitType.DUT_MILLIMETERS));
@@ -173,10 +176,12 @@ namespace ResultsExplorer.Tests
       {
         DialogGridTreeResult row = Item(Row(host, P.I_RES_DEFORMATION));
         Assert.Equal((int)ResultsExplorer.Sdx.SdxData.EGroup.I_VG_RESULT_DEFORMATION, row.IdGroup);
-        Assert.Equal(0.004, row.MaxValue, 9);
+        // a descriptor's extremes come with the download
+        Assert.Equal(remote ? double.NegativeInfinity : 0.004, row.MaxValue, 9);
 
         IList<SpatialFieldPrimitive> drawn = Apply(host, P.I_RES_DEFORMATION);
 
+        Assert.Equal(0.004, row.MaxValue, 9);
         Assert.Equal(new[] { model.Bar1.Id, model.Slab.Id }, drawn.Select(p => p.Reference.ElementId));
         Assert.Equal(new[] { 0, 20d }, ((FieldDomainPointsByParameter)drawn[0].Points).Parameters.ToArray(), new Tolerance());
         Assert.Equal(new[] { XYZ.Zero, new XYZ(0.001, 0, -0.003) }, Vectors(drawn[0]), new Tolerance());
