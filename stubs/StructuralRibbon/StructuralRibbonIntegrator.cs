@@ -8,11 +8,10 @@ namespace Autodesk.Revit.UI.StructuralRibbon
 {
   public class StructuralRibbonPanel
   {
-    internal StructuralRibbonPanel(string name, string text, int position) { Name = name; Text = text; Position = position; }
+    internal StructuralRibbonPanel(string name, int position) { Name = name; Position = position; }
     public string Name { get; }
-    // host side: what the panel shows
-    public string Text { get; }
-    public int Position { get; }
+    internal int Position { get; }
+    // host side: the buttons on the panel
     public IList<StructuralRibbonButton> Buttons { get; } = new List<StructuralRibbonButton>();
   }
 
@@ -20,14 +19,11 @@ namespace Autodesk.Revit.UI.StructuralRibbon
   public class StructuralRibbonButton
   {
     internal StructuralRibbonButton() { }
-    public string Tab { get; internal set; }
     public string Name { get; internal set; }
     public string Text { get; internal set; }
-    public int Position { get; internal set; }
+    internal int Position { get; set; }
     public string AssemblyPath { get; internal set; }
     public string ClassName { get; internal set; }
-    public string ToolTip { get; internal set; }
-    public string HelpTopic { get; internal set; }
     public bool Enabled { get; internal set; } = true;
   }
 
@@ -35,12 +31,8 @@ namespace Autodesk.Revit.UI.StructuralRibbon
   {
     private static readonly List<StructuralRibbonPanel> panels = new List<StructuralRibbonPanel>();
 
-    /// <summary>Ties the ribbon to the application that starts; panels and buttons of an earlier start are dropped.</summary>
-    public static void Startup(UIControlledApplication application)
-    {
-      Application = application;
-      panels.Clear();
-    }
+    /// <summary>Starts the ribbon for the application that starts; panels and buttons of an earlier start are dropped.</summary>
+    public static void Startup(UIControlledApplication application) => panels.Clear();
 
     /// <summary>The panel of that name on the Analyze tab, made when it is not there yet.</summary>
     public static StructuralRibbonPanel AnalyzePanel(string name, string text, int position)
@@ -48,14 +40,14 @@ namespace Autodesk.Revit.UI.StructuralRibbon
       StructuralRibbonPanel panel = panels.FirstOrDefault(p => p.Name == name);
       if (panel == null)
       {
-        panel = new StructuralRibbonPanel(name, text, position);
+        panel = new StructuralRibbonPanel(name, position);
         panels.Add(panel);
         panels.Sort((a, b) => a.Position.CompareTo(b.Position));
       }
       return panel;
     }
 
-    /// <summary>Adds a button (or redefines the one of that name) to a panel made by AnalyzePanel. Images are not kept.</summary>
+    /// <summary>Adds a button (or redefines the one of that name) to a panel made by AnalyzePanel. Tab, images and texts other than the button's are not kept.</summary>
     public static void PushButton(string tab, string panelName, string name, string text, int position, string assemblyPath, string className,
       object smallImage, object largeImage, string toolTip, string longDescription, string videoText, string helpTopic)
     {
@@ -67,13 +59,10 @@ namespace Autodesk.Revit.UI.StructuralRibbon
         button = new StructuralRibbonButton { Name = name };
         panel.Buttons.Add(button);
       }
-      button.Tab = tab;
       button.Text = text;
       button.Position = position;
       button.AssemblyPath = assemblyPath;
       button.ClassName = className;
-      button.ToolTip = toolTip;
-      button.HelpTopic = helpTopic;
       var sorted = panel.Buttons.OrderBy(b => b.Position).ToList();
       panel.Buttons.Clear();
       foreach (var b in sorted)
@@ -89,8 +78,7 @@ namespace Autodesk.Revit.UI.StructuralRibbon
 
     private static StructuralRibbonButton Find(string name) => panels.SelectMany(p => p.Buttons).FirstOrDefault(b => b.Name == name);
 
-    // host side: the application last started and the panels made since
-    public static UIControlledApplication Application { get; private set; }
+    // host side: the panels made since the last start
     public static IList<StructuralRibbonPanel> Panels => panels.AsReadOnly();
   }
 }

@@ -67,7 +67,6 @@ namespace Autodesk.Revit.DB.Analysis
     public ElementId AnalysisDisplayStyleId { get; set; } = ElementId.InvalidElementId;
     public int CurrentUnits { get; set; }
     public double Scale { get; set; } = 1;
-    public bool IsVisible { get; set; } = true;
 
     public void SetUnits(IList<string> names, IList<double> multipliers)
     {
@@ -79,21 +78,18 @@ namespace Autodesk.Revit.DB.Analysis
     public IList<string> GetUnitNames() => unitNames.ToList();
     public IList<double> GetUnitMultipliers() => unitMultipliers.ToList();
 
-    public bool IsEqual(AnalysisResultSchema other)
-      => other != null && other.Name == Name && other.Description == Description && other.unitNames.SequenceEqual(unitNames) && other.unitMultipliers.SequenceEqual(unitMultipliers);
   }
 
-  /// <summary>A primitive of a manager: where it lies (a reference, a face or curve with a transform, or free points) and, once updated, its points and values.</summary>
+  /// <summary>A primitive of a manager: where it lies (a reference, or free points) and, once updated, its points and values.</summary>
   public class SpatialFieldPrimitive
   {
-    internal SpatialFieldPrimitive(int index, Reference reference, GeometryObject geometry, Transform transform)
+    internal SpatialFieldPrimitive(int index, Reference reference, GeometryObject geometry)
     {
-      Index = index; Reference = reference; Geometry = geometry; Transform = transform;
+      Index = index; Reference = reference; Geometry = geometry;
     }
     public int Index { get; }
     public Reference Reference { get; }
     public GeometryObject Geometry { get; }
-    public Transform Transform { get; }
     public FieldDomainPoints Points { get; internal set; }
     public FieldValues Values { get; internal set; }
     public int ResultIndex { get; internal set; } = -1;
@@ -102,8 +98,7 @@ namespace Autodesk.Revit.DB.Analysis
   /// <summary>The legend of a manager; its position is the manager's LegendPosition.</summary>
   public class AnalysisDisplayLegend : Element
   {
-    internal AnalysisDisplayLegend(SpatialFieldManager manager) : base(BuiltInCategory.OST_AnalysisResults, "Legend") { Manager = manager; }
-    internal SpatialFieldManager Manager { get; }
+    internal AnalysisDisplayLegend() : base(BuiltInCategory.OST_AnalysisResults, "Legend") { }
   }
 
   /// <summary>The analysis results shown in one view.</summary>
@@ -141,7 +136,7 @@ namespace Autodesk.Revit.DB.Analysis
     public View View { get; }
     public int NumberOfMeasurements { get; }
     public XYZ LegendPosition { get; set; } = XYZ.Zero;
-    public AnalysisDisplayLegend GetLegend() => legend ?? (legend = Document.Add(new AnalysisDisplayLegend(this)));
+    public AnalysisDisplayLegend GetLegend() => legend ?? (legend = Document.Add(new AnalysisDisplayLegend()));
 
     public void SetMeasurementNames(IList<string> measurementNames) => names = Checked(measurementNames);
     public void SetMeasurementDescriptions(IList<string> measurementDescriptions) => descriptions = Checked(measurementDescriptions);
@@ -169,18 +164,14 @@ namespace Autodesk.Revit.DB.Analysis
 
     #region primitives
     /// <summary>A primitive on the face or curve a reference points at.</summary>
-    public int AddSpatialFieldPrimitive(Reference reference) => Add(reference, reference.GeometryObject, Transform.Identity);
-    /// <summary>A primitive on a face, moved by a transform (e.g. to show a face out of its element).</summary>
-    public int AddSpatialFieldPrimitive(Face face, Transform transform) => Add(face.Reference, face, transform);
-    /// <summary>A primitive on a curve, moved by a transform (e.g. a diagram or an axis of a local system).</summary>
-    public int AddSpatialFieldPrimitive(Curve curve, Transform transform) => Add(curve.Reference, curve, transform);
+    public int AddSpatialFieldPrimitive(Reference reference) => Add(reference, reference.GeometryObject);
     /// <summary>A primitive of free points (given by FieldDomainPointsByXYZ).</summary>
-    public int AddSpatialFieldPrimitive() => Add(null, null, Transform.Identity);
+    public int AddSpatialFieldPrimitive() => Add(null, null);
 
-    private int Add(Reference reference, GeometryObject geometry, Transform transform)
+    private int Add(Reference reference, GeometryObject geometry)
     {
       int index = nextPrimitive++;
-      primitives.Add(index, new SpatialFieldPrimitive(index, reference, geometry, transform));
+      primitives.Add(index, new SpatialFieldPrimitive(index, reference, geometry));
       return index;
     }
 
@@ -220,24 +211,10 @@ namespace Autodesk.Revit.DB.Analysis
     public byte Blue { get; }
   }
 
-  public class AnalysisDisplayColorEntry
-  {
-    public AnalysisDisplayColorEntry(Color color) { Color = color; }
-    public AnalysisDisplayColorEntry(Color color, double value) { Color = color; Value = value; }
-    public Color Color { get; }
-    public double Value { get; }
-  }
-
-  public enum AnalysisDisplayStyleColorSettingsType { GradientColor, SolidColorRanges }
-
   public class AnalysisDisplayColorSettings
   {
-    private List<AnalysisDisplayColorEntry> intermediate = new List<AnalysisDisplayColorEntry>();
     public Color MinColor { get; set; } = new Color(0, 0, 255);
     public Color MaxColor { get; set; } = new Color(255, 0, 0);
-    public AnalysisDisplayStyleColorSettingsType ColorSettingsType { get; set; }
-    public void SetIntermediateColors(IList<AnalysisDisplayColorEntry> colors) => intermediate = colors.ToList();
-    public IList<AnalysisDisplayColorEntry> GetIntermediateColors() => intermediate.ToList();
   }
 
   public class AnalysisDisplayLegendSettings
@@ -246,8 +223,6 @@ namespace Autodesk.Revit.DB.Analysis
     public bool ShowDataDescription { get; set; } = true;
     public bool ShowDataName { get; set; } = true;
     public bool ShowUnits { get; set; } = true;
-    public int NumberOfSteps { get; set; } = 10;
-    public double Rounding { get; set; } = 0.01;
     public ElementId HeadingTextTypeId { get; set; } = ElementId.InvalidElementId;
     public ElementId TextTypeId { get; set; } = ElementId.InvalidElementId;
   }
@@ -255,46 +230,22 @@ namespace Autodesk.Revit.DB.Analysis
   public class AnalysisDisplayColoredSurfaceSettings
   {
     public bool ShowGridLines { get; set; }
-    public bool ShowContourLines { get; set; }
   }
 
-  public class AnalysisDisplayDiagramSettings
-  {
-    public bool ShowOutline { get; set; } = true;
-    public double Rounding { get; set; } = 0.01;
-    public ElementId TextTypeId { get; set; } = ElementId.InvalidElementId;
-  }
+  public class AnalysisDisplayDiagramSettings { }
 
-  public enum AnalysisDisplayStyleMarkerType { Square, Circle, Triangle }
+  public enum AnalysisDisplayStyleVectorPosition { FromDataPoint }
 
-  public class AnalysisDisplayMarkersAndTextSettings
-  {
-    public AnalysisDisplayStyleMarkerType MarkerType { get; set; }
-    public double MarkerSize { get; set; } = 0.01;
-    public double Rounding { get; set; } = 0.01;
-    public ElementId TextTypeId { get; set; } = ElementId.InvalidElementId;
-  }
-
-  public enum AnalysisDisplayStyleVectorOrientation { Linear, Radial, InsideTowardOutside }
-  public enum AnalysisDisplayStyleVectorPosition { FromDataPoint, ToDataPoint, DataPointAtMiddle }
-
-  public enum AnalysisDisplayStyleVectorTextType { ShowAll, ShowPredefined, ShowNone }
+  public enum AnalysisDisplayStyleVectorTextType { ShowAll, ShowNone }
 
   public class AnalysisDisplayVectorSettings
   {
     public AnalysisDisplayStyleVectorTextType VectorTextType { get; set; }
-    public double ArrowheadScale { get; set; } = 1;
-    public int ArrowLineWeight { get; set; } = 1;
-    public double Rounding { get; set; } = 0.01;
-    public AnalysisDisplayStyleVectorOrientation VectorOrientation { get; set; }
     public AnalysisDisplayStyleVectorPosition VectorPosition { get; set; }
     public ElementId TextTypeId { get; set; } = ElementId.InvalidElementId;
   }
 
-  public class AnalysisDisplayDeformedShapeSettings
-  {
-    public bool ShowOriginalShape { get; set; } = true;
-  }
+  public class AnalysisDisplayDeformedShapeSettings { }
 
   /// <summary>A named display style of analysis results; its settings are kept as given.</summary>
   public class AnalysisDisplayStyle : Element
@@ -313,8 +264,6 @@ namespace Autodesk.Revit.DB.Analysis
       => Create(document, name, colorSettings, legendSettings, s => s.surface = surfaceSettings);
     public static AnalysisDisplayStyle CreateAnalysisDisplayStyle(Document document, string name, AnalysisDisplayDiagramSettings diagramSettings, AnalysisDisplayColorSettings colorSettings, AnalysisDisplayLegendSettings legendSettings)
       => Create(document, name, colorSettings, legendSettings, s => s.diagram = diagramSettings);
-    public static AnalysisDisplayStyle CreateAnalysisDisplayStyle(Document document, string name, AnalysisDisplayMarkersAndTextSettings markerSettings, AnalysisDisplayColorSettings colorSettings, AnalysisDisplayLegendSettings legendSettings)
-      => Create(document, name, colorSettings, legendSettings, s => s.markers = markerSettings);
     public static AnalysisDisplayStyle CreateAnalysisDisplayStyle(Document document, string name, AnalysisDisplayDeformedShapeSettings deformedShapeSettings, AnalysisDisplayColorSettings colorSettings, AnalysisDisplayLegendSettings legendSettings)
       => Create(document, name, colorSettings, legendSettings, s => s.deformed = deformedShapeSettings);
     public static AnalysisDisplayStyle CreateAnalysisDisplayStyle(Document document, string name, AnalysisDisplayVectorSettings vectorSettings, AnalysisDisplayColorSettings colorSettings, AnalysisDisplayLegendSettings legendSettings)
@@ -338,30 +287,15 @@ namespace Autodesk.Revit.DB.Analysis
 
     private AnalysisDisplayColoredSurfaceSettings surface;
     private AnalysisDisplayDiagramSettings diagram;
-    private AnalysisDisplayMarkersAndTextSettings markers;
     private AnalysisDisplayVectorSettings vector;
     private AnalysisDisplayDeformedShapeSettings deformed;
 
     public bool HasColoredSurfaceSettings() => surface != null;
     public bool HasDiagramSettings() => diagram != null;
-    public bool HasMarkersAndTextSettings() => markers != null;
     public bool HasVectorSettings() => vector != null;
     public bool HasDeformedShapeSettings() => deformed != null;
 
-    public AnalysisDisplayColorSettings GetColorSettings() => color;
-    public void SetColorSettings(AnalysisDisplayColorSettings settings) => color = settings;
-    public AnalysisDisplayLegendSettings GetLegendSettings() => legend;
     public void SetLegendSettings(AnalysisDisplayLegendSettings settings) => legend = settings;
-    public AnalysisDisplayColoredSurfaceSettings GetColoredSurfaceSettings() => surface;
-    public void SetColoredSurfaceSettings(AnalysisDisplayColoredSurfaceSettings settings) => surface = settings;
-    public AnalysisDisplayDiagramSettings GetDiagramSettings() => diagram;
-    public void SetDiagramSettings(AnalysisDisplayDiagramSettings settings) => diagram = settings;
-    public AnalysisDisplayMarkersAndTextSettings GetMarkersAndTextSettings() => markers;
-    public void SetMarkersAndTextSettings(AnalysisDisplayMarkersAndTextSettings settings) => markers = settings;
-    public AnalysisDisplayVectorSettings GetVectorSettings() => vector;
-    public void SetVectorSettings(AnalysisDisplayVectorSettings settings) => vector = settings;
-    public AnalysisDisplayDeformedShapeSettings GetDeformedShapeSettings() => deformed;
-    public void SetDeformedShapeSettings(AnalysisDisplayDeformedShapeSettings settings) => deformed = settings;
   }
   #endregion
 }

@@ -5,7 +5,6 @@ namespace Autodesk.Revit.DB
 {
   public enum BuiltInCategory
   {
-    INVALID = -1,
     OST_FloorsAnalyticalGeometry = -2000546,
     OST_WallsAnalyticalGeometry = -2000545,
     OST_Walls = -2100000,
@@ -19,7 +18,6 @@ namespace Autodesk.Revit.DB
 
   public enum BuiltInParameter
   {
-    INVALID = -1,
     TEXT_SIZE = -1010109,
     STRUCTURAL_BEND_DIR_ANGLE = -1100000,
     STRUCTURAL_BEAM_END1_SECONDARY_OFFSET,

@@ -105,14 +105,6 @@ namespace Autodesk.Revit.DB
       return LinkAnalytical(physical, new AnalyticalModel(category, physical, null, new PlanarFace(outline), null));
     }
 
-    /// <summary>An isolated foundation (OST_StructuralFoundation) at a point, with its analytical model, which is returned.</summary>
-    public AnalyticalModel AddFoundation(string name, XYZ point)
-    {
-      var physical = Add(new FamilyInstance(BuiltInCategory.OST_StructuralFoundation, name, StructuralType.Footing));
-      physical.Location = new LocationPoint(point, 0);
-      return LinkAnalytical(physical, new AnalyticalModel(BuiltInCategory.OST_IsolatedFoundationAnalytical, physical, null, null, point));
-    }
-
     /// <summary>A support on an analytical model: at a point (feet), or along a line when one is given.</summary>
     public BoundaryConditions AddSupport(AnalyticalModel host, XYZ point, Line line = null)
       => Add(new BoundaryConditions("Boundary Conditions", host, point, line));
@@ -184,7 +176,7 @@ namespace Autodesk.Revit.DB
     }
   }
 
-  public enum ChangePriority { Annotations, FloorsRoofsStructuralWalls, Structure, Views }
+  public enum ChangePriority { FloorsRoofsStructuralWalls }
 
   public class AddInId
   {

@@ -92,7 +92,7 @@ namespace Autodesk.Revit.DB
     public Categories Categories { get; } = new Categories();
   }
 
-  public enum StorageType { None, Double }
+  public enum StorageType { Double }
 
   public class Parameter
   {

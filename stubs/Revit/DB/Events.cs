@@ -3,8 +3,8 @@ using System;
 
 namespace Autodesk.Revit.DB.Events
 {
-  public enum RevitAPIEventStatus { Failed = -1, Succeeded = 0, Cancelled = 1 }
-  public enum UndoOperation { TransactionCommitted, TransactionUndone, TransactionRedone, TransactionRolledBack, TransactionGroupRolledBack }
+  public enum RevitAPIEventStatus { Succeeded }
+  public enum UndoOperation { TransactionCommitted, TransactionRedone }
 
   public class DocumentOpenedEventArgs : EventArgs
   {

@@ -15,7 +15,6 @@ namespace Autodesk.Revit.DB
     public double X { get; }
     public double Y { get; }
     public double Z { get; }
-    public double this[int i] => i == 0 ? X : i == 1 ? Y : i == 2 ? Z : throw new ArgumentOutOfRangeException(nameof(i));
 
     public static XYZ Zero => new XYZ();
     public static XYZ BasisX => new XYZ(1, 0, 0);
@@ -26,7 +25,6 @@ namespace Autodesk.Revit.DB
     public XYZ Subtract(XYZ o) => new XYZ(X - o.X, Y - o.Y, Z - o.Z);
     public XYZ Multiply(double f) => new XYZ(X * f, Y * f, Z * f);
     public XYZ Divide(double f) => new XYZ(X / f, Y / f, Z / f);
-    public XYZ Negate() => new XYZ(-X, -Y, -Z);
     public double DotProduct(XYZ o) => X * o.X + Y * o.Y + Z * o.Z;
     public XYZ CrossProduct(XYZ o) => new XYZ(Y * o.Z - Z * o.Y, Z * o.X - X * o.Z, X * o.Y - Y * o.X);
     public double GetLength() => Math.Sqrt(DotProduct(this));
@@ -35,7 +33,6 @@ namespace Autodesk.Revit.DB
 
     public static XYZ operator +(XYZ a, XYZ b) => a.Add(b);
     public static XYZ operator -(XYZ a, XYZ b) => a.Subtract(b);
-    public static XYZ operator -(XYZ a) => a.Negate();
     public static XYZ operator *(XYZ a, double f) => a.Multiply(f);
     public static XYZ operator *(double f, XYZ a) => a.Multiply(f);
     public static XYZ operator /(XYZ a, double f) => a.Divide(f);
@@ -46,7 +43,6 @@ namespace Autodesk.Revit.DB
   /// <summary>Immutable 2D point (surface parameters, or position and value of a graph point).</summary>
   public class UV
   {
-    public UV() { }
     public UV(double u, double v) { U = u; V = v; }
     public double U { get; }
     public double V { get; }
@@ -56,18 +52,17 @@ namespace Autodesk.Revit.DB
     public override string ToString() => FormattableString.Invariant($"({U}, {V})");
   }
 
-  /// <summary>Affine transform; the bases are the columns: global = x*BasisX + y*BasisY + z*BasisZ + Origin.</summary>
+  /// <summary>A transform's bases, the columns of its matrix: global = x*BasisX + y*BasisY + z*BasisZ (no origin is kept).</summary>
   public class Transform
   {
     private Transform() { }
 
     /// <summary>A new identity transform each time (callers change it).</summary>
-    public static Transform Identity => new Transform { BasisX = XYZ.BasisX, BasisY = XYZ.BasisY, BasisZ = XYZ.BasisZ, Origin = XYZ.Zero };
+    public static Transform Identity => new Transform { BasisX = XYZ.BasisX, BasisY = XYZ.BasisY, BasisZ = XYZ.BasisZ };
 
     public XYZ BasisX { get; set; }
     public XYZ BasisY { get; set; }
     public XYZ BasisZ { get; set; }
-    public XYZ Origin { get; set; }
   }
 
   public class BoundingBoxXYZ
@@ -114,7 +109,6 @@ namespace Autodesk.Revit.DB
       return new Line(start, end);
     }
 
-    public XYZ Origin => start;
     public XYZ Direction => (end - start).Normalize();
     public override XYZ GetEndPoint(int index) => index == 0 ? start : index == 1 ? end : throw new ArgumentOutOfRangeException(nameof(index));
     public override double Length => start.DistanceTo(end);
@@ -146,7 +140,7 @@ namespace Autodesk.Revit.DB
     }
   }
 
-  public enum SetComparisonResult { Disjoint, Overlap, Subset, Superset, Equal }
+  public enum SetComparisonResult { Disjoint, Overlap }
 
   public class IntersectionResult
   {
@@ -164,7 +158,6 @@ namespace Autodesk.Revit.DB
     private readonly List<T> items;
     internal APIArray(IEnumerable<T> items) { this.items = items.ToList(); }
     public int Size => items.Count;
-    public bool IsEmpty => items.Count == 0;
     public T this[int index] => items[index];
     public System.Collections.IEnumerator ForwardIterator() => items.GetEnumerator();
     public IEnumerator<T> GetEnumerator() => items.GetEnumerator();

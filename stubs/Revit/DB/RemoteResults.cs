@@ -26,7 +26,7 @@ namespace Autodesk.Revit.DB.ResultsBuilder.RemoteResults
     public ICollection<ElementId> Loads => Remote.LoadCaseIds;
   }
 
-  public enum ResultsDescriptorsChangedAction { Added, Removed, Changed }
+  public enum ResultsDescriptorsChangedAction { Added, Removed }
 
   public class ResultsDescriptorsChangedEventArgs : EventArgs
   {
@@ -95,7 +95,7 @@ namespace Autodesk.Revit.DB.ResultsBuilder.RemoteResults
     #endregion
   }
 
-  public enum ResultsProviderEventType { ModelDownloadStarted, ModelDownloadCompleted, ModelDownloadFailed }
+  public enum ResultsProviderEventType { ModelDownloadFailed }
 
   public class ResultsProviderMessage
   {

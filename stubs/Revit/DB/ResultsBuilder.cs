@@ -341,13 +341,12 @@ namespace Autodesk.Revit.DB.ResultsBuilder
     public ICollection<Guid> DeletedPackages { get; }
   }
 
-  /// <summary>Packages whose results changed; AddedPackages names the same packages (results were added to them).</summary>
+  /// <summary>Packages whose results changed; AddedPackages names them (results were added to them).</summary>
   public class PackagesModifiedEventArgs : EventArgs
   {
-    internal PackagesModifiedEventArgs(Document document, ICollection<Guid> modified) { Document = document; ModifiedPackages = modified; }
+    internal PackagesModifiedEventArgs(Document document, ICollection<Guid> modified) { Document = document; AddedPackages = modified; }
     public Document Document { get; }
-    public ICollection<Guid> ModifiedPackages { get; }
-    public ICollection<Guid> AddedPackages => ModifiedPackages;
+    public ICollection<Guid> AddedPackages { get; }
   }
 
   public class PackagesStatusChangedEventArgs : EventArgs

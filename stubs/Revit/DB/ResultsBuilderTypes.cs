@@ -123,5 +123,5 @@ namespace Autodesk.Revit.DB.ResultsBuilder
   /// <summary>Units of the values read from a package: Metric and SI are the same (N, m, Pa, rad).</summary>
   public enum UnitsSystem { Metric = 0, SI = 0, English = 1, Alternate = 2 }
 
-  public enum ResultsStatus { Completed, InProgress, Failed, OutOfDate }
+  public enum ResultsStatus { Completed, InProgress }
 }

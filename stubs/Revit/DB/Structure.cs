@@ -5,9 +5,9 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB.Structure
 {
-  public enum StructuralType { NonStructural, Beam, Brace, Column, Footing }
-  public enum AnalyticalCurveType { BaseCurve, ActiveCurves }
-  public enum AnalyticalCurveSelector { StartPoint, EndPoint, WholeCurve }
+  public enum StructuralType { Beam, Brace, Column }
+  public enum AnalyticalCurveType { ActiveCurves }
+  public enum AnalyticalCurveSelector { WholeCurve }
   public enum BoundaryConditionsType { Point, Line }
   public enum LoadCombinationType { Linear, Envelope }
 
@@ -52,7 +52,7 @@ namespace Autodesk.Revit.DB.Structure
     /// <summary>
     /// Local system of a bar: x along the bar; y horizontal (perpendicular to x and global Z) or, for a vertical bar,
     /// global X; both turned about x by the cross-section rotation (STRUCTURAL_BEND_DIR_ANGLE). A surface: x along its first
-    /// edge, z its normal. Origin at the start point.
+    /// edge, z its normal.
     /// </summary>
     public Transform GetLocalCoordinateSystem()
     {
@@ -66,7 +66,6 @@ namespace Autodesk.Revit.DB.Structure
         t.BasisX = x;
         t.BasisY = y * Math.Cos(gamma) + z * Math.Sin(gamma);
         t.BasisZ = x.CrossProduct(t.BasisY);
-        t.Origin = curve.GetEndPoint(0);
       }
       else if (solid != null)
       {
@@ -74,10 +73,7 @@ namespace Autodesk.Revit.DB.Structure
         t.BasisX = face.XVector;
         t.BasisY = face.YVector;
         t.BasisZ = face.FaceNormal;
-        t.Origin = face.Origin;
       }
-      else if (point != null)
-        t.Origin = point;
       return t;
     }
 

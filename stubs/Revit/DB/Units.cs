@@ -37,7 +37,6 @@ namespace Autodesk.Revit.DB
       public string Dimension;
       public double SI;
       public UnitSymbolType Symbol;
-      public string Label;
       public double ToInternal => SI * Math.Pow(Ft, -LengthExponent[Dimension]);
     }
 
@@ -46,7 +45,7 @@ namespace Autodesk.Revit.DB
 
     private static void Add(DisplayUnitType dut, string dim, double si, UnitSymbolType symbol, string label)
     {
-      Display[dut] = new Info { Dimension = dim, SI = si, Symbol = symbol, Label = label };
+      Display[dut] = new Info { Dimension = dim, SI = si, Symbol = symbol };
       if (symbol != UnitSymbolType.UST_NONE)
         Labels[symbol] = label;
     }
@@ -245,7 +244,5 @@ namespace Autodesk.Revit.DB
     /// <summary>The text of a unit symbol, as shown after a value.</summary>
     public static string GetLabelFor(UnitSymbolType symbol)
       => UnitTable.Labels.TryGetValue(symbol, out string label) ? label : symbol == UnitSymbolType.UST_NONE ? "" : symbol.ToString().Substring(4).ToLowerInvariant();
-
-    public static string GetLabelFor(DisplayUnitType displayUnit) => UnitTable.Get(displayUnit).Label;
   }
 }

@@ -13,7 +13,7 @@ namespace Autodesk.Revit.UI
 {
   public enum Result { Failed = -1, Succeeded = 0, Cancelled = 1 }
 
-  public enum Tab { AddIns, Analyze, Annotate, Architecture, Collaborate, Insert, Manage, Massing, Modify, Structure, Systems, View }
+  public enum Tab { Analyze }
 
   public interface IExternalCommand
   {
@@ -93,12 +93,12 @@ namespace Autodesk.Revit.UI.Events
 
 namespace Autodesk.Revit.ApplicationServices
 {
-  public enum ProductType { Unknown, Revit, Architecture, Structure, MEP, LT }
+  public enum ProductType { Revit, Structure }
 
   public enum LanguageType
   {
-    Unknown, English_USA, German, Spanish, French, Italian, Dutch, Chinese_Simplified, Chinese_Traditional, Japanese, Korean,
-    Russian, Czech, Polish, Hungarian, Brazilian_Portuguese, English_GB
+    English_USA, German, Spanish, French, Italian, Dutch, Chinese_Simplified, Chinese_Traditional, Japanese, Korean,
+    Russian, Czech, Polish, Hungarian, Brazilian_Portuguese
   }
 
   /// <summary>The application with its document events; the host raises them as Revit would.</summary>
@@ -119,7 +119,6 @@ namespace Autodesk.Revit.ApplicationServices
 
     #region host side
     public void RaiseDocumentOpened(Document document) => DocumentOpened?.Invoke(this, new DocumentOpenedEventArgs(document));
-    public void RaiseDocumentCreated(Document document) => DocumentCreated?.Invoke(this, new DocumentCreatedEventArgs(document));
     /// <summary>Gives the document its new path and raises DocumentSavedAs.</summary>
     public void RaiseDocumentSavedAs(Document document, string newPath)
     {
@@ -143,8 +142,8 @@ namespace Autodesk.Revit.ApplicationServices
 
 namespace Autodesk.Revit.Attributes
 {
-  public enum TransactionMode { Automatic, Manual, ReadOnly }
-  public enum RegenerationOption { Automatic, Manual }
+  public enum TransactionMode { Manual }
+  public enum RegenerationOption { Manual }
 
   [AttributeUsage(AttributeTargets.Class)]
   public class TransactionAttribute : Attribute

@@ -13,7 +13,7 @@ namespace Autodesk.Revit.UI
     string GetName();
   }
 
-  public enum ExternalEventRequest { Accepted, Pending, Denied, TimedOut }
+  public enum ExternalEventRequest { Accepted, Pending, Denied }
 
   public class ExternalEvent : IDisposable
   {
@@ -67,12 +67,12 @@ namespace Autodesk.Revit.UI
     }
   }
 
-  public enum TaskDialogIcon { TaskDialogIconNone, TaskDialogIconWarning, TaskDialogIconError, TaskDialogIconInformation, TaskDialogIconShield }
+  public enum TaskDialogIcon { TaskDialogIconWarning }
 
   [Flags]
-  public enum TaskDialogCommonButtons { None = 0, Ok = 1, Yes = 2, No = 4, Cancel = 8, Retry = 16, Close = 32 }
+  public enum TaskDialogCommonButtons { Ok = 1, Yes = 2, No = 4, Cancel = 8, Retry = 16, Close = 32 }
 
-  public enum TaskDialogResult { None = 0, Ok = 1, Cancel = 2, Retry = 4, Yes = 6, No = 7, Close = 8 }
+  public enum TaskDialogResult { Ok = 1, Cancel = 2, Retry = 4, Yes = 6, No = 7, Close = 8 }
 
   public class TaskDialog
   {
@@ -97,7 +97,7 @@ namespace Autodesk.Revit.UI
     }
   }
 
-  public enum ContextualHelpType { Url, ContextId, ChmFile }
+  public enum ContextualHelpType { ContextId }
 
   public class ContextualHelp
   {
