@@ -66,26 +66,26 @@ namespace Example
               loads.Add(t[1], doc.AddLoadCombination(t[1], Parse<LoadCombinationType>(t[2])));
               break;
             case "package":
-              Count(t, 5);
-              if (t[2] != "local" && t[2] != "remote")
-                throw new FormatException("a package is local or remote");
+              if (t.Length < 5 || (t[2] != "local" && t[2] != "remote"))
+                throw new FormatException("expected: package NAME local|remote TYPE DATE [INFO...]");
               package = new ResultsPackage(Guid.NewGuid(), Path.GetFileNameWithoutExtension(path), t[1], Parse<ResultsPackageTypes>(t[3]),
-                DateTime.Parse(t[4], CultureInfo.InvariantCulture));
+                DateTime.Parse(t[4], CultureInfo.InvariantCulture)) { AnalysisInfo = string.Join(" ", t.Skip(5)) };
               packages.Add(new KeyValuePair<ResultsPackage, bool>(package, t[2] == "remote"));
               break;
             case "measure":
               Count(t, 5);
-              (package ?? throw new FormatException("measure before any package")).AddMeasurement(new MeasurementDescription(t[1],
-                Parse<MeasurementResultType>(t[2]), Parse<UnitType>(t[3]), Parse<DisplayUnitType>(t[4])));
+              var kind = Parse<MeasurementResultType>(t[2]);
+              (package ?? throw new FormatException("measure before any package")).AddMeasurement(new MeasurementDescription(ResultName(t[1], kind),
+                kind, Parse<UnitType>(t[3]), Parse<DisplayUnitType>(t[4])));
               break;
             case "result":
               if (package == null)
                 throw new FormatException("result before any package");
-              if (t.Length < 5 || !package.Measurements.Any(m => m.Name == t[3]))
-                throw new FormatException("expected: result ELEMENT LOAD NAME values..., NAME declared by a measure line of the package");
+              MeasurementDescription measure = t.Length < 5 ? null : package.Measurements.FirstOrDefault(m => m.Name == ResultName(t[3], m.ResultType))
+                ?? throw new FormatException("expected: result ELEMENT LOAD NAME values..., NAME declared by a measure line of the package");
               Element load = Find(loads, t[2]);
               bool envelope = (load as LoadCombination)?.Type == LoadCombinationType.Envelope;
-              package.AddResults(Result(Find(elements, t[1]), load.Id, t[3], t.Skip(4).Select(Number).ToArray(), envelope));
+              package.AddResults(Result(Find(elements, t[1]), load.Id, measure, t.Skip(4).Select(Number).ToArray(), envelope));
               break;
             default:
               throw new FormatException("unknown keyword " + t[0]);
@@ -107,17 +107,23 @@ namespace Example
       return doc;
     }
 
-    /// <summary>One stored result: a diagram along a bar, a map over a surface or a vector at a support; an envelope gives max then min.</summary>
-    private static PackageResult Result(Element e, ElementId load, string name, double[] v, bool envelope)
+    /// <summary>
+    /// One stored result: a diagram along a bar, a map over a surface or a vector at a support; an envelope gives max then min.
+    /// The displacements a deformation is drawn from (MeasurementResultTypeBar / Surf) are kept for the physical element, as Revit does.
+    /// </summary>
+    private static PackageResult Result(Element e, ElementId load, MeasurementDescription measure, double[] v, bool envelope)
     {
+      string name = measure.Name;
+      bool displacement = measure.ResultType == MeasurementResultType.MeasurementResultTypeBar || measure.ResultType == MeasurementResultType.MeasurementResultTypeSurf;
+      ElementId id = displacement && e is AnalyticalModel model ? model.GetElementId() : e.Id;
       if (e is BoundaryConditions)
       {
         if (v.Length != (envelope ? 6 : 3))
           throw new FormatException("a support result is x y z" + (envelope ? " (max) then x y z (min)" : ""));
         var vector = new XYZ(v[0], v[1], v[2]);
         if (!nodeTypes.TryGetValue(name, out NodeResultType nodeType))
-          return envelope ? throw new FormatException("an envelope needs a known result type") : new NodeResult(e.Id, load, name, vector);
-        return envelope ? new NodeResultEnvelope(e.Id, load, nodeType, vector, new XYZ(v[3], v[4], v[5])) : (PackageResult)new NodeResult(e.Id, load, nodeType, vector);
+          return envelope ? throw new FormatException("an envelope needs a known result type") : new NodeResult(id, load, name, vector);
+        return envelope ? new NodeResultEnvelope(id, load, nodeType, vector, new XYZ(v[3], v[4], v[5])) : (PackageResult)new NodeResult(id, load, nodeType, vector);
       }
       bool bar = ((AnalyticalModel)e).IsSingleCurve();
       int step = (bar ? 2 : 4) + (envelope ? 1 : 0);
@@ -129,15 +135,25 @@ namespace Example
         bool known = Enum.TryParse(name, out LinearResultType type);
         var points = p.Select(x => new UV(x[0], x[1])).ToList();
         if (envelope)
-          return known ? new LineGraphEnvelope(e.Id, load, type, points, p.Select(x => new UV(x[0], x[2])).ToList()) : throw new FormatException("an envelope needs a known result type");
-        return known ? new LineGraph(e.Id, load, type, points) : new LineGraph(e.Id, load, name, points);
+          return known ? new LineGraphEnvelope(id, load, type, points, p.Select(x => new UV(x[0], x[2])).ToList()) : throw new FormatException("an envelope needs a known result type");
+        return known ? new LineGraph(id, load, type, points) : new LineGraph(id, load, name, points);
       }
       bool knownSurface = Enum.TryParse(name, out SurfaceResultType surfaceType);
       var xyz = p.Select(x => new XYZ(x[0], x[1], x[2])).ToList();
       var values = p.Select(x => x[3]).ToList();
       if (envelope)
-        return knownSurface ? new SurfaceGraphEnvelope(e.Id, load, surfaceType, xyz, values, p.Select(x => x[4]).ToList()) : throw new FormatException("an envelope needs a known result type");
-      return knownSurface ? new SurfaceGraph(e.Id, load, surfaceType, xyz, values) : new SurfaceGraph(e.Id, load, name, xyz, values);
+        return knownSurface ? new SurfaceGraphEnvelope(id, load, surfaceType, xyz, values, p.Select(x => x[4]).ToList()) : throw new FormatException("an envelope needs a known result type");
+      return knownSurface ? new SurfaceGraph(id, load, surfaceType, xyz, values) : new SurfaceGraph(id, load, name, xyz, values);
+    }
+
+    /// <summary>The name a package gives a known bar or surface result (the enumeration's own, whichever of its names the file uses).</summary>
+    private static string ResultName(string name, MeasurementResultType kind)
+    {
+      if (kind == MeasurementResultType.LinearDisplacement || kind == MeasurementResultType.MeasurementResultTypeBar)
+        return Enum.TryParse(name, out LinearResultType bar) ? bar.ToString() : name;
+      if (kind == MeasurementResultType.SurfaceDisplacement || kind == MeasurementResultType.MeasurementResultTypeSurf)
+        return Enum.TryParse(name, out SurfaceResultType surface) ? surface.ToString() : name;
+      return name;
     }
 
     private static BuiltInCategory SurfaceCategory(string kind)

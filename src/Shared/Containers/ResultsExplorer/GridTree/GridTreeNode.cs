@@ -88,6 +88,7 @@ namespace ResultsExplorer.GridTree
 			}
 
 			cellState &= ~DataGridViewElementStates.Selected;
+			cellStyle.SelectionForeColor = cellStyle.ForeColor;
 			base.Paint( graphics, clipBounds, cellBounds, rowIndex, cellState, value, formattedValue, errorText, cellStyle, advancedBorderStyle, paintParts );
 
 			SizeF textSize = graphics.MeasureString( (string)Value, DataGridView.Font );
