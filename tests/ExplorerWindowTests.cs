@@ -206,9 +206,16 @@ namespace ResultsExplorer.Tests
         Assert.Equal("(Default) N,N,daN,kN,MN,kip,kgf,Tf,lb", string.Join(",", unit.Items.Cast<string>()));
         Assert.Equal("Fz ; Results Explorer - Diagram ; (Default) N ; 1 ; 7 ; -5", Cells(Row(host, "Forces", "Fz")));
 
-        unit.Value = "daN";
-        unit.ValueChanged();
+        // chosen as a user does in the wide window: the cell's list opens and an item is picked; max and min follow at once
+        var grid = host.Find<GridTreeView>("gridTreeView");
+        if (host.Find<Button>("btnNarrowMode").Text == ">")
+          Toggle(host, "<");
+        grid.CurrentCell = unit;
+        var list = (ComboBox)grid.EditingControl;
+        list.SelectedIndex = list.Items.IndexOf("daN");
         Assert.Equal("Fz ; Results Explorer - Diagram ; daN ; 1 ; 0.7 ; -0.5", Cells(Row(host, "Forces", "Fz")));
+        Assert.Equal("daN", ((DialogGridTreeResult)Row(host, "Forces", "Fz").GetDataObject()).Unit);
+        grid.EndEdit();
       }
     }
 

@@ -22,6 +22,7 @@ namespace ResultsExplorer.GridTree
             KeepSelection = false;
             SyncHideScroll = new object();
             CurrentCellDirtyStateChanged += new EventHandler(GridTreeView_CurrentCellDirtyStateChanged);
+            EditingControlShowing += new DataGridViewEditingControlShowingEventHandler(GridTreeView_EditingControlShowing);
 
             infoLabel = new Label();
             infoLabel.Parent = this;
@@ -45,6 +46,26 @@ namespace ResultsExplorer.GridTree
 
                 lst.ValueChanged();
             }
+        }
+
+        // Mono's combo box editing control does not mark the cell dirty when its selection changes: the choice is committed here
+        private void GridTreeView_EditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e)
+        {
+            ComboBox combo = e.Control as ComboBox;
+            if (combo == null) return;
+
+            combo.SelectedIndexChanged -= new EventHandler(GridTreeView_EditingComboSelectedIndexChanged);
+            combo.SelectedIndexChanged += new EventHandler(GridTreeView_EditingComboSelectedIndexChanged);
+        }
+
+        private void GridTreeView_EditingComboSelectedIndexChanged(object sender, EventArgs e)
+        {
+            ComboBox combo = sender as ComboBox;
+            GridTreeComboBox lst = CurrentCell as GridTreeComboBox;
+            if (combo == null || lst == null || !IsCurrentCellInEditMode || Equals(lst.Value, combo.SelectedItem)) return;
+
+            CommitEdit(DataGridViewDataErrorContexts.Commit);
+            lst.ValueChanged();
         }
 
         public int AllRowCount
