@@ -123,7 +123,8 @@ namespace Example
         var vector = new XYZ(v[0], v[1], v[2]);
         if (!nodeTypes.TryGetValue(name, out NodeResultType nodeType))
           return envelope ? throw new FormatException("an envelope needs a known result type") : new NodeResult(id, load, name, vector);
-        return envelope ? new NodeResultEnvelope(id, load, nodeType, vector, new XYZ(v[3], v[4], v[5])) : (PackageResult)new NodeResult(id, load, nodeType, vector);
+        // the explorer shows a node envelope's BottomValue as its Max: the max is kept there, the min as TopValue
+        return envelope ? new NodeResultEnvelope(id, load, nodeType, new XYZ(v[3], v[4], v[5]), vector) : (PackageResult)new NodeResult(id, load, nodeType, vector);
       }
       bool bar = ((AnalyticalModel)e).IsSingleCurve();
       int step = (bar ? 2 : 4) + (envelope ? 1 : 0);

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Analysis;
 using Autodesk.Revit.DB.ResultsBuilder;
+using Autodesk.Revit.DB.Structure;
 using ResultsExplorer.Dialog;
 using ResultsExplorer.GridTree;
 using Xunit;
@@ -144,6 +145,24 @@ namespace ResultsExplorer.Tests
         Assert.Equal(new[] { 30d, -25 }, drawn.Select(p => Values(p).Single()));
         Assert.Equal(new[] { 0.1 * 20 / 30, 0.1 * 20 / 25 }, drawn.Select(p => Schema(host, p).Scale), new Tolerance());
         Assert.StartsWith("Model: Frame, Analysis: Static, Load case: Env", Manager(host).GetMeasurementDescriptions().Single());
+      }
+    }
+
+    [Fact]
+    public void AReactionEnvelopeShowsAndDrawsItsMaximumInTheMaxRowAndItsMinimumInTheMinRow()
+    {
+      // a support at B1's end with an envelope of its reaction (N), its maximum kept as the host keeps it (BottomValue)
+      var model = new SdxModel(path: @"C:\models\reaction-envelope.rvt");
+      BoundaryConditions support = model.Doc.AddSupport(model.Bar1, new XYZ(20, 0, 10));
+      model.Package.AddResults(new NodeResultEnvelope(support.Id, model.Envelope.Id, NodeResultType.ReactionForce, new XYZ(0, 0, 15000), new XYZ(0, 0, 63000)));
+      using (ExplorerHost host = Open(model, "Env"))
+      {
+        IList<SpatialFieldPrimitive> drawn = Apply(host, P.I_EVT_REACTION_FZ_BOTTOM, P.I_EVT_REACTION_FZ_TOP);
+
+        Assert.Equal(new[] { "Fz (Max)", "Fz (Min)" }, drawn.Select(p => Schema(host, p).Name));
+        Assert.Equal(new[] { new XYZ(0, 0, 63000), new XYZ(0, 0, 15000) }, drawn.SelectMany(Vectors), new Tolerance());
+        Assert.Equal(new object[] { "63", "63" }, new[] { 4, 5 }.Select(c => Row(host, P.I_EVT_REACTION_FZ_BOTTOM).Cells[c].Value));
+        Assert.Equal(new object[] { "15", "15" }, new[] { 4, 5 }.Select(c => Row(host, P.I_EVT_REACTION_FZ_TOP).Cells[c].Value));
       }
     }
 

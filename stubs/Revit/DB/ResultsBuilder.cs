@@ -127,6 +127,10 @@ namespace Autodesk.Revit.DB.ResultsBuilder
       => type == NodeResultType.ReactionForce ? "Force" : type == NodeResultType.ReactionMoment ? "Moment" : type == NodeResultType.Displacement ? "Displacement" : "Rotation";
   }
 
+  /// <summary>
+  /// Vectors of an envelope at a node. The explorer shows BottomValue in the envelope's Max row (its *_BOTTOM results) and
+  /// TopValue in its Min row: a host keeps the maximum as BottomValue and the minimum as TopValue.
+  /// </summary>
   public class NodeResultEnvelope : PackageResult
   {
     // host side
