@@ -10,8 +10,8 @@ using Xunit;
 namespace ResultsExplorer.Tests
 {
   /// <summary>
-  /// Rules of the drawing (job 5) on the explorer's AVF client: units and scale of a result's schema, vectors of node
-  /// results shared out to their host elements, deformations, and what clearing a view keeps.
+  /// Rules of the drawing (job 5) on the explorer's AVF client that Apply through the window (ApplyTests) does not reach:
+  /// a result's schema kept when it is drawn again, and one schema per physical.
   /// </summary>
   public class AvfClientTests
   {
@@ -80,86 +80,29 @@ namespace ResultsExplorer.Tests
       Geometry = { { 1, Geometry(model.Bar1) } }
     };
 
-    static XYZ[] Vectors(SpatialFieldPrimitive p) => p.Values.Vectors.Select(v => v.Vectors.Single()).ToArray();
-
     [Fact]
-    public void SchemaCarriesTheChosenUnitAndScalesTheLargestValueToATenthOfTheModel()
+    public void AResultDrawnAgainKeepsItsSchemaAndAnotherPhysicalOfTheSameNameGetsItsOwn()
     {
       Data data = OnBar1(-5, 3);
       data.Unit = "N";
-      data.ScaleFactor = 2;
       Assert.True(client.Visualization_Create(sfm, data));
-
-      SpatialFieldPrimitive primitive = sfm.Primitives.Single();
-      AnalysisResultSchema schema = sfm.GetResultSchema(primitive.ResultIndex);
-      Assert.Equal(new[] { "kN", "N" }, schema.GetUnitNames());
-      Assert.Equal(new[] { 0.001, 1 }, schema.GetUnitMultipliers());
-      Assert.Equal(1, schema.CurrentUnits);
-      Assert.Equal(2 * 2.0 / 7, schema.Scale, 9);
-      Assert.Equal(new[] { 0d, 10 }, ((FieldDomainPointsByParameter)primitive.Points).Parameters);
-      Assert.Equal(new[] { -5d, 3 }, primitive.Values.Values.Select(v => v.Values.Single()));
+      int schema = sfm.Primitives.Single().ResultIndex;
+      Assert.Equal(1, sfm.GetResultSchema(schema).CurrentUnits);
 
       // drawn again in kN, without an extreme from the results tree: the same schema, scaled by the element's own values
       data.Unit = "kN";
       data.Maximum = double.NegativeInfinity;
       data.ScaleFactor = -1;
       Assert.True(client.Visualization_Create(sfm, data));
-      Assert.Equal(new[] { primitive.ResultIndex }, sfm.GetRegisteredResults());
-      Assert.Equal(0, sfm.GetResultSchema(primitive.ResultIndex).CurrentUnits);
-      Assert.Equal(2.0 / 5, sfm.GetResultSchema(primitive.ResultIndex).Scale, 9);
+      Assert.Equal(new[] { schema }, sfm.GetRegisteredResults());
+      Assert.Equal(0, sfm.GetResultSchema(schema).CurrentUnits);
+      Assert.Equal(2.0 / 5, sfm.GetResultSchema(schema).Scale, 9);
 
-      // a color map keeps its values' scale; a result of the same name but another physical gets its own schema
-      Data map = OnBar1(1);
-      map.Display = SdxData.EDisplaType.MAP;
-      map.Id = "115";
-      Assert.True(client.Visualization_Create(sfm, map));
+      // a result of the same name but another physical gets its own schema
+      Data other = OnBar1(1);
+      other.Id = "115";
+      Assert.True(client.Visualization_Create(sfm, other));
       Assert.Equal(2, sfm.GetRegisteredResults().Count);
-      Assert.Equal(1, sfm.GetResultSchema(sfm.Primitives.Last().ResultIndex).Scale);
-    }
-
-    [Fact]
-    public void NodeResultsAreVectorsOnTheirHostElementsAndDeformationsMoveThePoints()
-    {
-      // the node set: support forces at the ends of two bars, each drawn on its own bar
-      var nodes = new Data
-      {
-        Name = "Reaction Fz", Id = "115", Display = SdxData.EDisplaType.VECTOR, Maximum = 60,
-        At = new[] { new XYZ(0, 0, 10), new XYZ(20, 20, 10) },
-        Values = new[] { 40d, 60 },
-        Geometry = { { 1, Geometry(model.Bar1) }, { 2, Geometry(model.Bar2) } },
-        Indices = new Dictionary<int, int[]> { { 1, new[] { 0 } }, { 2, new[] { 1 } } }
-      };
-      Assert.True(client.Visualization_Create(sfm, nodes));
-      Assert.Equal(new[] { model.Bar1.Id, model.Bar2.Id }, sfm.Primitives.Select(p => p.Reference.ElementId));
-      Assert.Equal(new[] { 0d, 20 }, sfm.Primitives.Select(p => ((FieldDomainPointsByParameter)p.Points).Parameters.Single()));
-      Assert.Equal(new[] { 40d, 60 }, sfm.Primitives.SelectMany(Vectors).Select(v => v.Z));
-
-      // a deformation gives each point its displacement; the largest is drawn a tenth of the model long
-      Data deformation = OnBar1(0, 0.004, 0);
-      deformation.Id = ((int)SdxData.EPhysical.I_RES_DEFORMATION).ToString();
-      deformation.Display = SdxData.EDisplaType.DEFORMATION;
-      deformation.Maximum = 0;
-      deformation.Deformations = new[] { XYZ.Zero, new XYZ(0, 0.003, -0.004), XYZ.Zero };
-      Assert.True(client.Visualization_Create(sfm, deformation));
-      SpatialFieldPrimitive deformed = sfm.Primitives.Last();
-      Assert.Equal(new[] { 0, 0.003, 0 }, Vectors(deformed).Select(v => v.Y));
-      Assert.Equal(new[] { 0, -0.004, 0 }, Vectors(deformed).Select(v => v.Z));
-      Assert.Equal(2 / 0.005, sfm.GetResultSchema(deformed.ResultIndex).Scale, 9);
-    }
-
-    [Fact]
-    public void ClearingRemovesTheResultsAndKeepsTheGlobalAxesWhenAsked()
-    {
-      Assert.True(client.Visualization_Create(sfm, OnBar1(-5, 3)));
-      Assert.True(client.Visualization_CreateFalseResultVisualization(sfm, SdxData.EFalsePhysical.I_FLS_GLOBAL_SYSTEM_DIR_X, new XYZ(3, 0, 0), null));
-      Assert.Equal(new XYZ(2, 0, 0).ToString(), Vectors(sfm.Primitives.Last()).Single().ToString());
-
-      client.Visualization_Clear(model.Doc, model.Doc.ActiveView, false, false, true);
-      Assert.Null(sfm.Primitives.Single().Reference);
-      Assert.Equal("Global X", sfm.GetResultSchema(sfm.Primitives.Single().ResultIndex).Name);
-
-      client.Visualization_Clear(model.Doc, model.Doc.ActiveView, false, false, false);
-      Assert.Empty(sfm.Primitives);
     }
   }
 }

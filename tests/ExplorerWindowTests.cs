@@ -115,6 +115,9 @@ namespace ResultsExplorer.Tests
     public void RemoteResultsDownloadWithProgressWhenApplied()
     {
       var model = new SdxModel(remote: true);
+      // reactions at a bar's end (Dead) and at a slab's node (Live) join those of the supports in their load case's extremes
+      model.Package.AddResults(new BarNodeResult(model.Bar2.Id, model.Dead.Id, LinearResultType.AnalyzedReactionForceZ, 6, -20),
+        new SurfaceNodeResult(model.Slab.Id, model.Live.Id, SurfaceResultType.AnalyzedReactionForceZ, new XYZ(6, 6, 3), -10));
       using (ExplorerHost host = Open(model))
       {
         GridTreeRow fz = Row(host, "Reaction forces", "Fz");
@@ -130,8 +133,15 @@ namespace ResultsExplorer.Tests
         var progress = (ToolStripProgressBar)host.Find<StatusStrip>("statusMain").Items["progressStatus"];
         Assert.Equal(2, progress.Maximum);
         Assert.Equal(2, progress.Value);
-        Assert.Equal("0.04", fz.Cells[5].Value);
+        Assert.Equal("-0.02", fz.Cells[5].Value);
         Assert.NotNull(ResultsAccess.CreateResultsAccess(model.Doc).GetResultsPackage(model.Package.GUID));
+
+        Choose(host, "cboLoadCase", "Live", () => Cells(Row(host, "Reaction forces", "Fz")).EndsWith("N/A ; N/A"));
+        // Fz stays checked
+        fz = Row(host, "Reaction forces", "Fz");
+        host.Find<Button>("btnOk").PerformClick();
+        Assert.True(host.Pump(() => (string)fz.Cells[4].Value == "0.1"));
+        Assert.Equal("-0.01", fz.Cells[5].Value);
       }
     }
 

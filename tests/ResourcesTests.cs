@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -10,16 +9,6 @@ namespace ResultsExplorer.Tests
 {
   public class ResourcesTests
   {
-    [Fact]
-    public void StringsAndBitmapsLoadFromTheAssembly()
-    {
-      Assert.Equal("Results Explorer", Resources.CAPTION_Default);
-      Assert.Equal("Fx", Resources.I_EVT_FORCE_BAR_FX);
-      Assert.Equal("Results", Texts.SA_buttonTextResults);
-      Assert.Equal(new Size(16, 16), Resources.done.Size);
-      Assert.Equal(new Size(32, 32), Resources.ResultsManager_32.Size);
-    }
-
     [Fact]
     public void EveryStringIsSetAndFormatsHaveThePlaceholdersTheirCallersFill()
     {

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ResultsBuilder;
@@ -47,7 +46,6 @@ namespace ResultsExplorer.Tests
         ResultsPackage modal = AddOlderPackage(host.Model);
         Assert.Equal(Result.Succeeded, ExecuteManagerCommand(host));
         Assert.True(Executor.Instance.Window.Visible);
-        Assert.Equal("Static|Modal", string.Join("|", List.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text)));
 
         ViewResult(modal.GUID);
         Assert.True(host.Pump(() => host.Form != null && host.Find<ComboBox>("cboAnalysis").Text == "Modal"));

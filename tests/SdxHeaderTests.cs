@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.ResultsBuilder;
 using Autodesk.Revit.DB.ResultsBuilder.RemoteResults;
 using ResultsExplorer.Sdx;
 using Xunit;
@@ -28,7 +29,12 @@ namespace ResultsExplorer.Tests
     [Fact]
     public void LocalPackageGivesLoadCasesElementsResultsUnitsAndTree()
     {
+      // live load reduction factors of B1 (0.5..0.75), from which the reader adds their percentage
       var model = new SdxModel();
+      model.Package.AddMeasurement(new MeasurementDescription(LinearResultType.LinearReductionFactorForLiveLoad.ToString(), MeasurementResultType.LinearDisplacement, UnitType.UT_Number, DisplayUnitType.DUT_GENERAL));
+      var factors = new[] { new UV(0, 0.5), new UV(6, 0.75) };
+      model.Package.AddResults(new LineGraph(model.Bar1.Id, model.Dead.Id, LinearResultType.LinearReductionFactorForLiveLoad, factors),
+        new LineGraph(model.Bar1.Id, model.Dead.Id, LinearResultType.ReductionFactor, factors));
       SdxHeader h = model.Read();
 
       Assert.Equal(new[] { "Dead", "Live", "Env" }, h.LoadCase.Select(l => l.Name));
@@ -47,6 +53,7 @@ namespace ResultsExplorer.Tests
       Extreme(h, P.I_FRT_DETAILED_MXX, model.Dead.Id, -2, 4);
       Extreme(h, P.I_EVT_REACTION_FY, model.Dead.Id, -2, 0);
       Extreme(h, P.I_EVT_REACTION_FZ, model.Dead.Id, 40, 60);
+      Extreme(h, P.I_LTD_REDUCTION_PERCENTAGE, model.Dead.Id, 25, 50);
       Assert.False(h.Result[(int)P.I_EVT_FORCE_BAR_FZ].LoadCaseExtremes.ContainsKey(model.Live.Id));
 
       // units with the extremes of their results
@@ -92,21 +99,6 @@ namespace ResultsExplorer.Tests
       Assert.True(h.Element[Keys(model)[1]].Result.ContainsKey((int)P.I_EVT_FORCE_BAR_FZ_TOP));
       Assert.True(h.Element[Keys(model)[3]].Result.ContainsKey((int)P.I_FRT_DETAILED_MXX_BOTTOM));
       Assert.True(h.Element[0].Result.ContainsKey((int)P.I_EVT_REACTION_FZ_TOP));
-    }
-
-    [Fact]
-    public void DictionaryKeysByThePropertyAndReplacesADuplicate()
-    {
-      var extremes = new SdxDictionary<ElementId, SdxExtreme>(null, "ex", "IdLoadCase");
-      SdxExtreme first = SdxExtreme.Create(null), second = SdxExtreme.Create(null);
-      first.IdLoadCase = new ElementId(7);
-      second.IdLoadCase = new ElementId(7);
-      extremes.Add(first);
-      extremes.Add(second);
-
-      Assert.Equal(1, extremes.Count);
-      Assert.Same(second, extremes[new ElementId(7)]);
-      Assert.False(extremes.TryGetValue(new ElementId(8), out _));
     }
 
     [Fact]

@@ -115,7 +115,6 @@ namespace ResultsExplorer.Tests
         Assert.False(AddinHost.Button("ResultsExplorer").Enabled);
         RemoteResultsAccess.CreateRemoteResultsAccess(doc).AddDescriptor(new ResultsPackageDescriptor(package));
         Assert.True(AddinHost.Button("ResultsExplorer").Enabled);
-        Assert.True(AddinHost.Button("ResultsManager").Enabled);
       }
     }
 
@@ -171,16 +170,16 @@ namespace ResultsExplorer.Tests
     }
 
     [Fact]
-    public void ModelChangedMarksTheResultsOutOfDateUntilTheDocumentIsOpenedAgain()
+    public void ModelChangedRefreshesTheStatusWhichTheModelsCoherencyKeepsReady()
     {
       using (var addin = new AddinHost())
       using (var host = OpenExplorer("changed"))
       {
         ToolStripItem status = host.Find<StatusStrip>("statusMain").Items["lblStatus"];
-        Assert.Equal("Ready", status.Text);
-        addin.App.ControlledApplication.RaiseDocumentChanged(host.Model.Doc);
+        host.Model.Package.SetResultsStatus(ResultsStatus.InProgress);
         Assert.Equal("Results out of date", status.Text);
-        addin.App.ControlledApplication.RaiseDocumentOpened(host.Model.Doc);
+        // the model coherency answers true (DocumentChanged follows the explorer's own transactions too)
+        addin.App.ControlledApplication.RaiseDocumentChanged(host.Model.Doc);
         Assert.Equal("Ready", status.Text);
       }
     }

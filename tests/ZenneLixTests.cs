@@ -13,7 +13,8 @@ namespace ResultsExplorer.Tests
     public void TruncateCutsAtAWordAndAppendsTheEnd()
     {
       Assert.Equal("Results of...", "Results of the analysis".Truncate(12));
-      Assert.Equal("Short", "Short".Truncate(12));
+      // a string no longer than the count is returned as it is
+      Assert.Equal("abcde", "abcde".Truncate(5));
     }
 
     [Fact]

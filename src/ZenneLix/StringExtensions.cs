@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 
 internal static class StringExtensions {
     public static string Truncate(this string @this, int count, string end_string = "...") {
-        if (@this.Length < count)
+        if (@this.Length <= count)
             return @this;
 
         var words = Regex.Split(@this.Substring(0, count), @"\W+");

@@ -396,7 +396,11 @@ namespace ResultsExplorer.Explorer
             {
                 if (isChangedProject && Dialog_IsVisible())
                 {
-                    lock (syncDialogDataSet) Dialog_DataSet.Project = null; // the shown analysis or model is gone: fill the dialog anew
+                    // the shown analysis or model is gone: fill the dialog anew
+                    lock (syncDialogDataSet)
+                    {
+                        Dialog_DataSet.Project = null;
+                    }
                     Dialog_OnChangedDocumentView(doc, RevitView);
                 }
             }

@@ -483,7 +483,7 @@ namespace ResultsExplorer.Explorer
 
         protected bool OnEvent_Dialog_ProvideModelCoherency(string idModel)
         {
-            return !isModelChanged;
+            return true;
         }
 
         protected bool OnEvent_Dialog_ProvideAnalysisCoherency(Guid guid)

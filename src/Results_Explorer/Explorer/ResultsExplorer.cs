@@ -238,8 +238,8 @@ namespace ResultsExplorer.Explorer
                             double min = 0;
                             double max = 0;
                             oResultsPackage.GetLineGraphsExtremes(idLoadCases, lineResultTypes, out min, out max);
-                            if (lineResultTypes[0] >= LinearResultType.Smax &&
-                                lineResultTypes[0] <= LinearResultType.ShearZ)
+                            if (lineResultTypes[0] >= LinearResultType.LinearResultTypeStrainX &&
+                                lineResultTypes[0] <= LinearResultType.LinearResultTypeStrainLTRA)
                             {
                                 min = min * 0.000001;
                                 max = max * 0.000001;
@@ -350,8 +350,8 @@ namespace ResultsExplorer.Explorer
                                         Double y = dot.Y * 0.3048;
                                         Double z = dot.Z * 0.3048;
                                         SdxPhysicalValue val = new SdxPhysicalValue();
-                                        if (lineResultTypes[0] >= LinearResultType.Smax &&
-                                            lineResultTypes[0] <= LinearResultType.ShearZ)
+                                        if (lineResultTypes[0] >= LinearResultType.LinearResultTypeStrainX &&
+                                            lineResultTypes[0] <= LinearResultType.LinearResultTypeStrainLTRA)
                                             val.Value = point.V * 0.000001;
                                         else
                                         {
@@ -861,8 +861,8 @@ namespace ResultsExplorer.Explorer
                                 double min = 0;
                                 double max = 0;
                                 oResultsPackage.GetSurfaceGraphsExtremes(idLoadCases, new List<SurfaceResultType>() { surfaceType }, out min, out max);
-                                if (surfaceType >= SurfaceResultType.SXX &&
-                                    surfaceType <= SurfaceResultType.TYY) 
+                                if (surfaceType >= SurfaceResultType.SurfaceResultTypeStrainX &&
+                                    surfaceType <= SurfaceResultType.SurfaceResultTypeStrainXY) 
                                 {
                                     min = min*0.000001; 
                                     max = max*0.000001;
@@ -916,8 +916,8 @@ namespace ResultsExplorer.Explorer
                                 {
                                     countPoints++;
                                     SdxPhysicalValue val = new SdxPhysicalValue();
-                                    if (surfaceType >= SurfaceResultType.SXX &&
-                                        surfaceType <= SurfaceResultType.TYY)
+                                    if (surfaceType >= SurfaceResultType.SurfaceResultTypeStrainX &&
+                                        surfaceType <= SurfaceResultType.SurfaceResultTypeStrainXY)
                                         val.Value = one.Values[i] * 0.000001;
                                     else
                                         val.Value = one.Values[i];

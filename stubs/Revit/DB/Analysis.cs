@@ -205,16 +205,13 @@ namespace Autodesk.Revit.DB.Analysis
   #region display styles
   public class Color
   {
-    public Color(byte red, byte green, byte blue) { Red = red; Green = green; Blue = blue; }
-    public byte Red { get; }
-    public byte Green { get; }
-    public byte Blue { get; }
+    public Color(byte red, byte green, byte blue) { }
   }
 
   public class AnalysisDisplayColorSettings
   {
-    public Color MinColor { get; set; } = new Color(0, 0, 255);
-    public Color MaxColor { get; set; } = new Color(255, 0, 0);
+    public Color MinColor { get; set; }
+    public Color MaxColor { get; set; }
   }
 
   public class AnalysisDisplayLegendSettings
@@ -247,40 +244,31 @@ namespace Autodesk.Revit.DB.Analysis
 
   public class AnalysisDisplayDeformedShapeSettings { }
 
-  /// <summary>A named display style of analysis results; its settings are kept as given.</summary>
+  /// <summary>A named display style of analysis results of a kind (coloured surface, diagram, vector, deformed shape).</summary>
   public class AnalysisDisplayStyle : Element
   {
-    private AnalysisDisplayColorSettings color;
-    private AnalysisDisplayLegendSettings legend;
-
-    private AnalysisDisplayStyle(string name, AnalysisDisplayColorSettings color, AnalysisDisplayLegendSettings legend)
-      : base(BuiltInCategory.OST_AnalysisDisplayStyle, name)
-    {
-      this.color = color;
-      this.legend = legend;
-    }
+    private AnalysisDisplayStyle(string name) : base(BuiltInCategory.OST_AnalysisDisplayStyle, name) { }
 
     public static AnalysisDisplayStyle CreateAnalysisDisplayStyle(Document document, string name, AnalysisDisplayColoredSurfaceSettings surfaceSettings, AnalysisDisplayColorSettings colorSettings, AnalysisDisplayLegendSettings legendSettings)
-      => Create(document, name, colorSettings, legendSettings, s => s.surface = surfaceSettings);
+      => Create(document, name, s => s.surface = surfaceSettings);
     public static AnalysisDisplayStyle CreateAnalysisDisplayStyle(Document document, string name, AnalysisDisplayDiagramSettings diagramSettings, AnalysisDisplayColorSettings colorSettings, AnalysisDisplayLegendSettings legendSettings)
-      => Create(document, name, colorSettings, legendSettings, s => s.diagram = diagramSettings);
+      => Create(document, name, s => s.diagram = diagramSettings);
     public static AnalysisDisplayStyle CreateAnalysisDisplayStyle(Document document, string name, AnalysisDisplayDeformedShapeSettings deformedShapeSettings, AnalysisDisplayColorSettings colorSettings, AnalysisDisplayLegendSettings legendSettings)
-      => Create(document, name, colorSettings, legendSettings, s => s.deformed = deformedShapeSettings);
+      => Create(document, name, s => s.deformed = deformedShapeSettings);
     public static AnalysisDisplayStyle CreateAnalysisDisplayStyle(Document document, string name, AnalysisDisplayVectorSettings vectorSettings, AnalysisDisplayColorSettings colorSettings, AnalysisDisplayLegendSettings legendSettings)
-      => Create(document, name, colorSettings, legendSettings, s => s.vector = vectorSettings);
+      => Create(document, name, s => s.vector = vectorSettings);
 
-    private static AnalysisDisplayStyle Create(Document document, string name, AnalysisDisplayColorSettings color, AnalysisDisplayLegendSettings legend, Action<AnalysisDisplayStyle> kind)
+    private static AnalysisDisplayStyle Create(Document document, string name, Action<AnalysisDisplayStyle> kind)
     {
       if (!document.IsModifiable)
         throw new InvalidOperationException("A display style is made inside a transaction.");
-      if (!IsNameUnique(document, name))
+      if (FindByName(document, name) != ElementId.InvalidElementId)
         throw new ArgumentException("A display style named " + name + " exists already.");
-      var style = new AnalysisDisplayStyle(name, color, legend);
+      var style = new AnalysisDisplayStyle(name);
       kind(style);
       return document.Add(style);
     }
 
-    public static bool IsNameUnique(Document document, string name) => FindByName(document, name) == ElementId.InvalidElementId;
     /// <summary>The id of the document's style of that name (InvalidElementId when there is none).</summary>
     public static ElementId FindByName(Document document, string name)
       => document.Elements.OfType<AnalysisDisplayStyle>().FirstOrDefault(s => s.Name == name)?.Id ?? ElementId.InvalidElementId;
@@ -295,7 +283,7 @@ namespace Autodesk.Revit.DB.Analysis
     public bool HasVectorSettings() => vector != null;
     public bool HasDeformedShapeSettings() => deformed != null;
 
-    public void SetLegendSettings(AnalysisDisplayLegendSettings settings) => legend = settings;
+    public void SetLegendSettings(AnalysisDisplayLegendSettings settings) { }
   }
   #endregion
 }

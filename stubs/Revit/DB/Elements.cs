@@ -69,7 +69,7 @@ namespace Autodesk.Revit.DB
     private readonly Dictionary<ElementId, bool> visibility = new Dictionary<ElementId, bool>();
     internal Category(BuiltInCategory category) { Id = new ElementId((int)category); }
     public ElementId Id { get; }
-    public bool get_Visible(View view) => !visibility.TryGetValue(view.Id, out bool v) || v;
+    internal bool get_Visible(View view) => !visibility.TryGetValue(view.Id, out bool v) || v;
     public void set_Visible(View view, bool visible) => visibility[view.Id] = visible;
   }
 

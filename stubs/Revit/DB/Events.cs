@@ -14,7 +14,6 @@ namespace Autodesk.Revit.DB.Events
 
   public class DocumentCreatedEventArgs : EventArgs
   {
-    internal DocumentCreatedEventArgs(Document document) { Document = document; }
     public Document Document { get; }
   }
 

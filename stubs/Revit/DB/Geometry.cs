@@ -109,7 +109,6 @@ namespace Autodesk.Revit.DB
       return new Line(start, end);
     }
 
-    public XYZ Direction => (end - start).Normalize();
     public override XYZ GetEndPoint(int index) => index == 0 ? start : index == 1 ? end : throw new ArgumentOutOfRangeException(nameof(index));
     public override double Length => start.DistanceTo(end);
     public override XYZ Evaluate(double parameter, bool normalized) => start + (end - start) * (normalized ? parameter : parameter / Length);
@@ -117,7 +116,7 @@ namespace Autodesk.Revit.DB
 
     public override IntersectionResult Project(XYZ point)
     {
-      double t = Math.Max(0, Math.Min(Length, (point - start).DotProduct(Direction)));
+      double t = Math.Max(0, Math.Min(Length, (point - start).DotProduct((end - start).Normalize())));
       return new IntersectionResult(Evaluate(t, false)) { Parameter = t };
     }
 

@@ -51,9 +51,9 @@ namespace Autodesk.Revit.DB.ResultsBuilder.RemoteResults
 
     /// <summary>
     /// Downloads the results of a remote package into the document: the package is stored (PackagesAdded is raised) and
-    /// returned. Progress (0..100) goes to <paramref name="progress"/> as the elements' results arrive.
+    /// returned.
     /// </summary>
-    public ResultsPackage CreateResultsPackage(ResultsPackageDescriptor descriptor, Action<int> progress = null)
+    public ResultsPackage CreateResultsPackage(ResultsPackageDescriptor descriptor)
     {
       ResultsPackage local = GetResultsPackage(descriptor.PackageGuid);
       if (local != null)
@@ -62,16 +62,8 @@ namespace Autodesk.Revit.DB.ResultsBuilder.RemoteResults
       local = new ResultsPackage(remote.GUID, remote.ModelName, remote.AnalysisName, remote.ResultsPackageType, remote.CreationTime) { AnalysisInfo = remote.AnalysisInfo };
       foreach (MeasurementDescription m in remote.Measurements)
         local.AddMeasurement(new MeasurementDescription(m.Name, m.ResultType, m.UnitType, m.DisplayUnitType, m.DependencyType));
-      List<ElementId> elements = remote.ElementIds.ToList();
-      using (ResultsProvidersEventsManager.Run(ResultsProviderOperationType.DownloadResultsPackage))
-      {
-        progress?.Invoke(0);
-        for (int i = 0; i < elements.Count; i++)
-        {
-          local.Results.AddRange(remote.Results.Where(r => r.ElementId == elements[i]));
-          progress?.Invoke(100 * (i + 1) / elements.Count);
-        }
-      }
+      foreach (ElementId element in remote.ElementIds)
+        local.Results.AddRange(remote.Results.Where(r => r.ElementId == element));
       AddPackage(local);
       return local;
     }
@@ -110,7 +102,7 @@ namespace Autodesk.Revit.DB.ResultsBuilder.RemoteResults
     public ResultsProviderMessage Message { get; }
   }
 
-  public enum ResultsProviderOperationType { DownloadResultsPackage, ModifyResultsPackageContent }
+  public enum ResultsProviderOperationType { ModifyResultsPackageContent }
 
   /// <summary>Events of the remote results providers (the stand-in's providers raise none) and the count of operations running.</summary>
   public static class ResultsProvidersEventsManager

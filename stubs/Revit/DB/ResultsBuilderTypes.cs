@@ -1,6 +1,8 @@
 // Stand-in for part of the Revit API (Autodesk.Revit.DB.ResultsBuilder): the enumerations of result kinds and package types.
 // LinearResultType and SurfaceResultType: each name the add-in keys its tables with has a value of its own, so ToString()
 // gives back that name; None and ...Null are 0, bar stresses Smax..ShearZ are 1015..1023, surface stresses SXX..TYY are 20..24.
+// The add-in's range checks of stresses, LinearResultTypeStrainX..LinearResultTypeStrainLTRA and
+// SurfaceResultTypeStrainX..SurfaceResultTypeStrainXY, share the values of those ranges' ends (ToString gives the stress names).
 // The displacement of a bar's or surface's points along the global axes, from which a deformation is drawn, is named three
 // ways by the add-in's files (DisplacementXGlobal, LinearResultTypeDisplacementX / SurfaceResultTypeDisplacementX,
 // PlateDisplacementLocUx / DeformationX); such names share a value (none is a key of the add-in's tables).
@@ -32,18 +34,19 @@ namespace Autodesk.Revit.DB.ResultsBuilder
     LinearReaction, LoadValueLinear, ConcentratedValueLinear, LinearReductionFactorForLiveLoad, ReductionFactor,
     LinearTimeDependentBar, ConcentratedTimeDependentBar, LinearTimeDependentReaction, LinearTimeDependentReductionFactor,
     LineLoadForceZ, PointLoadForceZ,
-    LinearResultTypeStrainX, LinearResultTypeStrainLTRA, LinearResultTypeReductionTensile, LinearResultTypeInternalMomentT12D,
+    LinearResultTypeReductionTensile, LinearResultTypeInternalMomentT12D,
     PlateInternalForceLocNx, PlateInternalForceLocNy, PlateInternalForceLocNxy, PlateInternalForceLocMx, PlateInternalForceLocMy, PlateInternalForceLocMxy,
     PlateMaximumShearStressXz, PlateMaximumShearStressYz,
     PlateVmMax, PlateVmMaxY, PlateVmMaxZ, PlateVmMin, PlateVmMinY, PlateVmMinZ, PlateVmMisesType3AlongX,
-    Smax = 1015, Smin, SmaxMy, SmaxMz, SminMy, SminMz, S, SheatY, ShearZ
+    Smax = 1015, Smin, SmaxMy, SmaxMz, SminMy, SminMz, S, SheatY, ShearZ,
+    LinearResultTypeStrainX = Smax, LinearResultTypeStrainLTRA = ShearZ
   }
 
   public enum SurfaceResultType
   {
     None = 0, SurfaceResultTypeNull = 0,
     NXX = 1, NYY, NXY, QXX, QYY, MXX, MYY, MXY, Ux, Uy, Uz, Rx, Ry, Rz, AxxTop, AxxBottom, AyyTop, AyyBottom, ReactionKz,
-    SXX = 20, SYY, SXY, TXX, TYY,
+    SXX = 20, SYY, SXY, TXX, TYY, SurfaceResultTypeStrainX = SXX, SurfaceResultTypeStrainXY = TYY,
     ReactionFX = 30, ReactionFY, ReactionFZ, ReactionMX, ReactionMY, ReactionMZ,
     ReactionForceX, ReactionForceY, ReactionForceZ, ReactionMomentX, ReactionMomentY, ReactionMomentZ, ReactionDisplacement,
     AnalyzedReactionForceX, AnalyzedReactionForceY, AnalyzedReactionForceZ, AnalyzedReactionMomentX, AnalyzedReactionMomentY, AnalyzedReactionMomentZ,
@@ -55,7 +58,7 @@ namespace Autodesk.Revit.DB.ResultsBuilder
     LinearTimeDependentSurface, ConcentratedTimeDependentSurface, ConcentratedTimeDependentReaction,
     AppliedLoadSurfFx, AppliedLoadSurfFy, AppliedLoadSurfFz, AppliedLoadMembraneFx, AppliedLoadMembraneFy, AppliedLoadMembraneFz,
     TemperatureDifferenceDt, VonMises,
-    SurfaceResultTypeStrainX, SurfaceResultTypeStrainXY, SurfaceResultTypeInternalForceNXXYY, SurfaceResultTypeTextCrackWidth,
+    SurfaceResultTypeInternalForceNXXYY, SurfaceResultTypeTextCrackWidth,
     PlateDisplacementNodeUx, PlateDisplacementNodeUy, PlateDisplacementNodeUz,
     PlateInternalForceNx, PlateInternalForceNy, PlateInternalForceNxy, PlateInternalForceMx, PlateInternalForceMy, PlateInternalForceMxy,
     PlateInternalForceVx, PlateInternalForceVy,

@@ -13,8 +13,6 @@ namespace Autodesk.Revit.UI
     string GetName();
   }
 
-  public enum ExternalEventRequest { Accepted, Pending, Denied }
-
   public class ExternalEvent : IDisposable
   {
     private static readonly object sync = new object();
@@ -29,16 +27,12 @@ namespace Autodesk.Revit.UI
     public bool IsPending { get { lock (sync) return pending.Contains(this); } }
 
     /// <summary>Asks for the handler to run when the application is idle; a request already waiting stays one request.</summary>
-    public ExternalEventRequest Raise()
+    public void Raise()
     {
       lock (sync)
       {
-        if (disposed)
-          return ExternalEventRequest.Denied;
-        if (pending.Contains(this))
-          return ExternalEventRequest.Pending;
-        pending.Add(this);
-        return ExternalEventRequest.Accepted;
+        if (!disposed && !pending.Contains(this))
+          pending.Add(this);
       }
     }
 

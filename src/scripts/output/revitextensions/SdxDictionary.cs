@@ -63,11 +63,6 @@ namespace ResultsExplorer.Sdx
       {
         return items[key];
       }
-
-      set
-      {
-        items[key] = value;
-      }
     }
 
     /// <summary>
