@@ -283,6 +283,7 @@ namespace Autodesk.Revit.DB.Analysis
     public bool HasVectorSettings() => vector != null;
     public bool HasDeformedShapeSettings() => deformed != null;
 
+    // the legend is drawn by Revit, which the stand-in is not: nothing reads its settings
     public void SetLegendSettings(AnalysisDisplayLegendSettings settings) { }
   }
   #endregion
