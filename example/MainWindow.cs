@@ -128,7 +128,7 @@ namespace Example
       {
         AnalysisResultSchema r = sfm.GetResultSchema(i);
         s.Append("Schema " + i + ": " + r.Name + " - " + r.Description + "; units " + string.Join(", ", r.GetUnitNames().Zip(r.GetUnitMultipliers(), (n, m) => n + " x" + F(m)))
-          + " (current " + r.CurrentUnits + "); style " + (doc.GetElement(r.AnalysisDisplayStyleId)?.Name ?? "none") + "\r\n");
+          + " (current " + r.CurrentUnits + "); style " + (doc.GetElement(r.AnalysisDisplayStyleId)?.Name ?? "none") + "; scale " + F(r.Scale) + "\r\n");
       }
       foreach (SpatialFieldPrimitive p in sfm.Primitives)
       {

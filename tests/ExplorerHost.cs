@@ -65,9 +65,6 @@ namespace ResultsExplorer.Tests
 
     public void Dispose()
     {
-      // a test that fails half-way can leave a grid cell in edit mode; the user's Close button ends it, Form.Close does not
-      foreach (DataGridView grid in Form == null ? Enumerable.Empty<DataGridView>() : All(Form).OfType<DataGridView>())
-        grid.EndEdit();
       Form?.Close();
       Pump(() => !ResultsExplorerClass.IsCreated(), 3000);
       Form?.Dispose();

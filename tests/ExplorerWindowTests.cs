@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ResultsBuilder;
@@ -227,6 +228,40 @@ namespace ResultsExplorer.Tests
         Assert.Equal("daN", ((DialogGridTreeResult)Row(host, "Forces", "Fz").GetDataObject()).Unit);
         grid.EndEdit();
       }
+    }
+
+    [Fact]
+    public void ClosingTheWindowFromCodeWhileAUnitIsEditedClosesItAndTheExplorerOpensAgain()
+    {
+      var model = new SdxModel();
+      using (ExplorerHost host = Open(model))
+      {
+        Row(host, "Bar results", "Forces").Expand();
+        var grid = host.Find<GridTreeView>("gridTreeView");
+        if (host.Find<Button>("btnNarrowMode").Text == ">")
+          Toggle(host, "<");
+        grid.CurrentCell = Row(host, "Forces", "Fz").Cells[2];
+        var list = (ComboBox)grid.EditingControl;
+        list.SelectedIndex = list.Items.IndexOf("daN");
+
+        // as the explorer does when the last document closes: no Close button takes the focus and ends the edit first
+        var thrown = new List<Exception>();
+        ThreadExceptionEventHandler caught = (sender, e) => thrown.Add(e.Exception);
+        Application.ThreadException += caught;
+        try
+        {
+          host.Form.Close();
+          Assert.True(host.Pump(() => !ResultsExplorerClass.IsCreated()));
+        }
+        finally
+        {
+          Application.ThreadException -= caught;
+        }
+        Assert.Empty(thrown);
+        Assert.Null(host.Form);
+      }
+      using (ExplorerHost host = Open(model))
+        Assert.True(host.Form.Visible);
     }
 
     [Fact]

@@ -84,6 +84,7 @@ namespace ResultsExplorer.GridTree
 
         protected override void Dispose(bool disposing)
         {
+            EndEdit();
             base.Dispose(Disposing);
             HideAllRows();
         }
