@@ -226,7 +226,6 @@ namespace ResultsExplorer.Tests
         list.SelectedIndex = list.Items.IndexOf("daN");
         Assert.Equal("Fz ; Results Explorer - Diagram ; daN ; 1 ; 0.7 ; -0.5", Cells(Row(host, "Forces", "Fz")));
         Assert.Equal("daN", ((DialogGridTreeResult)Row(host, "Forces", "Fz").GetDataObject()).Unit);
-        grid.EndEdit();
       }
     }
 
