@@ -42,7 +42,7 @@ namespace ResultsExplorer.Tests
     }
 
     [Fact]
-    public void LinesIntersectInThePlaneAndInSpace()
+    public void LinesAndPlanesIntersect()
     {
       double[] pt;
       Assert.True(REXGeometry.IsIntersectionLine2D(new double[] { 0, 0, 0 }, new double[] { 4, 4, 0 }, new double[] { 0, 4, 0 }, new double[] { 4, 0, 0 }, true, out pt));
@@ -61,6 +61,20 @@ namespace ResultsExplorer.Tests
       REXxyz p;
       Assert.True(REXGeometry.IsIntersectionLine3D(new REXxyz(0, 0, 0), new REXxyz(2, 2, 2), new REXxyz(0, 2, 0), new REXxyz(2, 0, 2), true, out p));
       Near(new double[] { 1, 1, 1 }, p.getDblArray());
+
+      // two vertical planes across the axes meet in a vertical line, here through (3, 4, 0)
+      double[] point, vector;
+      Assert.True(REXGeometry.IntersectionFaceAndFaceLine(new double[] { 0.6, 0.8, 0 }, new double[] { 3, 4, 0 }, new double[] { 0.8, -0.6, 0 }, new double[] { 0, 0, 5 }, out point, out vector));
+      Near(new double[] { 3, 4, 0 }, point);
+      Near(new double[] { 0, 0, -1 }, vector);
+    }
+
+    [Fact]
+    public void ParallelVectorsMakeNoAngleAndOppositeOnesAHalfTurn()
+    {
+      // the cosine of (1, 1, 1) with itself rounds above 1
+      Assert.Equal(0, REXGeometry.AngleBetween(new double[] { 1, 1, 1 }, new double[] { 1, 1, 1 }), 9);
+      Assert.Equal(System.Math.PI, REXGeometry.AngleBetween(new double[] { 1, 1, 1 }, new double[] { -1, -1, -1 }), 9);
     }
 
     [Fact]

@@ -103,7 +103,7 @@ namespace REX.Common.Geometry
             double dProduct = 1;
             if (length1*length2 > 0.0)
             {
-                dProduct = DotProduct(vector1, vector2) / (length1 * length2);
+                dProduct = Math.Max(-1, Math.Min(1, DotProduct(vector1, vector2) / (length1 * length2)));
             }
 
             return Math.Acos(dProduct);
@@ -1513,8 +1513,9 @@ namespace REX.Common.Geometry
             double nx1 = normalPlane1.X(); double ny1 = normalPlane1.Y(); double nz1 = normalPlane1.Z(); double D1 = GetD(originPlane1, normalPlane1);
             double nx2 = normalPlane2.X(); double ny2 = normalPlane2.Y(); double nz2 = normalPlane2.Z(); double D2 = GetD(originPlane2, normalPlane2);
 
+            // a point where the line crosses a plane x = 0, y = 0 or z = 0: one it runs across (a unit vector has a part above 0.5)
             double x = 0, y = 0, z = 0;
-            if (Math.Abs(normalPlane1.X()) < 0.999 && Math.Abs(normalPlane2.X()) < 0.999)
+            if (Math.Abs(vector.X()) > 0.5)
             {
                 x = 0;
                 if (!SolveEquationSystem(ny1, nz1, -D1, ny2, nz2, -D2, out y, out z))
@@ -1522,7 +1523,7 @@ namespace REX.Common.Geometry
                     return false;
                 }
             }
-            else if (Math.Abs(normalPlane1.Y()) < 0.999 && Math.Abs(normalPlane2.Y()) < 0.999)
+            else if (Math.Abs(vector.Y()) > 0.5)
             {
                 y = 0;
                 if (!SolveEquationSystem(nx1, nz1, -D1, nx2, nz2, -D2, out x, out z))
@@ -1530,7 +1531,7 @@ namespace REX.Common.Geometry
                     return false;
                 }
             }
-            else if (Math.Abs(normalPlane1.Z()) < 0.999 && Math.Abs(normalPlane2.Z()) < 0.999)
+            else if (Math.Abs(vector.Z()) > 0.5)
             {
                 z = 0;
                 if (!SolveEquationSystem(nx1, ny1, -D1, nx2, ny2, -D2, out x, out y))
