@@ -29,6 +29,21 @@ namespace ResultsExplorer.Tests
     }
 
     [Fact]
+    public void SpanOfAnLShapedFloorIsTakenWhereItIsWidest()
+    {
+      // 20 ft along X where it is 8 ft deep, 8 ft along X above
+      var doc = new Document(@"C:\models\span.rvt");
+      AnalyticalModel floor = doc.AddSurface(BuiltInCategory.OST_Floors, "L",
+        new[] { new XYZ(0, 0, 0), new XYZ(20, 0, 0), new XYZ(20, 8, 0), new XYZ(8, 8, 0), new XYZ(8, 20, 0), new XYZ(0, 20, 0) });
+      var face = (Face)RevitHelpers.GetGeometryObject(floor, true);
+
+      // a quarter of the widest span (20) from a point of the part that wide
+      Assert.True(RevitHelpers.GetSpanDirection(face, floor.GetLocalCoordinateSystem().BasisX, 10, out XYZ point, out double length));
+      Assert.Equal(5, length, 9);
+      Assert.InRange(point.Y, 0, 8);
+    }
+
+    [Fact]
     public void UnitLabelsFollowTheDocumentsDisplayUnits()
     {
       var model = new SdxModel();

@@ -338,7 +338,8 @@ internal static class RevitHelpers
         {
             var eleid = (blem as BoundaryConditions).HostElement.Id;
             if (eleid.IntegerValue == -1) continue;
-            ids.Add(eleid.IntegerValue);
+            if (!ids.Contains(eleid.IntegerValue))
+                ids.Add(eleid.IntegerValue);
         }
 
         return ids.Count > 0;
@@ -422,7 +423,7 @@ internal static class RevitHelpers
                             var rez = curve.Intersect(segment, out array);
                             if (rez == SetComparisonResult.Disjoint)
                             {
-                                finish = true;
+                                continue;
                             }
                             else if (rez == SetComparisonResult.Overlap)
                             {
@@ -1099,7 +1100,7 @@ internal static class RevitHelpers
                 unitCache.TryGetValue(unitType, out units);
             }
 
-            return units.IsNullOrEmpty();
+            return !units.IsNullOrEmpty();
         }
 
         private static Dictionary<UnitType, Dictionary<DisplayUnitType, double>> GetDocumentUnits(Document doc)
