@@ -11,14 +11,15 @@ namespace ResultsExplorer.Addin
     [Autodesk.Revit.Attributes.Regeneration(Autodesk.Revit.Attributes.RegenerationOption.Manual)]
     public class ResultsManagerCommand : IExternalCommand
     {
-        private Guid selectedResultsItemGuid = ResultsCmd.NotSelectedResultsItemGuid;
+        private static Guid selectedResultsItemGuid = ResultsCmd.NotSelectedResultsItemGuid;
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             return InterExecute(commandData, ref message, elements);
         }
         
-        private Assembly CurrentDomain_AssemblyResolve(object sender, ResolveEventArgs args)
+        private static Assembly CurrentDomain_AssemblyResolve(object sender, ResolveEventArgs args)
         {
             return null;
         }
@@ -48,11 +49,13 @@ namespace ResultsExplorer.Addin
                     try
                     {
                         string msg = "";
-                        ResultsExplorerClass.Create().Run(Executor.Instance.Document, Executor.Instance.Document.ActiveView, selectedResultsItemGuid, ref msg);
+                        if (ResultsExplorerClass.Create().Run(Executor.Instance.Document, Executor.Instance.Document.ActiveView, selectedResultsItemGuid, ref msg) != Result.Succeeded)
+                            new TaskDialog(Properties.Resources.String_CaptionError) { MainInstruction = msg }.Show();
                         ResultsExplorerClass.Instance.ResultsManager_AddSelectedResultsHandler();
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        new TaskDialog(Properties.Resources.String_CaptionError) { MainInstruction = ex.Message }.Show();
                     }
                 }
                 if (ResultsExplorerClass.IsCreated())
@@ -64,7 +67,7 @@ namespace ResultsExplorer.Addin
             return result;
         }
 
-        private void Command_SelectedResults(object sender, SelectedResultsEventArgs e) 
+        private static void Command_SelectedResults(object sender, SelectedResultsEventArgs e) 
         {
             selectedResultsItemGuid = e.SelectedResultsGuid;
         }
