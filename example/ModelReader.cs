@@ -81,7 +81,7 @@ namespace Example
             case "result":
               if (package == null)
                 throw new FormatException("result before any package");
-              MeasurementDescription measure = t.Length < 5 ? null : package.Measurements.FirstOrDefault(m => m.Name == ResultName(t[3], m.ResultType))
+              MeasurementDescription measure = (t.Length < 5 ? null : package.Measurements.FirstOrDefault(m => m.Name == ResultName(t[3], m.ResultType)))
                 ?? throw new FormatException("expected: result ELEMENT LOAD NAME values..., NAME declared by a measure line of the package");
               Element load = Find(loads, t[2]);
               bool envelope = (load as LoadCombination)?.Type == LoadCombinationType.Envelope;
