@@ -3,6 +3,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ResultsBuilder;
 using Autodesk.Revit.DB.ResultsBuilder.RemoteResults;
+using Autodesk.Revit.DB.Structure;
 using ResultsExplorer.Sdx;
 using Xunit;
 using P = ResultsExplorer.Sdx.SdxData.EPhysical;
@@ -64,6 +65,41 @@ namespace ResultsExplorer.Tests
       Assert.Equal(new[] { -2d, 60 }, new[] { reaction.MinValue, reaction.MaxValue });
 
       Assert.Equal(Tree, Describe(h));
+    }
+
+    [Fact]
+    public void SurfaceResultsOfOtherNamesAndSingleResultsGiveTheirOwnExtremes()
+    {
+      // a result of another name, all positive, and a single (not load dependent) Myy of the slab
+      var model = new SdxModel();
+      model.Package.AddMeasurement(new MeasurementDescription("Pressure", MeasurementResultType.SurfaceDisplacement, UnitType.UT_Stress, DisplayUnitType.DUT_KILOPASCALS));
+      model.Package.AddMeasurement(new MeasurementDescription("MYY", MeasurementResultType.SurfaceDisplacement, UnitType.UT_LinearMoment, DisplayUnitType.DUT_KILONEWTON_METERS_PER_METER, MeasurementDependencyType.SingleResult));
+      var points = new[] { new XYZ(0, 0, 3), new XYZ(6, 0, 3), new XYZ(6, 6, 3) };
+      model.Package.AddResults(new SurfaceGraph(model.Slab.Id, model.Dead.Id, "Pressure", points, new double[] { 2, 3, 5 }),
+        new SurfaceGraph(model.Slab.Id, null, SurfaceResultType.MYY, points, new double[] { -1, 2, 6 }));
+      SdxHeader h = model.Read();
+
+      Extreme(h, P.I_RES_OTHER_SURF, model.Dead.Id, 2, 5);
+      Extreme(h, P.I_FRT_DETAILED_MYY, new ElementId(-1), -1, 6);
+    }
+
+    [Fact]
+    public void FoundationWithoutAnalyticalModelAndReactionOfOtherNameKeepTheSupportsResults()
+    {
+      // a foundation slab whose analytical model is gone holds results; S1 has a reaction of another name besides its forces
+      var model = new SdxModel();
+      AnalyticalModel footing = model.Doc.AddSurface(BuiltInCategory.OST_StructuralFoundation, "F1", new[] { new XYZ(0, 0, 0), new XYZ(20, 0, 0), new XYZ(20, 20, 0) });
+      ElementId foundation = footing.GetElementId();
+      model.Doc.Delete(footing.Id);
+      model.Package.AddMeasurement(new MeasurementDescription("Spring", MeasurementResultType.Reaction, UnitType.UT_Force, DisplayUnitType.DUT_KILONEWTONS));
+      model.Package.AddResults(new SurfaceGraph(foundation, model.Dead.Id, SurfaceResultType.MXX, new[] { new XYZ(0, 0, 0), new XYZ(6, 0, 0), new XYZ(6, 6, 0) }, new double[] { 1, 2, 3 }),
+        new NodeResult(model.Support1.Id, model.Dead.Id, "Spring", new XYZ(0, 0, 7)));
+      SdxHeader h = model.Read();
+
+      Assert.True(h.Element[foundation.IntegerValue].Result.ContainsKey((int)P.I_FRT_DETAILED_MXX));
+      Assert.True(h.Element[0].Result.ContainsKey((int)P.I_EVT_REACTION_FZ));
+      h.SetDataForEnvelopes(model.Package, model.Doc);
+      Assert.True(h.Element[foundation.IntegerValue].Result.ContainsKey((int)P.I_FRT_DETAILED_MXX_TOP));
     }
 
     [Fact]

@@ -15,6 +15,7 @@ namespace ResultsExplorer.Tests
   {
     public readonly Document Doc;
     public readonly AnalyticalModel Bar1, Bar2, Slab;
+    public readonly BoundaryConditions Support1, Support2;
     public readonly LoadCase Dead, Live;
     public readonly LoadCombination Envelope;
     public readonly ResultsPackage Package;
@@ -25,7 +26,8 @@ namespace ResultsExplorer.Tests
       Bar1 = Doc.AddBar(StructuralType.Beam, "B1", new XYZ(0, 0, 10), new XYZ(20, 0, 10));
       Bar2 = Doc.AddBar(StructuralType.Beam, "B2", new XYZ(20, 0, 10), new XYZ(20, 20, 10));
       Slab = Doc.AddSurface(BuiltInCategory.OST_Floors, "S1", new[] { new XYZ(0, 0, 10), new XYZ(20, 0, 10), new XYZ(20, 20, 10), new XYZ(0, 20, 10) });
-      BoundaryConditions support1 = Doc.AddSupport(Bar1, new XYZ(0, 0, 10)), support2 = Doc.AddSupport(Bar2, new XYZ(20, 20, 10));
+      Support1 = Doc.AddSupport(Bar1, new XYZ(0, 0, 10));
+      Support2 = Doc.AddSupport(Bar2, new XYZ(20, 20, 10));
       Dead = Doc.AddLoadCase("Dead");
       Live = Doc.AddLoadCase("Live");
       Envelope = Doc.AddLoadCombination("Env", LoadCombinationType.Envelope);
@@ -42,9 +44,9 @@ namespace ResultsExplorer.Tests
         new LineGraphEnvelope(Bar1.Id, Envelope.Id, LinearResultType.Fz, new[] { new UV(0, 30) }, new[] { new UV(0, -25) }),
         new SurfaceGraph(Slab.Id, Dead.Id, SurfaceResultType.MXX, points, new double[] { -2, 1, 4 }),
         new SurfaceGraph(Slab.Id, Live.Id, SurfaceResultType.MXX, points, new double[] { -9, 0, 9 }),
-        new NodeResult(support1.Id, Dead.Id, NodeResultType.ReactionForce, new XYZ(0, 0, 40)),
-        new NodeResult(support2.Id, Dead.Id, NodeResultType.ReactionForce, new XYZ(1, -2, 60)),
-        new NodeResult(support1.Id, Live.Id, NodeResultType.ReactionForce, new XYZ(5, 0, 100)));
+        new NodeResult(Support1.Id, Dead.Id, NodeResultType.ReactionForce, new XYZ(0, 0, 40)),
+        new NodeResult(Support2.Id, Dead.Id, NodeResultType.ReactionForce, new XYZ(1, -2, 60)),
+        new NodeResult(Support1.Id, Live.Id, NodeResultType.ReactionForce, new XYZ(5, 0, 100)));
 
       if (remote)
         RemoteResultsAccess.CreateRemoteResultsAccess(Doc).AddDescriptor(new ResultsPackageDescriptor(Package));

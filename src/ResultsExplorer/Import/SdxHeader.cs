@@ -228,7 +228,7 @@ namespace ResultsExplorer.Sdx
               {
                 ElementId idAnal = elem.GetAnalyticalModelId();
                 Element elemAnal = revitDoc.GetElement(idAnal);
-                BuiltInCategory builtInCat2 = (BuiltInCategory)(elemAnal.Category.Id.IntegerValue);
+                BuiltInCategory? builtInCat2 = (BuiltInCategory?)(elemAnal?.Category.Id.IntegerValue);
                 if (builtInCat2 != BuiltInCategory.OST_WallFoundationAnalytical)
                   continue;
               }
@@ -386,7 +386,7 @@ namespace ResultsExplorer.Sdx
           {
             ElementId analId = elem.GetAnalyticalModelId();
             Element analElem = revitDoc.GetElement(analId);
-            BuiltInCategory analBuiltInCat = (BuiltInCategory)(analElem.Category.Id.IntegerValue);
+            BuiltInCategory? analBuiltInCat = (BuiltInCategory?)(analElem?.Category.Id.IntegerValue);
             if (analBuiltInCat == BuiltInCategory.OST_IsolatedFoundationAnalytical)
               continue;
           }

@@ -92,7 +92,7 @@ namespace ResultsExplorer.Sdx
                         case MeasurementResultType.Surface:
                         case MeasurementResultType.SurfaceGraph:
                             if (m.DependencyType == MeasurementDependencyType.SingleResult)
-                                GetMinMaxValuesSurfaces(SurfaceResultType.VonMises, package, null, out min, out max);
+                                GetMinMaxValuesSurfaces(SdxData.PhysicalToSurfaceResult[info.Physical], package, null, out min, out max);
                             else
                             {
                                 package.GetSurfaceGraphsExtremes(new List<ElementId> { LoadCase[0].Id }, new List<SurfaceResultType>

@@ -328,7 +328,7 @@ namespace ResultsExplorer.Sdx
                     // create ModelItem : only one
                     BoundaryConditions topo = element as Autodesk.Revit.DB.Structure.BoundaryConditions;
 
-                    SdxModelItem modelItem = SdxModelItem.Create( this );
+                    SdxModelItem modelItem = Element.Keys.Contains( 0 ) ? Element[0] : SdxModelItem.Create( this );
                     modelItem.IdRevit = 0;
                     modelItem.Lcs = SdxLcs.Global( modelItem );
 
@@ -434,7 +434,7 @@ namespace ResultsExplorer.Sdx
                 else if( elementCat == BuiltInCategory.OST_StructuralFoundation )
                 {
                     // create ModelItem
-                    SdxModelItem modelItem = SdxModelItem.Create( this );
+                    SdxModelItem modelItem = Element.Keys.Contains( 0 ) ? Element[0] : SdxModelItem.Create( this );
                     modelItem.IdRevit = 0;
                     modelItem.Lcs = SdxLcs.Global( modelItem );
 

@@ -125,8 +125,8 @@ namespace ResultsExplorer.Sdx
         public void GetMinMaxValuesSurfaces(string resultName, ResultsPackage package,
             ElementId idRevitCase, out double minVal, out double maxVal)
         {
-            minVal = 0;
-            maxVal = 0;
+            minVal = double.MaxValue;
+            maxVal = double.MinValue;
 
             IList<SurfaceGraph> surfaceGraphs = package.GetSurfaceGraphs(package.ElementIds, new List<ElementId> { idRevitCase }, new List<string> { resultName }, new SurfaceGraphParameters(UnitsSystem.Alternate));
 
@@ -285,6 +285,11 @@ namespace ResultsExplorer.Sdx
             maxVal = double.MinValue;
 
             IList<SurfaceGraphEnvelope> surfaceGraphEnvelopes = package.GetSurfaceGraphsEnvelopes(package.ElementIds, new List<ElementId> { idRevitCase }, new List<SurfaceResultType> { resType });
+            if (surfaceGraphEnvelopes.Count == 0)
+            {
+                minVal = 0;
+                maxVal = 0;
+            }
             double maxValue = 0;
             double minValue = 0;
             foreach (SurfaceGraphEnvelope graph in surfaceGraphEnvelopes)
@@ -432,6 +437,10 @@ namespace ResultsExplorer.Sdx
             double maxZ = double.MinValue;
 
             IList<NodeResultEnvelope> envelope = package.GetNodeResultsEnvelope(package.ElementIds, new List<ElementId> { idCase }, resType);
+            if (envelope.Count == 0)
+            {
+                minX = maxX = minY = maxY = minZ = maxZ = 0;
+            }
 
             foreach (NodeResultEnvelope env in envelope)
             {

@@ -41,7 +41,7 @@ namespace ResultsExplorer.Sdx
                 {
                     ElementId idanal = elementRevit.GetAnalyticalModelId();
                     Element elem = revitDoc.GetElement(idanal);
-                    var analcat = (BuiltInCategory)elem.Category.Id.IntegerValue;
+                    var analcat = (BuiltInCategory?)elem?.Category.Id.IntegerValue;
                     if (analcat == BuiltInCategory.OST_IsolatedFoundationAnalytical) continue;
                 }
                 SdxModelItem modelItem = SdxModelItem.Create(this);
