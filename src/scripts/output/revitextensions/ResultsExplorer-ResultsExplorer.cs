@@ -1213,7 +1213,7 @@ namespace ResultsExplorer.Sdx
         }
         else
         {
-          if ((MessageFilter & EMessageFilter.None) == 0)
+          if (MessageFilter == EMessageFilter.None)
           {
             return false;
           }
