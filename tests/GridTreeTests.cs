@@ -127,6 +127,11 @@ namespace ResultsExplorer.Tests
         Assert.Equal("Reactions,Fx,Fy,Bars,Mx", Shown(grid));
         Assert.True(bars.IsExpanded && reactions.IsExpanded);
         Assert.False(Row(grid, "Bars").Expand());
+
+        // disposing the grid releases its window and takes it off the form
+        grid.Dispose();
+        Assert.False(grid.IsHandleCreated);
+        Assert.DoesNotContain(grid, form.Controls.Cast<Control>());
       }
     }
 

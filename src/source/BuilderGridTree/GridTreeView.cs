@@ -85,7 +85,7 @@ namespace ResultsExplorer.GridTree
         protected override void Dispose(bool disposing)
         {
             EndEdit();
-            base.Dispose(Disposing);
+            base.Dispose(disposing);
             HideAllRows();
         }
 
