@@ -28,6 +28,7 @@ namespace ResultsExplorer.Tests
         // indices skip the separator
         combo.SelectedIndex = 1;
         Assert.Equal("Analysis 2", ((ComboBox)combo).SelectedItem);
+        Assert.Equal("Analysis 2", combo.SelectedItem);
         Assert.Equal(1, combo.SelectedIndex);
 
         // a long item is shortened; its tooltip keeps the whole text
@@ -37,7 +38,15 @@ namespace ResultsExplorer.Tests
         combo.SelectedIndex = 2;
         Assert.Equal("2: " + longName, combo.ToolTipInfo.GetToolTip(combo));
 
+        // and past a second separator
+        combo.AddSeparator();
+        combo.AddItem("Analysis 3");
+        combo.SelectedIndex = 3;
+        Assert.Equal("Analysis 3", combo.SelectedItem);
+        Assert.Equal(3, combo.SelectedIndex);
+
         combo.Clear();
+        Assert.Null(combo.SelectedItem);
         combo.AddItem("Model");
         combo.SelectedIndex = 0;
         Assert.Equal("Model", ((ComboBox)combo).SelectedItem);

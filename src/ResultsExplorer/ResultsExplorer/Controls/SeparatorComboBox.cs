@@ -98,7 +98,7 @@ namespace ResultsExplorer.Controls
 				{
 			        foreach (int i in separatorList)
 			        {
-			            if (i <= value) ++offset;
+			            if (i <= value + offset) ++offset;
 			        }
 				}
 				
@@ -110,9 +110,9 @@ namespace ResultsExplorer.Controls
 		{
 			get
 			{
-				if (Items != null && this.Items.Count > this.SelectedIndex)
+				if (Items != null && base.SelectedIndex >= 0 && this.Items.Count > base.SelectedIndex)
 				{
-					return Items[SelectedIndex];
+					return Items[base.SelectedIndex];
 				}
 				
 				return null;
@@ -152,7 +152,7 @@ namespace ResultsExplorer.Controls
 				var ellipses = TextRenderer.MeasureText(ShortenerString, this.Font).Width;
 				
 				var percent = (desired - ellipses) / (double) size.Width;
-				var length = (int) (item.Length * (1 - percent)) - 1;
+				var length = Math.Min(Math.Max((int) (item.Length * (1 - percent)) - 1, 0), item.Length);
 				
 				var checker = string.Empty;
 				
@@ -164,7 +164,7 @@ namespace ResultsExplorer.Controls
 					checker = item + ShortenerString;
 					size = TextRenderer.MeasureText(checker, this.Font);
 				}
-				while (size.Width > desired);
+				while (size.Width > desired && item.Length > 0);
 				
 				item = checker;
 			}
