@@ -136,6 +136,23 @@ namespace ResultsExplorer.Tests
     }
 
     [Fact]
+    public void EachCheckBoxColumnOfAGroupFollowsItsResults()
+    {
+      using (var form = new Form())
+      {
+        GridTreeView grid = Show(form, new Node("Reactions", new Node("Fx"), new Node("Fy")));
+        // a second column of check boxes, checked for both results
+        foreach (GridTreeRow row in grid.Rows)
+        {
+          row.Cells[1] = new GridTreeNode(row, (GridTreeColumn)grid.Columns[1]) { Checked = row.Parent.IsRoot ? GridTreeNode.ECheckState.Unchecked : GridTreeNode.ECheckState.Checked };
+        }
+        grid.UpdateLayout(false);
+        Assert.Equal(GridTreeNode.ECheckState.Unchecked, ((GridTreeNode)Row(grid, "Reactions").Cells[0]).Checked);
+        Assert.Equal(GridTreeNode.ECheckState.Checked, ((GridTreeNode)Row(grid, "Reactions").Cells[1]).Checked);
+      }
+    }
+
+    [Fact]
     public void NumericUpDownStepsItsValueAndTheOtherSelectedCells()
     {
       var scale = new Node("Fx") { Scale = 1 };

@@ -334,11 +334,12 @@ namespace ResultsExplorer.GridTree
 
         internal void UpdateCheckRelations(List<GridTreeRow> UpdatedParents)
         {
+            bool isParentUpdated = UpdatedParents.Contains(Parent);
             for (int i = 0; i < Cells.Count; i++)
             {
                 if (Cells[i] is GridTreeNode)
                 {
-                    if (Parent != null && !Parent.IsRoot && !UpdatedParents.Contains(Parent))
+                    if (Parent != null && !Parent.IsRoot && !isParentUpdated)
                     {
                         UpdatedParents.Add(Parent);
                         Parent.VerifyCheckFromOthers(i);
