@@ -1710,6 +1710,7 @@ namespace ResultsExplorer.Forms
         {
             if (!DataProject.DataUnits.ContainsKey(DataView.SelectedAnalysisId))
             {
+                GridUnits = new Dictionary<int, Dictionary<string, double>>();
                 return;
             }
 
