@@ -1935,7 +1935,10 @@ namespace ResultsExplorer.Forms
             {
                 lblStatus.ForeColor = (lblStatus.BackColor == System.Drawing.Color.Red) ? Color.White : Color.Red;
                 Icon errorIcon = new Icon(SystemIcons.Exclamation, 16, 16);
+                Image statusImage = lblStatus.Image;
                 lblStatus.Image = errorIcon.ToBitmap();
+                errorIcon.Dispose();
+                if (statusImage != null) statusImage.Dispose();
                 toolTip.SetToolTip(statusMain, lblTipLblStatusCoherenceError.Text);
 
                 SetInfoPanel(!narrowMode, false);
@@ -1943,7 +1946,9 @@ namespace ResultsExplorer.Forms
             else
             {
                 lblStatus.ForeColor = SystemColors.ControlText;
+                Image statusImage = lblStatus.Image;
                 lblStatus.Image = null;
+                if (statusImage != null) statusImage.Dispose();
                 toolTip.SetToolTip(statusMain, lblTipLblStatusReady.Text);
 
                 SetInfoPanel(false, true);
@@ -1958,7 +1963,10 @@ namespace ResultsExplorer.Forms
             {
                 lblStatus.ForeColor = (lblStatus.BackColor == System.Drawing.Color.Red) ? Color.White : Color.Red;
                 Icon errorIcon = new Icon(SystemIcons.Exclamation, 16, 16);
+                Image statusImage = lblStatus.Image;
                 lblStatus.Image = errorIcon.ToBitmap();
+                errorIcon.Dispose();
+                if (statusImage != null) statusImage.Dispose();
                 toolTip.SetToolTip(statusMain, lblTipLblStatusCoherenceError.Text);
 
                 SetInfoPanel(!narrowMode, false);
@@ -1967,7 +1975,9 @@ namespace ResultsExplorer.Forms
             else
             {
                 lblStatus.ForeColor = SystemColors.ControlText;
+                Image statusImage = lblStatus.Image;
                 lblStatus.Image = null;
+                if (statusImage != null) statusImage.Dispose();
                 toolTip.SetToolTip(statusMain, lblTipLblStatusReady.Text);
 
                 SetInfoPanel(false, true);
@@ -1997,7 +2007,10 @@ namespace ResultsExplorer.Forms
             if (isVisible && !isCoherent)
             {
                 Icon errorIcon = new Icon(SystemIcons.Exclamation, 32, 32);
+                Image exclamationImage = picExclamation.Image;
                 picExclamation.Image = errorIcon.ToBitmap();
+                errorIcon.Dispose();
+                if (exclamationImage != null) exclamationImage.Dispose();
                 txtExclamation.Text = lblDataIncoherentFull_01.Text
                     + Environment.NewLine + lblDataIncoherentFull_02.Text;
             }
