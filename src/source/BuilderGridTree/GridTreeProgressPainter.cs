@@ -70,7 +70,10 @@ namespace ResultsExplorer.GridTree
         internal static void Paint(System.Drawing.Graphics graphics, float percentage, Rectangle cellBounds)
         {
             // background (progress)
-            graphics.FillRectangle(new SolidBrush(GetColor(percentage)), cellBounds.X + 2, cellBounds.Y + 2, Convert.ToInt32(percentage * cellBounds.Width - 5), cellBounds.Height - 5);
+            using (Brush brush = new SolidBrush(GetColor(percentage)))
+            {
+                graphics.FillRectangle(brush, cellBounds.X + 2, cellBounds.Y + 2, Convert.ToInt32(percentage * cellBounds.Width - 5), cellBounds.Height - 5);
+            }
         }
 
         internal static void GetTextPosition(string textToDraw, Rectangle cellBounds, DataGridViewCellStyle cellStyle, out float posX, out float posY)

@@ -107,6 +107,10 @@ namespace ResultsExplorer.GridTree
 			PaintGlyph( graphics, penDotLine, penLine, penGlyph, cellBounds, ref glyphX, y );
 			PaintHorizontalConnectorLine( graphics, penDotLine, ref x, glyphX, y);
 			PaintCheckControl(graphics, cellBounds, x, y);
+
+			penDotLine.Dispose();
+			penLine.Dispose();
+			penGlyph.Dispose();
 		}
 
 		private void PaintProgressAsBackground(Graphics graphics, Rectangle clipBounds, Rectangle cellBounds, int rowIndex,

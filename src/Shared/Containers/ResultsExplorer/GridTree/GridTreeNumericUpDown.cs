@@ -36,6 +36,7 @@ namespace ResultsExplorer.GridTree
 			if (TimerMouse != null)
 			{
 				TimerMouse.Tick -= new EventHandler(mouseTimer_Tick);
+				TimerMouse.Dispose();
 				TimerMouse = null;
 			}
 		}

@@ -53,15 +53,21 @@ namespace ResultsExplorer.GridTree
 			}
 			else
 			{
-				if (DataGridView.CurrentRow.Index == rowIndex)
+				if (DataGridView.CurrentRow != null && DataGridView.CurrentRow.Index == rowIndex)
 				{
-					graphics.DrawString(percentStr, cellStyle.Font, new SolidBrush(cellStyle.SelectionForeColor), textStart, textVert);
+					using (Brush selectionForeColor = new SolidBrush(cellStyle.SelectionForeColor))
+					{
+						graphics.DrawString(percentStr, cellStyle.Font, selectionForeColor, textStart, textVert);
+					}
 				}
 				else
 				{
 					graphics.DrawString(percentStr, cellStyle.Font, backGroundBackColor, textStart, textVert);
 				}
 			}
+
+			backGroundForeColor.Dispose();
+			backGroundBackColor.Dispose();
 		}
 
 		#region IGridTreeProgressCell Members
