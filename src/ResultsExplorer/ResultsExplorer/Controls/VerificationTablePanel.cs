@@ -53,7 +53,12 @@ namespace ResultsExplorer.Controls
 			this.RowCount = labelCount + 1; // Extra for no padding
 			this.RowStyles.Clear();
 			
+			var oldControls = this.Controls.Cast<Control>().ToArray();
 			this.Controls.Clear();
+			foreach (var control in oldControls)
+			{
+				control.Dispose();
+			}
 			
 			for (int i = 0 ; i < labelCount ; i++)
 			{
@@ -157,6 +162,7 @@ namespace ResultsExplorer.Controls
 			if (!this.verificationLabels.IsNullOrEmpty() && this.verificationLabels.Count() > index &&
 			    !this.verificationPictureBoxes.IsNullOrEmpty() && this.verificationPictureBoxes.Count() > index)
 			{
+				var labelFont = this.verificationLabels[index].Font;
 				switch (state)
 				{
 					case VerificationState.Unknown:
@@ -207,6 +213,10 @@ namespace ResultsExplorer.Controls
 					this.verificationLabels[index].Enabled = true;
 						this.verificationPictureBoxes[index].Image = null;
 						break;
+				}
+				if (labelFont != this.verificationLabels[index].Font)
+				{
+					labelFont.Dispose();
 				}
 			}
 			
