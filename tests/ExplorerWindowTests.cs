@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Analysis;
 using Autodesk.Revit.DB.ResultsBuilder;
 using Autodesk.Revit.DB.ResultsBuilder.RemoteResults;
 using Autodesk.Revit.UI;
@@ -84,6 +85,31 @@ namespace ResultsExplorer.Tests
         Assert.Equal("Static 2", host.Find<ComboBox>("cboAnalysis").Text);
         Assert.Equal("Dead|Live|Env", Items(host, "cboLoadCase"));
         Assert.Equal("Fz ; Results Explorer - Diagram ; (Default) kN ; 1 ; 18 ; -12", Cells(Row(host, "Forces", "Fz")));
+      }
+    }
+
+    [Fact]
+    public void TheExplorerOpensAgainOnTheLoadCaseAndResultsLastApplied()
+    {
+      // the package holds bar reinforcement areas, which the document shows in m², a unit the explorer does not list for them
+      var model = new SdxModel();
+      model.Doc.GetUnits().SetFormatOptions(UnitType.UT_Reinforcement_Area, new FormatOptions(DisplayUnitType.DUT_SQUARE_METERS));
+      model.Package.AddMeasurement(new MeasurementDescription("AsTop", MeasurementResultType.LinearDisplacement, UnitType.UT_Reinforcement_Area, DisplayUnitType.DUT_SQUARE_CENTIMETERS));
+      model.Package.AddResults(new LineGraph(model.Bar1.Id, model.Dead.Id, LinearResultType.AsTop, new[] { new UV(0, 0.0001), new UV(6, 0.0002) }));
+      using (ExplorerHost host = Open(model))
+      {
+        Choose(host, "cboLoadCase", "Live", () => Cells(Row(host, "Forces", "Fz")).EndsWith("N/A ; N/A"));
+        Row(host, "Bar results", "Forces").Expand();
+        GridTreeRow fz = Row(host, "Forces", "Fz");
+        fz.SetCheck((GridTreeNode)fz.Cells[0], 0, true);
+        host.Find<Button>("btnOk").PerformClick();
+        Assert.True(host.Pump(() => SpatialFieldManager.GetSpatialFieldManager(model.Doc.ActiveView)?.Primitives.Count > 0));
+      }
+
+      using (ExplorerHost host = Open(model))
+      {
+        Assert.True(host.Pump(() => host.Find<ComboBox>("cboLoadCase").Text == "Live"));
+        Assert.True(((DialogGridTreeResult)Row(host, "Forces", "Fz").GetDataObject()).IsChecked);
       }
     }
 

@@ -138,6 +138,35 @@ namespace ResultsExplorer.Tests
     }
 
     [Fact]
+    public void ACombinationCommittedWhileTwoAnalysesAreListedCanBeChosen()
+    {
+      using (var addin = new AddinHost())
+      using (var host = OpenExplorer("loads-two"))
+      {
+        // a second analysis, shown once
+        var package = new ResultsPackage(Guid.NewGuid(), "Frame", "Static 2", ResultsPackageTypes.StaticAnalysis, host.Model.Package.CreationTime.AddHours(1));
+        package.AddMeasurement(new MeasurementDescription("Fz", MeasurementResultType.LinearDisplacement, UnitType.UT_Force, DisplayUnitType.DUT_KILONEWTONS));
+        package.AddResults(new LineGraph(host.Model.Bar1.Id, host.Model.Dead.Id, LinearResultType.Fz, new[] { new UV(0, -12000), new UV(6, 18000) }));
+        ResultsAccess.CreateResultsAccess(host.Model.Doc).AddPackage(package);
+        ComboBox analyses = host.Find<ComboBox>("cboAnalysis"), loadCases = host.Find<ComboBox>("cboLoadCase");
+        Assert.True(host.Pump(() => analyses.Items.Count == 2));
+        analyses.SelectedIndex = analyses.Items.IndexOf("Static 2");
+        Assert.True(host.Pump(() => host.Find<GridTree.GridTreeView>("gridTreeView").Root.Children.Count == 1));
+
+        using (var t = new Transaction(host.Model.Doc))
+        {
+          t.Start();
+          host.Model.Doc.AddLoadCombination("ULS", LoadCombinationType.Linear);
+          t.Commit();
+        }
+        Assert.True(host.Pump(() => loadCases.Items.Contains("ULS")));
+        loadCases.SelectedIndex = loadCases.Items.IndexOf("ULS");
+        host.Pump(() => false, 1000);
+        Assert.Equal("ULS", loadCases.Text);
+      }
+    }
+
+    [Fact]
     public void LoadsUpdaterWithTheExplorerClosedUpdatesTheCachedLoadCases()
     {
       using (var addin = new AddinHost())

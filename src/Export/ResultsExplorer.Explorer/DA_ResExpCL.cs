@@ -358,7 +358,7 @@ namespace ResultsExplorer.Explorer
 
         protected virtual bool Dialog_IsDefaultUnit(string unit)
         {
-            return unit[0] == Resources.COMBO_FORMAT_DefaultUnit[0];
+            return !String.IsNullOrEmpty(unit) && unit[0] == Resources.COMBO_FORMAT_DefaultUnit[0];
         }
         protected virtual string Dialog_GetDefaultUnitFormatted (string unit)
         {
@@ -381,7 +381,8 @@ namespace ResultsExplorer.Explorer
                         string defaultUnitKey; double defaultUnitValue;
                         if (Enum.IsDefined(typeof(SdxData.EMeasure), measureID)
                             && RevitHelpers.Units.GetUnitExternal(RevitDocument, RevitHelpers.Units.GetUnitType(((SdxData.EMeasure)measureID).ToString(), UnitType.UT_Undefined), 
-                            out defaultUnitKey, out defaultUnitValue))
+                            out defaultUnitKey, out defaultUnitValue)
+                            && SdxData.Units[measureID].ContainsKey(defaultUnitKey))
                         {
                             var unitApiValue = SdxData.Units[measureID][defaultUnitKey];
                             currentDefaultUnits.Add(measureID,

@@ -278,6 +278,7 @@ namespace ResultsExplorer.Explorer
                 else
                 {
                     DataCache_RemoveView(dataProject.Id, idView);
+                    dataView = null;
                 }
             }
 
@@ -555,7 +556,7 @@ namespace ResultsExplorer.Explorer
                     lcs.IsEnvelope = (e as Autodesk.Revit.DB.Structure.LoadCombination).Type == Autodesk.Revit.DB.Structure.LoadCombinationType.Envelope;
                 }
 
-                Project_Header.LoadCase.Add(lcs);
+                if (!Project_Header.LoadCase.Any(lc => lc.Id == lid)) Project_Header.LoadCase.Add(lcs);
             }
         }
         Dialog_ResultsForm.ShowAnalysis();

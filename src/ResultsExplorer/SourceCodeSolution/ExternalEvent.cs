@@ -76,8 +76,8 @@ namespace ResultsExplorer.Explorer
       }
       else if (x.CreationTime.DateTime == y.CreationTime.DateTime)
       {
-        if (x.ResultsPackageType == ResultsPackageTypes.Provided) return -1;
-        else return 1;
+        if (x.ResultsPackageType == ResultsPackageTypes.Provided) return y.ResultsPackageType == ResultsPackageTypes.Provided ? 0 : -1;
+        else return y.ResultsPackageType == ResultsPackageTypes.Provided ? 1 : 0;
       }
       else if (x.CreationTime.DateTime > y.CreationTime.DateTime)
       {

@@ -80,13 +80,12 @@ namespace ResultsExplorer.Explorer
                     }
                     else
                     {
-                        FamilyInstance famInst = elem as FamilyInstance;
-                        analyticalModel = famInst.GetAnalyticalModel();
+                        analyticalModel = elem.GetAnalyticalModel();
                     }
                     if (analyticalModel != null)
                     {
                         Parameter offsetParam = analyticalModel.get_Parameter(BuiltInParameter.STRUCTURAL_BEAM_END1_SECONDARY_OFFSET);
-                        if (offsetParam.HasValue)
+                        if (offsetParam != null && offsetParam.HasValue)
                         {
                             StorageType storeType = offsetParam.StorageType;
                             if (storeType == StorageType.Double)

@@ -248,8 +248,9 @@ namespace ResultsExplorer.Explorer
                             if (lineResultTypes[0] == LinearResultType.LinearResultTypeReductionTensile &&
                                     physicalNew.Id == SdxData.EPhysical.I_LTD_REDUCTION_PERCENTAGE)
                             {
-                                min = (1 - min)*100;
-                                max = (1 - max)*100;
+                                double maxReduced = (1 - min)*100;
+                                min = (1 - max)*100;
+                                max = maxReduced;
                             }
 
                             SdxResultInfo fff = Project_Header.Result[idPhysical];
@@ -760,7 +761,7 @@ namespace ResultsExplorer.Explorer
                                 fff.Id = countPoints;
                                 fff.IdRobot = 0;
                                 fff.IdRelative = idElementRevit;
-                                fff.Set(sum.X, sum.Y, sum.Z);
+                                fff.Set(one.X, one.Y, one.Z);
                                 Add(fff);
                             }
                         }

@@ -558,7 +558,7 @@ namespace ResultsExplorer.Explorer
                                     newNode.Id = commaBarNodeIndex;
                                     newNode.IdRobot = 0;
                                     newNode.IdRelative = wallElementIDNumber;
-                                    newNode.Set(revtXYZ.X, revtXYZ.Y, revtXYZ.Z);
+                                    newNode.Set(lineEnv.X, lineEnv.Y, lineEnv.Z);
                                     Add(newNode);
                                 }
                                 break;

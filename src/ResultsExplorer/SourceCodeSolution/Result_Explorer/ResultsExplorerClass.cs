@@ -76,6 +76,7 @@ namespace ResultsExplorer.Explorer
           Project = id.Project;
           Model = id.Model;
           AnalysisGuid = id.AnalysisGuid;
+          AnalysisName = id.AnalysisName;
           Result = id.Result;
           LoadCase = id.LoadCase;
           Physical = id.Physical;
