@@ -406,6 +406,10 @@ namespace ResultsExplorer.Explorer
 					{
 						DataCache_UpdateProject(id.Project, project);
 					}
+					else
+					{
+						DataCache_RemoveProject(id.Project);
+					}
 				}
 				else
 				{

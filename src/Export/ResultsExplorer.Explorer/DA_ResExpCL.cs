@@ -391,7 +391,8 @@ namespace ResultsExplorer.Explorer
                         }
                         else continue;
                     }
-                    dictData[measureID][0] = currentDefaultUnits[measureID];
+                    if (!dictData[measureID].IsNullOrEmpty() && Dialog_IsDefaultUnit(dictData[measureID][0].Key))
+                        dictData[measureID][0] = currentDefaultUnits[measureID];
                 }
             }
         }

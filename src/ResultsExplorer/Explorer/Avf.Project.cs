@@ -262,10 +262,10 @@ namespace ResultsExplorer.Explorer
                 {
                     if (Dialog_DataSet.View.SelectedAnalysisId.Equals(id.AnalysisGuid))
                     {
-                        if (!GetSdxHeader(id.AnalysisGuid, out var header, out _))
+                        if (GetSdxHeader(id.AnalysisGuid, out var header, out _))
                         {
+                            Project_Header = header;
                         }
-                        Project_Header = header;
                     }
                     if (isAnalysisUpdated)
                     {
@@ -299,7 +299,7 @@ namespace ResultsExplorer.Explorer
 
                     if (Dialog_IsVisible())
                     {
-                        isChangedProject = Dialog_DataSet.Project.Id.Equals(id.Project);
+                        isChangedProject = Dialog_DataSet.Project != null && Dialog_DataSet.Project.Id.Equals(id.Project);
                     }
                     return;
                 }

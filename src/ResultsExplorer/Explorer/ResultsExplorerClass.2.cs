@@ -439,10 +439,9 @@ namespace ResultsExplorer.Explorer
             {
                 if (!isModelChanged)
                 {
-                    isModelChanged = true;
-
                     if (RevitDocument.PathName == document.PathName)
                     {
+                        isModelChanged = true;
                         Dialog_TryToInvoke(new DelegateToSetBool(Dialog_ResultsForm.SetStatus), Dialog_DataSet.Project == null || !Dialog_DataSet.Project.IsValid());
                     }
                 }

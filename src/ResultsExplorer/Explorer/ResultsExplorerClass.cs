@@ -453,10 +453,7 @@ namespace ResultsExplorer.Explorer
                 }
                 finally
                 {
-                    if (onlyNone)
-                    {
-                        Dialog_ResultsForm.SetVerificationState(3, dict_VerificationState[result]);
-                    }
+                    Dialog_ResultsForm.SetVerificationState(3, dict_VerificationState[result]);
                 }
             }
 

@@ -28,7 +28,10 @@ namespace ResultsExplorer.Explorer
             if (oResultsPackage == null)
             {
                 if (descriptor == null)
+                {
+                    progressCallback.OnCompleting -= Downloader_OnCompleting_ResultRegular;
                     return;
+                }
                 if (descriptor != null)
                 {
                     oResultsPackage    = remoteResultsAccess.CreateResultsPackage(descriptor);

@@ -36,6 +36,7 @@ namespace ResultsExplorer.Explorer
             {
                 if (resultsPackageDescriptor == null)
                 { 
+                    progressCallback.OnCompleting -= Downloader_OnCompleting_ResultComplementary;
                     return;
                 }
 

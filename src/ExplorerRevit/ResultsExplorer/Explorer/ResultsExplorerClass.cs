@@ -792,12 +792,15 @@ namespace ResultsExplorer.Explorer
             foreach (Guid guid in e.DeletedPackages)
             {
                 string model_path = string.Empty;
-                foreach (string model in Dialog_DataSet.Project.DataAnalysis.Keys)
+                if (Dialog_DataSet.Project != null)
                 {
-                    if (Dialog_DataSet.Project.DataAnalysis[model].Keys.Contains(guid))
+                    foreach (string model in Dialog_DataSet.Project.DataAnalysis.Keys)
                     {
-                        model_path = model;
-                        break;
+                        if (Dialog_DataSet.Project.DataAnalysis[model].Keys.Contains(guid))
+                        {
+                            model_path = model;
+                            break;
+                        }
                     }
                 }
                 OnEvent_Revit_AnalysisRemoved(e.Document, e.Document.PathName, model_path, guid); // If model dosn't contain the result nothing happend any way

@@ -462,9 +462,10 @@ namespace ResultsExplorer.Explorer
                     shadingSymbol.set_Visible(app.ActiveUIDocument.ActiveView, Dialog_DataSet.View.LocalSystem.IsChecked);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {   
                 isAnythingDisplayed = false;    
+                HandleException(ex);
             }
             finally
             {

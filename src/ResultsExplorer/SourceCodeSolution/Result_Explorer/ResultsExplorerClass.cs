@@ -116,7 +116,7 @@ namespace ResultsExplorer.Explorer
         return id == null
           || string.IsNullOrEmpty(id.Project)
           || string.IsNullOrEmpty(id.Model)
-          || id.AnalysisGuid == null
+          || id.AnalysisGuid.IsNullOrEmpty()
           || string.IsNullOrEmpty(id.AnalysisName)
           || string.IsNullOrEmpty(id.Result);
       }
