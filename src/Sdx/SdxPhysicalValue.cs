@@ -1,0 +1,47 @@
+using Autodesk.Revit.DB;
+
+namespace ResultsExplorer.Sdx
+{
+  public class SdxPhysicalValue : SdxItem
+  {
+    public SdxPhysicalValue() : this(null, string.Empty)
+    {
+    }
+
+    private SdxPhysicalValue(SdxItem parent, string nodeName) : base(parent, nodeName)
+    {
+      Point    = new XYZ();
+      ValueXYZ = new XYZ();
+    }
+
+    public int IdRevit
+    { get; set; }
+
+    public int IdNode
+    { get; set; }
+
+    public double Value
+    { get; set; }
+
+    public XYZ ValueXYZ
+    { get; set; }
+
+    public XYZ Point
+    { get; set; }
+
+    public static SdxPhysicalValue Create(SdxItem parent)
+    {
+      SdxPhysicalValue item = new SdxPhysicalValue(parent, "v");
+      return item;
+    }
+
+    #region SdxItem
+
+    public override bool IsValid()
+    {
+      return (IdRevit > -1 && IdNode > 0);
+    }
+
+    #endregion
+  }
+}
