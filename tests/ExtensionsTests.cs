@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ResultsExplorer.Tests
 {
-  public class ZenneLixTests
+  public class ExtensionsTests
   {
     [Fact]
     public void TruncateCutsAtAWordAndAppendsTheEnd()
