@@ -49,10 +49,10 @@ namespace ResultsExplorer.Tests
       public double PhysicalMeasureAbsoluteMaximum(int index) => Maximum;
       public List<KeyValuePair<string, double>> PhysicalMeasureUnits(int index) => Units;
       public XYZ[] Points(int id) => At;
-      public XYZ[] MojeNowePunkty(int index, int id) => At;
+      public XYZ[] PhysicalMeasurePoints(int index, int id) => At;
       public double[][] PhysicalMeasureValues(int index, int id) => Values.Select(v => new[] { v }).ToArray();
       public int NumIndenticalElems(int index) => 1;
-      public XYZ[] MojaDeformacja(int index, int id) => Deformations;
+      public XYZ[] PhysicalMeasureDeformations(int index, int id) => Deformations;
       public XYZ[] ValueDeformation() => Deformations;
       public ElementId ElementId() => null;
     }

@@ -30,10 +30,10 @@ namespace ResultsExplorer.Avf
     double PhysicalMeasureAbsoluteMaximum(int index);
     List<KeyValuePair<string, double>> PhysicalMeasureUnits(int index);
     XYZ[] Points(int id);
-    XYZ[] MojeNowePunkty(int index, int id);
+    XYZ[] PhysicalMeasurePoints(int index, int id);
     double[][] PhysicalMeasureValues(int index, int id);
     int NumIndenticalElems(int index);
-    XYZ[] MojaDeformacja(int index, int id);
+    XYZ[] PhysicalMeasureDeformations(int index, int id);
     XYZ[] ValueDeformation();
     ElementId ElementId();
   }
@@ -427,9 +427,9 @@ namespace ResultsExplorer.Avf
 
         for (int j = 0; j < parts; j++)
         {
-          XYZ[] points = data.MojeNowePunkty(i, j);
+          XYZ[] points = data.PhysicalMeasurePoints(i, j);
           double[][] values = data.PhysicalMeasureValues(i, j);
-          XYZ[] deformations = isDeformation ? data.MojaDeformacja(i, j) : null;
+          XYZ[] deformations = isDeformation ? data.PhysicalMeasureDeformations(i, j) : null;
           if (points == null || values == null)
             continue;
 
@@ -770,7 +770,7 @@ namespace ResultsExplorer.Avf
         for (int j = 0, parts = data.NumIndenticalElems(index); j < parts; j++)
         {
           IEnumerable<double> magnitudes = isDeformation
-            ? (data.MojaDeformacja(index, j) ?? new XYZ[0]).Where(v => v != null).Select(v => v.GetLength())
+            ? (data.PhysicalMeasureDeformations(index, j) ?? new XYZ[0]).Where(v => v != null).Select(v => v.GetLength())
             : (data.PhysicalMeasureValues(index, j) ?? new double[0][]).Where(v => v != null).SelectMany(v => v).Select(Math.Abs);
           foreach (double magnitude in magnitudes)
             maximum = Math.Max(maximum, magnitude);

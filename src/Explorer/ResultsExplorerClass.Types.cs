@@ -324,8 +324,8 @@ namespace ResultsExplorer.Explorer
         get;
         set;
       }
-      public XYZ[][][] m_MojeNowePunkty;
-      public XYZ[][][] MojeValueDeformationArr
+      public XYZ[][][] PhysicalMeasurePointsArr;
+      public XYZ[][][] PhysicalMeasureDeformationsArr
       {
         get;
         set;
@@ -405,9 +405,9 @@ namespace ResultsExplorer.Explorer
       {
         return PointsArr[id];
       }
-      public XYZ[] MojeNowePunkty(int index, int id)
+      public XYZ[] PhysicalMeasurePoints(int index, int id)
       {
-        return m_MojeNowePunkty[index][id];
+        return PhysicalMeasurePointsArr[index][id];
       }
       public double[][] PhysicalMeasureValues(int index, int id)
       {
@@ -416,13 +416,13 @@ namespace ResultsExplorer.Explorer
       public int NumIndenticalElems(int index)
       {
         int val = 0;
-        if (m_MojeNowePunkty[index] != null)
-          val = m_MojeNowePunkty[index].Count();
+        if (PhysicalMeasurePointsArr[index] != null)
+          val = PhysicalMeasurePointsArr[index].Count();
         return val;
       }
-      public XYZ[] MojaDeformacja(int index, int id)
+      public XYZ[] PhysicalMeasureDeformations(int index, int id)
       {
-        return MojeValueDeformationArr[index][id];
+        return PhysicalMeasureDeformationsArr[index][id];
       }
       public XYZ[] ValueDeformation()
       {

@@ -251,9 +251,9 @@ namespace ResultsExplorer.Explorer
             }
 
             // Initialize pooints
-            data.m_MojeNowePunkty = new XYZ[data.PhysicalMeasureCount()][][];
+            data.PhysicalMeasurePointsArr = new XYZ[data.PhysicalMeasureCount()][][];
             data.PhysicalMeasureValuesArr = new Double[data.PhysicalMeasureCount()][][][];
-            data.MojeValueDeformationArr = new XYZ[data.PhysicalMeasureCount()][][];
+            data.PhysicalMeasureDeformationsArr = new XYZ[data.PhysicalMeasureCount()][][];
 
             // Get value for all physical measure.
             for (Int32 i = 0; i < data.PhysicalMeasureCount(); i++)
@@ -284,10 +284,10 @@ namespace ResultsExplorer.Explorer
                 Int32 valueCount = listValue.Count;
 
                 // Prepare data space for physical measure.
-                data.m_MojeNowePunkty[i] = new XYZ[valueCount][];
+                data.PhysicalMeasurePointsArr[i] = new XYZ[valueCount][];
                 data.PhysicalMeasureValuesArr[i] = new Double[valueCount][][];
                 data.PointsArr = new XYZ[valueCount][];
-                data.MojeValueDeformationArr[i] = new XYZ[valueCount][];
+                data.PhysicalMeasureDeformationsArr[i] = new XYZ[valueCount][];
 
                 // Get value for all partial parts
                 for (Int32 j = 0; j < valueCount; j++)
@@ -300,9 +300,9 @@ namespace ResultsExplorer.Explorer
                     // Prepare data space for physical measure.
                     data.PhysicalMeasureValuesArr[i][j] = new Double[partValue.Count][]; // one for node/bar/surface, two for bar and curves with "i-j" or "Dik" end descrition, etc.
                     data.PointsArr[j] = new XYZ[partValue.Count];
-                    data.m_MojeNowePunkty[i][j] = new XYZ[partValue.Count];
+                    data.PhysicalMeasurePointsArr[i][j] = new XYZ[partValue.Count];
                     data.ValueDeformationArr = new XYZ[partValue.Count];
-                    data.MojeValueDeformationArr[i][j] = new XYZ[partValue.Count];
+                    data.PhysicalMeasureDeformationsArr[i][j] = new XYZ[partValue.Count];
 
                     foreach (Int32 k in partValue.Keys)
                     {
@@ -313,8 +313,8 @@ namespace ResultsExplorer.Explorer
                         data.PhysicalMeasureValuesArr[i][j][k - 1] = new [] { value };
                         data.PointsArr[j][k - 1] = new XYZ(physicalValueData.Point.X, physicalValueData.Point.Y, physicalValueData.Point.Z);
                         data.ValueDeformationArr[k - 1] = new XYZ(physicalValueData.ValueXYZ.X, physicalValueData.ValueXYZ.Y, physicalValueData.ValueXYZ.Z);
-                        data.MojeValueDeformationArr[i][j][k - 1] = new XYZ(physicalValueData.ValueXYZ.X, physicalValueData.ValueXYZ.Y, physicalValueData.ValueXYZ.Z);
-                        data.m_MojeNowePunkty[i][j][k - 1] = new XYZ(physicalValueData.Point.X, physicalValueData.Point.Y, physicalValueData.Point.Z);
+                        data.PhysicalMeasureDeformationsArr[i][j][k - 1] = new XYZ(physicalValueData.ValueXYZ.X, physicalValueData.ValueXYZ.Y, physicalValueData.ValueXYZ.Z);
+                        data.PhysicalMeasurePointsArr[i][j][k - 1] = new XYZ(physicalValueData.Point.X, physicalValueData.Point.Y, physicalValueData.Point.Z);
                     }
                 }
             }
