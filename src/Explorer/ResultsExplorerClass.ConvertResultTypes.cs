@@ -517,7 +517,7 @@ namespace ResultsExplorer.Explorer
                                         if (analyticalElement != null)
                                         {
                                             LineGraph LGUx = lineGraphs[idx];
-                                            LineGraph LGJy = lineGraphs[idx + 1];
+                                            LineGraph LGUy = lineGraphs[idx + 1];
                                             LineGraph LGUz = lineGraphs[idx + 2];                                            
                                             IList<Curve> curves = analyticalElement.GetCurves(AnalyticalCurveType.ActiveCurves);
                                             if (curves.Count == 1)
@@ -540,7 +540,7 @@ namespace ResultsExplorer.Explorer
                                                     double z = pInterpolate.Z * 0.3048;
 
                                                     ResultsExplorer.Sdx.SdxPhysicalValue p = new SdxPhysicalValue();
-                                                    p.ValueXYZ = new XYZ(LGUx.Points[idxPoints].V, LGJy.Points[idxPoints].V, LGUz.Points[idxPoints].V); 
+                                                    p.ValueXYZ = new XYZ(LGUx.Points[idxPoints].V, LGUy.Points[idxPoints].V, LGUz.Points[idxPoints].V); 
                                                     p.Value = LGUz.Points[idxPoints].V;
                                                     p.IdNode = idNode;
                                                     p.IdRevit = lineGraphs[idx].ElementId.IntegerValue;

@@ -110,24 +110,24 @@ namespace ResultsExplorer.Explorer
                             case BuiltInCategory.OST_ColumnAnalytical:
                             case BuiltInCategory.OST_StructuralColumns:
                             case BuiltInCategory.OST_StructuralFraming:
-                                AnalyticalModel therm = null;
+                                AnalyticalModel analytical = null;
                                 if (cat == BuiltInCategory.OST_ColumnAnalytical || cat == BuiltInCategory.OST_BraceAnalytical || cat == BuiltInCategory.OST_BeamAnalytical)
                                 {
-                                    therm = element as AnalyticalModel;
-                                    wallElementIDNumber = therm.GetElementId().IntegerValue;
+                                    analytical = element as AnalyticalModel;
+                                    wallElementIDNumber = analytical.GetElementId().IntegerValue;
                                 }
                                 else
                                 {
-                                    therm = element.GetAnalyticalModel();
+                                    analytical = element.GetAnalyticalModel();
                                     wallElementIDNumber = element.Id.IntegerValue;
                                 }
 
-                                if (therm != null)
+                                if (analytical != null)
                                 {
-                                    var crvs = therm.GetCurves(AnalyticalCurveType.ActiveCurves);
+                                    var crvs = analytical.GetCurves(AnalyticalCurveType.ActiveCurves);
                                     if (crvs.Count == 1)
                                     {
-                                        var crv = therm.GetCurve();
+                                        var crv = analytical.GetCurve();
                                         XYZ stPt = crv.GetEndPoint(0);
                                         XYZ newPt = null;
                                         double len = crv.Length;
@@ -434,24 +434,24 @@ namespace ResultsExplorer.Explorer
                             case BuiltInCategory.OST_ColumnAnalytical:
                             case BuiltInCategory.OST_StructuralColumns:
                             case BuiltInCategory.OST_StructuralFraming:
-                                AnalyticalModel therm = null;
+                                AnalyticalModel analytical = null;
                                 if (cat == BuiltInCategory.OST_ColumnAnalytical || cat == BuiltInCategory.OST_BraceAnalytical || cat == BuiltInCategory.OST_BeamAnalytical)
                                 {
-                                    therm = element as AnalyticalModel;
-                                    wallElementIDNumber = therm.GetElementId().IntegerValue;
+                                    analytical = element as AnalyticalModel;
+                                    wallElementIDNumber = analytical.GetElementId().IntegerValue;
                                 }
                                 else
                                 {
-                                    therm = element.GetAnalyticalModel();
+                                    analytical = element.GetAnalyticalModel();
                                     wallElementIDNumber = element.Id.IntegerValue;
                                 }
 
-                                if (therm != null)
+                                if (analytical != null)
                                 {
-                                    var crvs = therm.GetCurves(AnalyticalCurveType.ActiveCurves);
+                                    var crvs = analytical.GetCurves(AnalyticalCurveType.ActiveCurves);
                                     if (crvs.Count == 1)
                                     {
-                                        var crv = therm.GetCurve();
+                                        var crv = analytical.GetCurve();
                                         XYZ stPt = crv.GetEndPoint(0);
                                         XYZ newPt = null;
                                         double len = crv.Length;

@@ -18,7 +18,7 @@ namespace ResultsExplorer.Explorer
 	    protected virtual void Downloader_OnCompleting_ResultRegular(DialogProgressCallbackManager.Callback progressCallback, Guid packageName, ElementId idLoadCase = null, int idPhysical = 0, string physicalName = null)
         {
             bool                     isFound                     = false;
-            SdxPhysical              physicalNew                 = SdxPhysical.Create();
+            SdxPhysical              physical                    = SdxPhysical.Create();
             RemoteResultsAccess      remoteResultsAccess         = RemoteResultsAccess.CreateRemoteResultsAccess(RevitDocument);
             ResultsPackage           oResultsPackage             = remoteResultsAccess.GetResultsPackage(packageName); // client result package access
             ResultsPackageDescriptor descriptor                  = remoteResultsAccess.GetResultsPackageDescriptor(packageName); // server 
@@ -49,20 +49,20 @@ namespace ResultsExplorer.Explorer
             idLoadCases.Add(idLoadCase);
 
             if (idPhysical < 4000)
-                physicalNew.Id = (SdxData.EPhysical)idPhysical;
+                physical.Id = (SdxData.EPhysical)idPhysical;
             else if (idPhysical >= 4000 && idPhysical < 5000)
-                physicalNew.Id = SdxData.EPhysical.I_RES_OTHER_NODE;
+                physical.Id = SdxData.EPhysical.I_RES_OTHER_NODE;
             else if (idPhysical >= 5000 && idPhysical < 6000)
-                physicalNew.Id = SdxData.EPhysical.I_RES_OTHER_BAR;
+                physical.Id = SdxData.EPhysical.I_RES_OTHER_BAR;
             else if (idPhysical >= 6000 && idPhysical < 7000)
-                physicalNew.Id = SdxData.EPhysical.I_RES_OTHER_SURF;
+                physical.Id = SdxData.EPhysical.I_RES_OTHER_SURF;
             else
-                physicalNew.Id = SdxData.EPhysical.I_RES_OTHER_SCALAR;
+                physical.Id = SdxData.EPhysical.I_RES_OTHER_SCALAR;
 
-            physicalNew.IdLoadCase = idLoadCase;
+            physical.IdLoadCase = idLoadCase;
 
             int idElementRevit = -1;
-            if (physicalNew.Id == SdxData.EPhysical.I_RES_DEFORMATION)
+            if (physical.Id == SdxData.EPhysical.I_RES_DEFORMATION)
             {
                 #region Defromation
                 string[] arrayResDef = new string[] { LinearResultType.LinearResultTypeDisplacementX.ToString(),
@@ -88,11 +88,11 @@ namespace ResultsExplorer.Explorer
                 bool ok2 = false;
                 if (existBarDeformation)
                 {
-                    ok1 = DownloadDeformationBars(oResultsPackage, idLoadCase, physicalNew);
+                    ok1 = DownloadDeformationBars(oResultsPackage, idLoadCase, physical);
                 }
                 if (existSurfDeformation)
                 {
-                    ok2 = DownloadDeformationSurfaces(oResultsPackage, idLoadCase, physicalNew);
+                    ok2 = DownloadDeformationSurfaces(oResultsPackage, idLoadCase, physical);
                 }
 
                 isFound = ok1 || ok2;
@@ -119,14 +119,14 @@ namespace ResultsExplorer.Explorer
                             Project_Header.GetMaxDeformationSurfaces(idLoadCase, oResultsPackage, out maxSurfs);
                         max = Math.Max(maxBars, maxSurfs);
 
-                        SdxResultInfo fff = Project_Header.Result[idPhysical];
-                        SdxExtreme fzjkk = SdxExtreme.Create(fff);
-                        fzjkk.IdLoadCase = sdxCase.Id;
-                        fzjkk.MinValue = min;
-                        fzjkk.Max = max;
-                        fff.LoadCaseExtremes.Add(fzjkk);
-                        Project_Header.Measure[fff.MeasureType].MaxValue = Math.Max(Project_Header.Measure[fff.MeasureType].MaxValue, max);
-                        Project_Header.Measure[fff.MeasureType].MinValue = Math.Min(Project_Header.Measure[fff.MeasureType].MinValue, min);
+                        SdxResultInfo resultInfo = Project_Header.Result[idPhysical];
+                        SdxExtreme extreme = SdxExtreme.Create(resultInfo);
+                        extreme.IdLoadCase = sdxCase.Id;
+                        extreme.MinValue = min;
+                        extreme.Max = max;
+                        resultInfo.LoadCaseExtremes.Add(extreme);
+                        Project_Header.Measure[resultInfo.MeasureType].MaxValue = Math.Max(Project_Header.Measure[resultInfo.MeasureType].MaxValue, max);
+                        Project_Header.Measure[resultInfo.MeasureType].MinValue = Math.Min(Project_Header.Measure[resultInfo.MeasureType].MinValue, min);
                     }
                 }
 
@@ -136,7 +136,7 @@ namespace ResultsExplorer.Explorer
             {
                 LineGraphParameters lineGraphParams = new LineGraphParameters(UnitsSystem.Metric);
 
-                if (physicalNew.Id == SdxData.EPhysical.I_RES_OTHER_BAR)
+                if (physical.Id == SdxData.EPhysical.I_RES_OTHER_BAR)
                 {
                     isFound = true;
                     IList<LineGraph> lineGraphs = oResultsPackage.GetLineGraphs(oResultsPackage.ElementIds.ToList(), idLoadCases,
@@ -183,17 +183,17 @@ namespace ResultsExplorer.Explorer
                                     XYZ dot0 = curve.GetEndPoint(0);
                                     XYZ dot = null;
                                     Double lengMemeber = curve.Length;
-                                    Double u__ = 0;
+                                    Double fraction = 0;
                                     foreach (UV point in one.Points)
                                     {
                                         countPts++;
-                                        u__ = point.U / (lengMemeber * 0.3048);
-                                        if (u__ < 0) 
-                                            u__ = 0; // este uz som to videl v logu
-                                        if (u__>1) 
-                                            u__=1;
+                                        fraction = point.U / (lengMemeber * 0.3048);
+                                        if (fraction < 0) 
+                                            fraction = 0; // este uz som to videl v logu
+                                        if (fraction>1) 
+                                            fraction=1;
 
-                                    	dot = curve.Evaluate(u__, true);
+                                    	dot = curve.Evaluate(fraction, true);
                                         Double x = dot.X * 0.3048;
                                         Double y = dot.Y * 0.3048;
                                         Double z = dot.Z * 0.3048;
@@ -204,7 +204,7 @@ namespace ResultsExplorer.Explorer
                                         val.IdRevit = idElementRevit;
                                         XYZ sum = new XYZ(x, y, z);
                                         val.Point = dot;
-                                        physicalNew.Add(val);
+                                        physical.Add(val);
 
                                     }
 
@@ -249,21 +249,21 @@ namespace ResultsExplorer.Explorer
                             }
 
                             if (lineResultTypes[0] == LinearResultType.LinearResultTypeReductionTensile &&
-                                    physicalNew.Id == SdxData.EPhysical.I_LTD_REDUCTION_PERCENTAGE)
+                                    physical.Id == SdxData.EPhysical.I_LTD_REDUCTION_PERCENTAGE)
                             {
                                 double maxReduced = (1 - min)*100;
                                 min = (1 - max)*100;
                                 max = maxReduced;
                             }
 
-                            SdxResultInfo fff = Project_Header.Result[idPhysical];
-                            SdxExtreme fzjkk = SdxExtreme.Create(fff);
-                            fzjkk.IdLoadCase = sdxCase.Id;
-                            fzjkk.MinValue = min;
-                            fzjkk.Max = max;
-                            fff.LoadCaseExtremes.Add(fzjkk);
-                            Project_Header.Measure[fff.MeasureType].MaxValue = Math.Max(Project_Header.Measure[fff.MeasureType].MaxValue, max);
-                            Project_Header.Measure[fff.MeasureType].MinValue = Math.Min(Project_Header.Measure[fff.MeasureType].MinValue, min);
+                            SdxResultInfo resultInfo = Project_Header.Result[idPhysical];
+                            SdxExtreme extreme = SdxExtreme.Create(resultInfo);
+                            extreme.IdLoadCase = sdxCase.Id;
+                            extreme.MinValue = min;
+                            extreme.Max = max;
+                            resultInfo.LoadCaseExtremes.Add(extreme);
+                            Project_Header.Measure[resultInfo.MeasureType].MaxValue = Math.Max(Project_Header.Measure[resultInfo.MeasureType].MaxValue, max);
+                            Project_Header.Measure[resultInfo.MeasureType].MinValue = Math.Min(Project_Header.Measure[resultInfo.MeasureType].MinValue, min);
                         }
                         #endregion
 
@@ -293,24 +293,24 @@ namespace ResultsExplorer.Explorer
                                 Curve curve = boundary.GetCurve();
                                 XYZ dot = null;
                                 Double lengMemeber = curve.Length;
-                                Double u__ = 0;
+                                Double fraction = 0;
                                 foreach (UV point in one.Points)
                                 {
                                     countPts++;
-                                    u__ = point.U / (lengMemeber * 0.3048);
-                                    if (u__ < 0)
-                                        u__ = 0;
-                                    if (u__ > 1)
-                                        u__ = 1;
+                                    fraction = point.U / (lengMemeber * 0.3048);
+                                    if (fraction < 0)
+                                        fraction = 0;
+                                    if (fraction > 1)
+                                        fraction = 1;
 
-                                    dot = curve.Evaluate(u__, true);
+                                    dot = curve.Evaluate(fraction, true);
                                     SdxPhysicalValue val = new SdxPhysicalValue();
                                     val.ValueXYZ = new XYZ(0, 0, point.V);
                                     val.Value = point.V;
                                     val.IdNode = countPts;
                                     val.IdRevit = boundary.HostElement.Id.IntegerValue;
                                     val.Point = dot;
-                                    physicalNew.Add(val);
+                                    physical.Add(val);
                                 }
                                 countPts = 0;
                                 continue;
@@ -339,17 +339,17 @@ namespace ResultsExplorer.Explorer
                                     Curve curve = analytical.GetCurve();
                                     XYZ dot = null;
                                     Double lengMemeber = curve.Length;
-                                    Double u__ = 0;
+                                    Double fraction = 0;
                                     foreach (UV point in one.Points)
                                     {
                                         countPts++;
-                                        u__ = point.U / (lengMemeber * 0.3048);
-                                        if (u__ < 0)
-                                            u__ = 0; // este uz som to videl v logu
-                                        if (u__ > 1)
-                                            u__ = 1;
+                                        fraction = point.U / (lengMemeber * 0.3048);
+                                        if (fraction < 0)
+                                            fraction = 0; // este uz som to videl v logu
+                                        if (fraction > 1)
+                                            fraction = 1;
 
-                                        dot = curve.Evaluate(u__, true);
+                                        dot = curve.Evaluate(fraction, true);
                                         Double x = dot.X * 0.3048;
                                         Double y = dot.Y * 0.3048;
                                         Double z = dot.Z * 0.3048;
@@ -360,7 +360,7 @@ namespace ResultsExplorer.Explorer
                                         else
                                         {
                                             if (lineResultTypes[0] == LinearResultType.LinearResultTypeReductionTensile &&
-                                    physicalNew.Id == SdxData.EPhysical.I_LTD_REDUCTION_PERCENTAGE)
+                                    physical.Id == SdxData.EPhysical.I_LTD_REDUCTION_PERCENTAGE)
                                             {
                                                 val.Value = (1-point.V)*100;
                                             }else
@@ -372,7 +372,7 @@ namespace ResultsExplorer.Explorer
                                         val.IdNode = countPts;
                                         val.IdRevit = idElementRevit;
                                         val.Point = dot;
-                                        physicalNew.Add(val);
+                                        physical.Add(val);
                                     }
 
                                 }
@@ -415,58 +415,58 @@ namespace ResultsExplorer.Explorer
                             oResultsPackage.GetNodeResultsExtremes(idLoadCases, nodeType, out min, out max);
 
 
-                            SdxResultInfo       fff                 = Project_Header.Result[idPhysical];
-                            SdxExtreme          fzjkk               = SdxExtreme.Create(fff);
-                            fzjkk.IdLoadCase = sdxCase.Id;
+                            SdxResultInfo       resultInfo          = Project_Header.Result[idPhysical];
+                            SdxExtreme          extreme             = SdxExtreme.Create(resultInfo);
+                            extreme.IdLoadCase = sdxCase.Id;
 
-                            switch (physicalNew.Id)
+                            switch (physical.Id)
                             {
                                 case SdxData.EPhysical.I_EVT_REACTION_FX:
                                 case SdxData.EPhysical.I_EVT_REACTION_MX:
                                 case SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UX:
                                 case SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RX:
-                                    fzjkk.MinValue = min.X;
-                                    fzjkk.Max = max.X;
+                                    extreme.MinValue = min.X;
+                                    extreme.Max = max.X;
                                     break;
                                 case SdxData.EPhysical.I_EVT_REACTION_FY:
                                 case SdxData.EPhysical.I_EVT_REACTION_MY:
                                 case SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UY:
                                 case SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RY:
-                                    fzjkk.MinValue = min.Y;
-                                    fzjkk.Max = max.Y;
+                                    extreme.MinValue = min.Y;
+                                    extreme.Max = max.Y;
                                     break;
                                 case SdxData.EPhysical.I_EVT_REACTION_FZ:
                                 case SdxData.EPhysical.I_EVT_REACTION_MZ:
                                 case SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UZ:
                                 case SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RZ:
                                 case SdxData.EPhysical.I_LTD_REACTIONS_POINT:
-                                    fzjkk.MinValue = min.Z;
-                                    fzjkk.Max = max.Z;
+                                    extreme.MinValue = min.Z;
+                                    extreme.Max = max.Z;
                                     break;
                             }
-                            fff.LoadCaseExtremes.Add(fzjkk);
-                            Project_Header.Measure[fff.MeasureType].MaxValue = Math.Max(Project_Header.Measure[fff.MeasureType].MaxValue, fzjkk.Max);
-                            Project_Header.Measure[fff.MeasureType].MinValue = Math.Min(Project_Header.Measure[fff.MeasureType].MinValue, fzjkk.MinValue);
+                            resultInfo.LoadCaseExtremes.Add(extreme);
+                            Project_Header.Measure[resultInfo.MeasureType].MaxValue = Math.Max(Project_Header.Measure[resultInfo.MeasureType].MaxValue, extreme.Max);
+                            Project_Header.Measure[resultInfo.MeasureType].MinValue = Math.Min(Project_Header.Measure[resultInfo.MeasureType].MinValue, extreme.MinValue);
                         }
 
                         #endregion
                         foreach (NodeResult one in nodes)
                         {
-                            Element oo = RevitDocument.GetElement(one.ElementId);
-                            if (oo is BoundaryConditions)
+                            Element element = RevitDocument.GetElement(one.ElementId);
+                            if (element is BoundaryConditions)
                             {
                                 countPoints++;
 
                                 #region Create Nodes for physical quantities
                                 int idRevitElement = 0;
-                                BoundaryConditions bc = oo as BoundaryConditions;
+                                BoundaryConditions bc = element as BoundaryConditions;
                                 XYZ dot = new XYZ(bc.Point.X, bc.Point.Y, bc.Point.Z);
                                 if (bc.HostElement != null)
                                 {
                                     idRevitElement = bc.HostElement.GetElementId().IntegerValue;
                                 }
                                 SdxPhysicalValue val = new SdxPhysicalValue();
-                                switch (physicalNew.Id)
+                                switch (physical.Id)
                                 {
                                     case SdxData.EPhysical.I_EVT_REACTION_FX:
                                     case SdxData.EPhysical.I_EVT_REACTION_MX:
@@ -491,29 +491,29 @@ namespace ResultsExplorer.Explorer
                                 val.Point = dot;
                                 val.IdNode = countPoints;
                                 val.IdRevit = 0;
-                                physicalNew.Add(val);
-                                SdxNode fff = SdxNode.Create(null);
-                                fff.IdRevit = 0;
-                                fff.Id = countPoints;
-                                fff.IdRobot = 0;
-                                fff.IdRelative = idRevitElement;
-                                fff.Set(dot.X * 0.3048, dot.Y * 0.3048, dot.Z * 0.3048);
-                                Add(fff);
+                                physical.Add(val);
+                                SdxNode node = SdxNode.Create(null);
+                                node.IdRevit = 0;
+                                node.Id = countPoints;
+                                node.IdRobot = 0;
+                                node.IdRelative = idRevitElement;
+                                node.Set(dot.X * 0.3048, dot.Y * 0.3048, dot.Z * 0.3048);
+                                Add(node);
 
                                 #endregion
                             }
                             else
                             {
-                                BuiltInCategory bic = (BuiltInCategory)oo.Category.Id.IntegerValue;
+                                BuiltInCategory bic = (BuiltInCategory)element.Category.Id.IntegerValue;
                                 if (bic == BuiltInCategory.OST_StructuralFoundation)
                                 {
                                     countPoints++;
-                                    AnalyticalModel am = oo.GetAnalyticalModel();
+                                    AnalyticalModel am = element.GetAnalyticalModel();
                                     if (am.IsSinglePoint())
                                     {
                                         XYZ dot = am.GetPoint();
                                         SdxPhysicalValue val = new SdxPhysicalValue();
-                                        switch (physicalNew.Id)
+                                        switch (physical.Id)
                                         {
                                             case SdxData.EPhysical.I_EVT_REACTION_FX:
                                             case SdxData.EPhysical.I_EVT_REACTION_MX:
@@ -538,14 +538,14 @@ namespace ResultsExplorer.Explorer
                                         val.Point = dot;
                                         val.IdNode = countPoints;
                                         val.IdRevit = 0;
-                                        physicalNew.Add(val);
-                                        SdxNode fff = SdxNode.Create(null);
-                                        fff.IdRevit = 0;
-                                        fff.Id = countPoints;
-                                        fff.IdRobot = 0;
-                                        fff.IdRelative = one.ElementId.IntegerValue;
-                                        fff.Set(dot.X * 0.3048, dot.Y * 0.3048, dot.Z * 0.3048);
-                                        Add(fff);
+                                        physical.Add(val);
+                                        SdxNode node = SdxNode.Create(null);
+                                        node.IdRevit = 0;
+                                        node.Id = countPoints;
+                                        node.IdRobot = 0;
+                                        node.IdRelative = one.ElementId.IntegerValue;
+                                        node.Set(dot.X * 0.3048, dot.Y * 0.3048, dot.Z * 0.3048);
+                                        Add(node);
                                     }
                                 }
 
@@ -583,14 +583,14 @@ namespace ResultsExplorer.Explorer
                         }
                         else
                         {
-                            SdxResultInfo fff = Project_Header.Result[idPhysical];
-                            SdxExtreme fzjkk = SdxExtreme.Create(fff);
-                            fzjkk.IdLoadCase = sdxCase.Id;
-                            fzjkk.MinValue = min;
-                            fzjkk.Max = max;
-                            fff.LoadCaseExtremes.Add(fzjkk);
-                            Project_Header.Measure[fff.MeasureType].MaxValue = Math.Max(Project_Header.Measure[fff.MeasureType].MaxValue, max);
-                            Project_Header.Measure[fff.MeasureType].MinValue = Math.Min(Project_Header.Measure[fff.MeasureType].MinValue, min);
+                            SdxResultInfo resultInfo = Project_Header.Result[idPhysical];
+                            SdxExtreme extreme = SdxExtreme.Create(resultInfo);
+                            extreme.IdLoadCase = sdxCase.Id;
+                            extreme.MinValue = min;
+                            extreme.Max = max;
+                            resultInfo.LoadCaseExtremes.Add(extreme);
+                            Project_Header.Measure[resultInfo.MeasureType].MaxValue = Math.Max(Project_Header.Measure[resultInfo.MeasureType].MaxValue, max);
+                            Project_Header.Measure[resultInfo.MeasureType].MinValue = Math.Min(Project_Header.Measure[resultInfo.MeasureType].MinValue, min);
 
                         }
                         #endregion
@@ -598,8 +598,8 @@ namespace ResultsExplorer.Explorer
                         foreach (BarNodeResult one in barNodeResults)
                         {
                             countPts++;
-                            Element oo = RevitDocument.GetElement(one.ElementId);
-                            BuiltInCategory bic = (BuiltInCategory)oo.Category.Id.IntegerValue;
+                            Element element = RevitDocument.GetElement(one.ElementId);
+                            BuiltInCategory bic = (BuiltInCategory)element.Category.Id.IntegerValue;
                             BuiltInCategory bicType = bic;
                             if (bicType != BuiltInCategory.OST_ColumnAnalytical && bicType != BuiltInCategory.OST_BeamAnalytical && 
                                 bicType != BuiltInCategory.OST_BraceAnalytical && bicType != BuiltInCategory.OST_StructuralColumns &&
@@ -613,13 +613,13 @@ namespace ResultsExplorer.Explorer
                             if (bicType == BuiltInCategory.OST_ColumnAnalytical || bicType == BuiltInCategory.OST_BeamAnalytical ||
                                 bicType == BuiltInCategory.OST_BraceAnalytical)
                             {
-                                analytical = oo as AnalyticalModel;
+                                analytical = element as AnalyticalModel;
                                 idElementRevit = analytical.GetElementId().IntegerValue;
                             }
                             else
                             {
-                                analytical = oo.GetAnalyticalModel();
-                                idElementRevit = oo.Id.IntegerValue;
+                                analytical = element.GetAnalyticalModel();
+                                idElementRevit = element.Id.IntegerValue;
                             }
 
                             if (analytical != null)
@@ -631,12 +631,12 @@ namespace ResultsExplorer.Explorer
                                     XYZ dot0 = curve.GetEndPoint(0);
                                     XYZ dot = null;
                                     Double lengMemeber = curve.Length;
-                                    Double u__ = 0;
-                                    u__ = one.X / (lengMemeber * 0.3048);
-                                    if (u__ < 0) u__ = 0;
-                                    if (u__ > 1) u__ = 1;
+                                    Double fraction = 0;
+                                    fraction = one.X / (lengMemeber * 0.3048);
+                                    if (fraction < 0) fraction = 0;
+                                    if (fraction > 1) fraction = 1;
 
-                                    dot = curve.Evaluate(u__, true);
+                                    dot = curve.Evaluate(fraction, true);
 
                                     SdxPhysicalValue val = new SdxPhysicalValue();
                                     val.Value = one.Value;
@@ -653,17 +653,17 @@ namespace ResultsExplorer.Explorer
                                         val.IdRevit    = idElementRevit;
                                     }
                                     val.Point = dot;
-                                    physicalNew.Add(val);
+                                    physical.Add(val);
 
                                     if (type == LinearResultType.LinearResultTypeInternalMomentT12D)
                                     {
-                                        SdxNode fff = SdxNode.Create(null);
-                                        fff.IdRevit = 0;
-                                        fff.Id = countPoints;
-                                        fff.IdRobot = 0;
-                                        fff.IdRelative = idElementRevit;
-                                        fff.Set(dot.X * 0.3048, dot.Y * 0.3048, dot.Z * 0.3048);
-                                        Add(fff);
+                                        SdxNode node = SdxNode.Create(null);
+                                        node.IdRevit = 0;
+                                        node.Id = countPoints;
+                                        node.IdRobot = 0;
+                                        node.IdRelative = idElementRevit;
+                                        node.Set(dot.X * 0.3048, dot.Y * 0.3048, dot.Z * 0.3048);
+                                        Add(node);
                                     }
                                 }
                             }
@@ -705,14 +705,14 @@ namespace ResultsExplorer.Explorer
                         }
                         else
                         {
-                            SdxResultInfo       fff     = Project_Header.Result[idPhysical];
-                            SdxExtreme          fzjkk   = SdxExtreme.Create(fff);
-                            fzjkk.IdLoadCase = sdxCase.Id;
-                            fzjkk.MinValue = min;
-                            fzjkk.Max = max;
-                            fff.LoadCaseExtremes.Add(fzjkk);
-                            Project_Header.Measure[fff.MeasureType].MaxValue = Math.Max(Project_Header.Measure[fff.MeasureType].MaxValue, max);
-                            Project_Header.Measure[fff.MeasureType].MinValue = Math.Min(Project_Header.Measure[fff.MeasureType].MinValue, min);
+                            SdxResultInfo       resultInfo  = Project_Header.Result[idPhysical];
+                            SdxExtreme          extreme     = SdxExtreme.Create(resultInfo);
+                            extreme.IdLoadCase = sdxCase.Id;
+                            extreme.MinValue = min;
+                            extreme.Max = max;
+                            resultInfo.LoadCaseExtremes.Add(extreme);
+                            Project_Header.Measure[resultInfo.MeasureType].MaxValue = Math.Max(Project_Header.Measure[resultInfo.MeasureType].MaxValue, max);
+                            Project_Header.Measure[resultInfo.MeasureType].MinValue = Math.Min(Project_Header.Measure[resultInfo.MeasureType].MinValue, min);
                         }
                         #endregion
 
@@ -723,8 +723,8 @@ namespace ResultsExplorer.Explorer
                             countPoints1++;
 
                             #region Check Relative
-                            Element                 oo      = RevitDocument.GetElement(one.ElementId);
-                            BuiltInCategory         bic     = (BuiltInCategory)oo.Category.Id.IntegerValue;
+                            Element                 element = RevitDocument.GetElement(one.ElementId);
+                            BuiltInCategory         bic     = (BuiltInCategory)element.Category.Id.IntegerValue;
                             BuiltInCategory         bicType = bic;
                             if (bicType != BuiltInCategory.OST_FoundationSlabAnalytical && bicType != BuiltInCategory.OST_FloorAnalytical &&
                                 bicType != BuiltInCategory.OST_WallAnalytical && bicType != BuiltInCategory.OST_StructuralFoundation &&
@@ -738,11 +738,11 @@ namespace ResultsExplorer.Explorer
                                 bicType == BuiltInCategory.OST_FoundationSlabAnalytical ||
                                 bicType == (BuiltInCategory)(-2000545))
                             {
-                                idElementRevit = (oo as AnalyticalModel).GetElementId().IntegerValue;
+                                idElementRevit = (element as AnalyticalModel).GetElementId().IntegerValue;
                             }
                             else
                             {
-                                idElementRevit = oo.Id.IntegerValue;
+                                idElementRevit = element.Id.IntegerValue;
                             }
 
                             #endregion
@@ -755,17 +755,17 @@ namespace ResultsExplorer.Explorer
                             val.IdRevit    = 0;
                             XYZ sum = new XYZ(one.X / 0.3048, one.Y / 0.3048, one.Z / 0.3048);
                             val.Point = sum;
-                            physicalNew.Add(val);
+                            physical.Add(val);
 
                             if (surfType == SurfaceResultType.SurfaceResultTypeInternalForceNXXYY)
                             {
-                                SdxNode fff = SdxNode.Create(null);
-                                fff.IdRevit = 0;
-                                fff.Id = countPoints;
-                                fff.IdRobot = 0;
-                                fff.IdRelative = idElementRevit;
-                                fff.Set(one.X, one.Y, one.Z);
-                                Add(fff);
+                                SdxNode node = SdxNode.Create(null);
+                                node.IdRevit = 0;
+                                node.Id = countPoints;
+                                node.IdRobot = 0;
+                                node.IdRelative = idElementRevit;
+                                node.Set(one.X, one.Y, one.Z);
+                                Add(node);
                             }
                         }
                     }
@@ -773,7 +773,7 @@ namespace ResultsExplorer.Explorer
                 #endregion
 
 
-                if (physicalNew.Id == SdxData.EPhysical.I_RES_OTHER_SURF)
+                if (physical.Id == SdxData.EPhysical.I_RES_OTHER_SURF)
                 {
                     IList<SurfaceGraph> surfGraphs = oResultsPackage.GetSurfaceGraphs(oResultsPackage.ElementIds.ToList(),
                                                                                idLoadCases,
@@ -831,7 +831,7 @@ namespace ResultsExplorer.Explorer
                                 val.IdRevit = idElementRevit;
                                 XYZ dot = new XYZ(one.Points[i].X / 0.3048, one.Points[i].Y / 0.3048, one.Points[i].Z / 0.3048);
                                 val.Point = dot;
-                                physicalNew.Add(val);
+                                physical.Add(val);
                             }
                         }
                     }
@@ -871,14 +871,14 @@ namespace ResultsExplorer.Explorer
                                     min = min*0.000001; 
                                     max = max*0.000001;
                                 }
-                                SdxResultInfo fff = Project_Header.Result[idPhysical];
-                                SdxExtreme fzjkk = SdxExtreme.Create(fff);
-                                fzjkk.IdLoadCase = sdxCase.Id;
-                                fzjkk.MinValue = min;
-                                fzjkk.Max = max;
-                                fff.LoadCaseExtremes.Add(fzjkk);
-                                Project_Header.Measure[fff.MeasureType].MaxValue = Math.Max(Project_Header.Measure[fff.MeasureType].MaxValue, max);
-                                Project_Header.Measure[fff.MeasureType].MinValue = Math.Min(Project_Header.Measure[fff.MeasureType].MinValue, min);
+                                SdxResultInfo resultInfo = Project_Header.Result[idPhysical];
+                                SdxExtreme extreme = SdxExtreme.Create(resultInfo);
+                                extreme.IdLoadCase = sdxCase.Id;
+                                extreme.MinValue = min;
+                                extreme.Max = max;
+                                resultInfo.LoadCaseExtremes.Add(extreme);
+                                Project_Header.Measure[resultInfo.MeasureType].MaxValue = Math.Max(Project_Header.Measure[resultInfo.MeasureType].MaxValue, max);
+                                Project_Header.Measure[resultInfo.MeasureType].MinValue = Math.Min(Project_Header.Measure[resultInfo.MeasureType].MinValue, min);
                             }
                             #endregion
 
@@ -930,7 +930,7 @@ namespace ResultsExplorer.Explorer
                                     val.IdRevit = idElementRevit;
                                     XYZ dot = new XYZ(one.Points[i].X / 0.3048, one.Points[i].Y / 0.3048, one.Points[i].Z / 0.3048);
                                     val.Point = dot;
-                                    physicalNew.Add(val);
+                                    physical.Add(val);
                                 }
                             }
                         }
@@ -965,9 +965,9 @@ namespace ResultsExplorer.Explorer
                                         double min = 0;
                                         double max = 0;
                                         oResultsPackage.GetSurfaceLineGraphsExtremes(idLoadCases, new List<SurfaceResultType>() { lineSurfaceType }, out min, out max);
-                                        SdxExtreme fzjkk = Project_Header.Result[idPhysical].LoadCaseExtremes[sdxCase.Id];
-                                        fzjkk.Max = Math.Max(max, fzjkk.Max);
-                                        fzjkk.MinValue = Math.Min(min, fzjkk.MinValue);
+                                        SdxExtreme extreme = Project_Header.Result[idPhysical].LoadCaseExtremes[sdxCase.Id];
+                                        extreme.Max = Math.Max(max, extreme.Max);
+                                        extreme.MinValue = Math.Min(min, extreme.MinValue);
                                     }
                                 }
                                 else
@@ -975,14 +975,14 @@ namespace ResultsExplorer.Explorer
                                     double min = 0;
                                     double max = 0;
                                     oResultsPackage.GetSurfaceLineGraphsExtremes(idLoadCases, new List<SurfaceResultType>() { lineSurfaceType }, out min, out max);
-                                    SdxResultInfo fff =  Project_Header.Result[idPhysical];
-                                    SdxExtreme fzjkk = SdxExtreme.Create(fff);
-                                    fzjkk.IdLoadCase = sdxCase.Id;
-                                    fzjkk.MinValue = min;
-                                    fzjkk.Max = max;
-                                    fff.LoadCaseExtremes.Add(fzjkk);
-                                    Project_Header.Measure[fff.MeasureType].MaxValue = Math.Max(Project_Header.Measure[fff.MeasureType].MaxValue, max);
-                                    Project_Header.Measure[fff.MeasureType].MinValue = Math.Min(Project_Header.Measure[fff.MeasureType].MinValue, min);
+                                    SdxResultInfo resultInfo =  Project_Header.Result[idPhysical];
+                                    SdxExtreme extreme = SdxExtreme.Create(resultInfo);
+                                    extreme.IdLoadCase = sdxCase.Id;
+                                    extreme.MinValue = min;
+                                    extreme.Max = max;
+                                    resultInfo.LoadCaseExtremes.Add(extreme);
+                                    Project_Header.Measure[resultInfo.MeasureType].MaxValue = Math.Max(Project_Header.Measure[resultInfo.MeasureType].MaxValue, max);
+                                    Project_Header.Measure[resultInfo.MeasureType].MinValue = Math.Min(Project_Header.Measure[resultInfo.MeasureType].MinValue, min);
                                 }
                                 #endregion
 
@@ -1026,7 +1026,7 @@ namespace ResultsExplorer.Explorer
                                         val.IdNode = countPoints;
                                         XYZ dot = new XYZ(one.Points[i].X / 0.3048, one.Points[i].Y / 0.3048, one.Points[i].Z / 0.3048);
                                         val.Point = dot;
-                                        physicalNew.Add(val);
+                                        physical.Add(val);
                                     }
                                 }
                             }
@@ -1041,15 +1041,15 @@ namespace ResultsExplorer.Explorer
             {
                 lock (syncVisualizerRegularData)
                 {
-                    switch (physicalNew.Id)
+                    switch (physical.Id)
                     {
                         case SdxData.EPhysical.I_RES_OTHER_NODE:
                         case SdxData.EPhysical.I_RES_OTHER_BAR:
                         case SdxData.EPhysical.I_RES_OTHER_SURF:
-                            Visualizer_ResultRegularData.Add(idPhysical, physicalNew);
+                            Visualizer_ResultRegularData.Add(idPhysical, physical);
                             break;
                         default:
-                            Visualizer_ResultRegularData.Add((int)physicalNew.Id, physicalNew);
+                            Visualizer_ResultRegularData.Add((int)physical.Id, physical);
                             break;
                     }
                 }
