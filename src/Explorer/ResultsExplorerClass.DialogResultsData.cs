@@ -558,11 +558,11 @@ namespace ResultsExplorer.Explorer
                                 DialogGridTreeResult item1 = new DialogGridTreeResult(GetFriendlyName(o1.Measure.ToString()), new DialogGridTreeResult[] { });
                                     item1.Children = new List<DialogGridTreeResult>(o1.Count);
                                 item1.IsExpanded = false;
-                                    var idp3500 = -1;
-                                    var idp3700 = -1;
-                                    var idp4000 = -1;
-                                    var idp5000 = -1;
-                                    var idp6000 = -1;
+                                    var otherPhysicalIndex = -1;
+                                    var otherNodeMeasureIndex = -1;
+                                    var otherBarMeasureIndex = -1;
+                                    var otherSurfaceMeasureIndex = -1;
+                                    var otherScalarMeasureIndex = -1;
                                     foreach (SdxTreePhysical o2 in o1)
                                 {
                                     DialogGridTreeResult item2 = null;
@@ -577,14 +577,14 @@ namespace ResultsExplorer.Explorer
                                                     item2 = new DialogGridTreeResult(o2.PhysicalName, new DialogGridTreeResult[] { });
                                                     
                                                     item2.PhysicalName = o2.PhysicalName;
-                                                    item2.IdPhysical = (int)o2.Physical + (++idp3500);
+                                                    item2.IdPhysical = (int)o2.Physical + (++otherPhysicalIndex);
                                                     if (o2.Physical == SdxData.EPhysical.I_RES_OTHER_BAR)
-                                                        item2.IdMeasure = (int)o1.Measure + (++idp4000);
+                                                        item2.IdMeasure = (int)o1.Measure + (++otherBarMeasureIndex);
                                                     else if (o2.Physical == SdxData.EPhysical.I_RES_OTHER_SURF)
-                                                        item2.IdMeasure = (int)o1.Measure + (++idp5000);
+                                                        item2.IdMeasure = (int)o1.Measure + (++otherSurfaceMeasureIndex);
                                                     else if (o2.Physical == SdxData.EPhysical.I_RES_OTHER_NODE)
-                                                        item2.IdMeasure = (int)o1.Measure + (++idp3700);
-                                                    else item2.IdMeasure = (int)o1.Measure + (++idp6000);
+                                                        item2.IdMeasure = (int)o1.Measure + (++otherNodeMeasureIndex);
+                                                    else item2.IdMeasure = (int)o1.Measure + (++otherScalarMeasureIndex);
 
                                                     break;
                                                 }

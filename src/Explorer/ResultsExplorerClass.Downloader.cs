@@ -126,16 +126,16 @@ namespace ResultsExplorer.Explorer
 				else
 				{
 					Dictionary<DialogGridTreeResult, DialogProgressCallbackManager.Callback> callbacksDictionary = this.Dialog_ResultsForm.GetGridSelectedResultCallback(manager);
-					String results2 = "\n";
+					String resultNames = "\n";
 					Int32 index = 0;
 					foreach (DialogGridTreeResult result in callbacksDictionary.Keys)
 					{
-						results2 += result.Text;
-						if(index<callbacksDictionary.Keys.Count-1) results2 += ",\n";
+						resultNames += result.Text;
+						if(index<callbacksDictionary.Keys.Count-1) resultNames += ",\n";
 						index++;
 					}
-                    results2 += "\n";
-					String message = String.Format(Properties.Resources.Dialog_Verification_NoResults_For_LoadCase, results2);
+                    resultNames += "\n";
+					String message = String.Format(Properties.Resources.Dialog_Verification_NoResults_For_LoadCase, resultNames);
 
 					HandleMessage(new KeyValuePair<String, String>(Properties.Resources.String_CaptionWarning, message));
                     InternalEvent_SignalFinished();

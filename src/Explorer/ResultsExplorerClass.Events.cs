@@ -123,8 +123,8 @@ namespace ResultsExplorer.Explorer
                             foreach (SdxTreePhysical physical in measure)
                             {
                                 DialogGridTreeResult physResult = null;
-                                DialogGridTreeResult physCubicResult = null;
-                                DialogGridTreeResult physCubicResult2 = null;
+                                DialogGridTreeResult physMaxResult = null;
+                                DialogGridTreeResult physMinResult = null;
 
                                 switch (physical.Physical)
                                 {
@@ -159,25 +159,25 @@ namespace ResultsExplorer.Explorer
                                         {
                                             physResult.Children = new List<DialogGridTreeResult>();
 
-                                            physCubicResult = new DialogGridTreeResult(Properties.Resources.String_MAX, Array.Empty<DialogGridTreeResult>());
-                                            physCubicResult.IsPhysical = true;
-                                            physCubicResult.IsEnvelope = true;
-                                            physCubicResult.IdPhysical = (int)physical.Physical + 1;
-                                            physCubicResult.IdMeasure = (int)measure.Measure;
-                                            physCubicResult.ScaleFactor = group.Group == SdxData.EGroup.I_VG_RESULT_SURFACE ? -1 : 1;
-                                            physCubicResult.IdVisualization = (int)GetVisualization(physCubicResult.IdPhysical - 1); // Physical value is decremented by 1.
-                                            physCubicResult.Style = GetStyle(physCubicResult.IdVisualization, physCubicResult.IdMeasure, false);
-                                            physResult.Children.Add(physCubicResult);
+                                            physMaxResult = new DialogGridTreeResult(Properties.Resources.String_MAX, Array.Empty<DialogGridTreeResult>());
+                                            physMaxResult.IsPhysical = true;
+                                            physMaxResult.IsEnvelope = true;
+                                            physMaxResult.IdPhysical = (int)physical.Physical + 1;
+                                            physMaxResult.IdMeasure = (int)measure.Measure;
+                                            physMaxResult.ScaleFactor = group.Group == SdxData.EGroup.I_VG_RESULT_SURFACE ? -1 : 1;
+                                            physMaxResult.IdVisualization = (int)GetVisualization(physMaxResult.IdPhysical - 1); // Physical value is decremented by 1.
+                                            physMaxResult.Style = GetStyle(physMaxResult.IdVisualization, physMaxResult.IdMeasure, false);
+                                            physResult.Children.Add(physMaxResult);
 
-                                            physCubicResult2 = new DialogGridTreeResult(Properties.Resources.String_MIN, Array.Empty<DialogGridTreeResult>());
-                                            physCubicResult2.IsPhysical = true;
-                                            physCubicResult2.IsEnvelope = true;
-                                            physCubicResult2.IdPhysical = (int)physical.Physical + 2;
-                                            physCubicResult2.IdMeasure = (int)measure.Measure;
-                                            physCubicResult2.ScaleFactor = group.Group == SdxData.EGroup.I_VG_RESULT_SURFACE ? -1 : 1;
-                                            physCubicResult2.IdVisualization = (int)GetVisualization(physCubicResult2.IdPhysical - 2); // Physical value is decremented by 2.
-                                            physCubicResult2.Style = GetStyle(physCubicResult2.IdVisualization, physCubicResult2.IdMeasure, false);
-                                            physResult.Children.Add(physCubicResult2);
+                                            physMinResult = new DialogGridTreeResult(Properties.Resources.String_MIN, Array.Empty<DialogGridTreeResult>());
+                                            physMinResult.IsPhysical = true;
+                                            physMinResult.IsEnvelope = true;
+                                            physMinResult.IdPhysical = (int)physical.Physical + 2;
+                                            physMinResult.IdMeasure = (int)measure.Measure;
+                                            physMinResult.ScaleFactor = group.Group == SdxData.EGroup.I_VG_RESULT_SURFACE ? -1 : 1;
+                                            physMinResult.IdVisualization = (int)GetVisualization(physMinResult.IdPhysical - 2); // Physical value is decremented by 2.
+                                            physMinResult.Style = GetStyle(physMinResult.IdVisualization, physMinResult.IdMeasure, false);
+                                            physResult.Children.Add(physMinResult);
                                         }
                                         else
                                             physResult.IdPhysical = (int)physical.Physical;
@@ -344,10 +344,10 @@ namespace ResultsExplorer.Explorer
                 {
                     if (DataCacheProject.ContainsKey(document.PathName))
                     {
-                        var tDatos = DataCacheProject[document.PathName];
-                        foreach (var keyAnalysis in tDatos.DataLoadCase.Keys)
+                        var dataProject = DataCacheProject[document.PathName];
+                        foreach (var keyAnalysis in dataProject.DataLoadCase.Keys)
                         {
-                            var tLoadCaseAnalysis = tDatos.DataLoadCase[keyAnalysis];
+                            var tLoadCaseAnalysis = dataProject.DataLoadCase[keyAnalysis];
                             // contains Pseudo Analysis
                             if (tLoadCaseAnalysis.Count == 1 && tLoadCaseAnalysis.Keys.ElementAt(0).IntegerValue == -1)
                                 continue;
@@ -374,10 +374,10 @@ namespace ResultsExplorer.Explorer
                 {
                     if (DataCacheProject.ContainsKey(pathName))
                     {
-                        var tDatos = DataCacheProject[pathName];
-                        foreach (var keyAnalysis in tDatos.DataLoadCase.Keys)
+                        var dataProject = DataCacheProject[pathName];
+                        foreach (var keyAnalysis in dataProject.DataLoadCase.Keys)
                         {
-                            var tLoadCaseAnalysis = tDatos.DataLoadCase[keyAnalysis];
+                            var tLoadCaseAnalysis = dataProject.DataLoadCase[keyAnalysis];
                             foreach (var tIdLoadCase in loads)
                                 if (tLoadCaseAnalysis.ContainsKey(tIdLoadCase))
                                     tLoadCaseAnalysis.Remove(tIdLoadCase);

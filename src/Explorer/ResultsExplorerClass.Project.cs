@@ -433,22 +433,22 @@ namespace ResultsExplorer.Explorer
                 Project_Header = header;
             }
 
-            if (!Dialog_SetResultsDataLoadCase(dataProject, Project_Header, idAnalysis, out string error2))
+            if (!Dialog_SetResultsDataLoadCase(dataProject, Project_Header, idAnalysis, out string loadCaseError))
             {
-                HandleError(error2);
+                HandleError(loadCaseError);
                 return false;
             }
-            if (!Dialog_SetResultsDataUnits(dataProject, Project_Header, idAnalysis, out string error1))
+            if (!Dialog_SetResultsDataUnits(dataProject, Project_Header, idAnalysis, out string unitsError))
             {
-                HandleError(error1);
+                HandleError(unitsError);
                 return false;
             }
 
             ElementId idLoadCase = null;
             if (dataProject.DataLoadCase[idAnalysis].Count > 0) idLoadCase = dataProject.DataLoadCase[idAnalysis].Keys.ElementAt(0);
-            if (!Dialog_SetResultsDataPhysical(dataProject, dataView, Project_Header, idLoadCase, out string error0))
+            if (!Dialog_SetResultsDataPhysical(dataProject, dataView, Project_Header, idLoadCase, out string physicalError))
             {
-                HandleError(error0);
+                HandleError(physicalError);
                 return false;
             }
             dataView.SelectedLoadCaseId = idLoadCase;

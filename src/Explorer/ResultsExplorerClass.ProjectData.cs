@@ -99,14 +99,14 @@ namespace ResultsExplorer.Explorer
 		{
 			try
 			{
-				var args_NitrogenId = args as NitrogenId;
+				var nitrogenId = args as NitrogenId;
 
-				if (args_NitrogenId == null)
+				if (nitrogenId == null)
 				{
 					HandleError(Resources.Exception_DataNotConsistent);
 				}
 
-				Project_UpdateDialogData_RemoveAnalysis_Handle(null, args_NitrogenId);
+				Project_UpdateDialogData_RemoveAnalysis_Handle(null, nitrogenId);
 			}
 			catch (Exception) { }
 			finally
@@ -119,14 +119,14 @@ namespace ResultsExplorer.Explorer
 		{
 			try
 			{
-				var args_NitrogenId = args as NitrogenId;
+				var nitrogenId = args as NitrogenId;
 
-				if (args_NitrogenId == null)
+				if (nitrogenId == null)
 				{
 					HandleError(Resources.Exception_DataNotConsistent);
 				}
 
-				Project_UpdateDialogData_AddAnalysis_Handle(args_NitrogenId);
+				Project_UpdateDialogData_AddAnalysis_Handle(nitrogenId);
 			}
 			catch { }
 			finally
@@ -139,14 +139,14 @@ namespace ResultsExplorer.Explorer
 		{
 			try
 			{
-				var args_NitrogenId = args as NitrogenId;
+				var nitrogenId = args as NitrogenId;
 
-				if (args_NitrogenId == null)
+				if (nitrogenId == null)
 				{
 					HandleError(Resources.Exception_DataNotConsistent);
 				}
 
-				Project_UpdateDialogData_ModifiedAnalysis_Handle(args_NitrogenId);
+				Project_UpdateDialogData_ModifiedAnalysis_Handle(nitrogenId);
 			}
 			catch { }
 			finally

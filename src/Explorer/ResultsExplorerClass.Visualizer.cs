@@ -567,13 +567,13 @@ namespace ResultsExplorer.Explorer
                 // vertical
 
                 var offset1 = sfm.get_Parameter(BuiltInParameter.LEGEND_OFFSET_FROM_BUBBLE);
-                double vertical_ = offset1.AsDouble();
+                double offsetFromBubble = offset1.AsDouble();
 
                 var offset2 = sfm.get_Parameter(BuiltInParameter.LEGEND_BUBBLE_OFFSET_FROM_DATAWALL);
-                double vertical__ = offset2.AsDouble();
+                double bubbleOffsetFromDatawall = offset2.AsDouble();
 
-                horizontal = -0.5 * vertical__ - 20.0f;
-                vertical = vertical_;
+                horizontal = -0.5 * bubbleOffsetFromDatawall - 20.0f;
+                vertical = offsetFromBubble;
             }
             catch
             {
