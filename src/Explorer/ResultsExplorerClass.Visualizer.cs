@@ -373,13 +373,13 @@ namespace ResultsExplorer.Explorer
                             // RESULT(S) COLLECTION(S)
 
                             Dictionary<int, string> styleName;
-                            Dictionary<int, string> description;
-                            Dictionary<int, double> maxValue;
+                            Dictionary<int, string> unitName;
+                            Dictionary<int, double> unitMultiplier;
+                            Dictionary<int, double> scaleFactor;
                             Dictionary<int, double> minValue;
-                            Dictionary<int, double> globalMaxValue;
-                            Dictionary<int, double> globalMinValue;
+                            Dictionary<int, double> maxValue;
 
-                            if (Visualizer_GetResultsData(list_result[resultRegularOrComplementary], out styleName, out description, out maxValue, out minValue, out globalMaxValue, out globalMinValue))
+                            if (Visualizer_GetResultsData(list_result[resultRegularOrComplementary], out styleName, out unitName, out unitMultiplier, out scaleFactor, out minValue, out maxValue))
                             {
                                 // CREATE VISUALIZATION FOR EACH ELEMENT
 
@@ -401,7 +401,7 @@ namespace ResultsExplorer.Explorer
 
                                     // POPULATE VISUALIZATION DATA
 
-                                    if (Visualizer_SetElementResultData(visualizationData, list_result_data[resultRegularOrComplementary], styleName, description, maxValue, minValue, globalMaxValue, globalMinValue
+                                    if (Visualizer_SetElementResultData(visualizationData, list_result_data[resultRegularOrComplementary], styleName, unitName, unitMultiplier, scaleFactor, minValue, maxValue
                                         , (resultRegularOrComplementary == 1) // check complementary
                                         ))
                                     {
