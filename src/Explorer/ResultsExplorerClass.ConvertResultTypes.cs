@@ -12,7 +12,7 @@ namespace ResultsExplorer.Explorer
     public partial class ResultsExplorerClass : AvfClient, IWin32Window
     {
 
-        #region 2DReferenceFrame
+        #region Conversions of SDX results to Results Builder types
         private LinearResultType ConvertBarTypeResultsEnvelopeSdxToResBuilder(int id)
         {
             LinearResultType t = 0;

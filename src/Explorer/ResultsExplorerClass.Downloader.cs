@@ -195,7 +195,7 @@ namespace ResultsExplorer.Explorer
 
 		#endregion
 
-		#region Debug THack Conversions to Rebuild SDX
+		#region Conversions of SDX results to Results Builder types
 		private Autodesk.Revit.DB.ResultsBuilder.LinearResultType ConvertBarNodeTypeResultsSdxToResBuilder(Int32 id)
 		{
 			Autodesk.Revit.DB.ResultsBuilder.LinearResultType type = default(Autodesk.Revit.DB.ResultsBuilder.LinearResultType);

@@ -21,7 +21,7 @@ namespace ResultsExplorer.Explorer
 {
     public partial class ResultsExplorerClass : Avf.AvfClient, IWin32Window, IDisposable
     {
-        #region ResultRebased Downloader OnComplete event definition
+        #region ResultComplementary Downloader OnComplete event definition
 
         protected virtual void Downloader_OnCompleting_ResultComplementary(DialogProgressCallbackManager.Callback progressCallback, Guid packageName, ElementId idLoadCase = null, Int32 idPhysical = 0, string physicalName = null)
         {

@@ -18,7 +18,7 @@ namespace ResultsExplorer.Explorer
 {
     public partial class ResultsExplorerClass : AvfClient, IWin32Window, IDisposable
     {
-        #region Accessors
+        #region Deformation of surfaces
         protected virtual bool DownloadDeformationSurfaces(
             ResultsPackage package,
               ElementId idRevitCase,
@@ -80,7 +80,7 @@ namespace ResultsExplorer.Explorer
             }
             return rc;
         }
-        #endregion //Accessors
+        #endregion //Deformation of surfaces
 
         #region Add Node
 

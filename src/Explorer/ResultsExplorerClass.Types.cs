@@ -517,7 +517,7 @@ namespace ResultsExplorer.Explorer
         return IdRevit;
       }
     }
-    #region Submodel
+    #region Visualizer helpers
     private class Visualizer_NodeComparerByDistance : Comparer<KeyValuePair<double, int>>
     {
       public override int Compare(KeyValuePair<double, int> x, KeyValuePair<double, int> y)
