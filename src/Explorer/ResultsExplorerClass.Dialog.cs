@@ -28,7 +28,7 @@ namespace ResultsExplorer.Explorer
 
     #region EXTEVENT - Dialog Project
 
-    protected bool Dialog_GetNewModelFromResultsBuilderNEW(DialogDataProject data, out List<string> removedModels)
+    protected bool Dialog_GetNewModelFromExtEvent(DialogDataProject data, out List<string> removedModels)
     {
         removedModels = data.DataModel.Keys.ToList();
         foreach (var key in DataModelExtEvent.Keys.ToList())
@@ -82,7 +82,7 @@ namespace ResultsExplorer.Explorer
         return result;
     }
 
-    protected bool Dialog_GetNewAnalysisFromResultsBuilderNEW(DialogDataProject data, List<string> removedModels)
+    protected bool Dialog_GetNewAnalysisFromExtEvent(DialogDataProject data, List<string> removedModels)
     {
         List<Guid> actualGuids = new List<Guid>();
         List<Guid> removedAnalysis = new List<Guid>();

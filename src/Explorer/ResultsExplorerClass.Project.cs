@@ -15,7 +15,7 @@ namespace ResultsExplorer.Explorer
 {
     public partial class ResultsExplorerClass : ResultsExplorer.Avf.AvfClient
     {
-        protected bool Project_GetNitrogenAnalysisDataNEW(DialogDataProject data)
+        protected bool Project_GetNitrogenAnalysisDataFromExtEvent(DialogDataProject data)
         {
             data.DataAnalysis = new Dictionary<string, Dictionary<Guid, string>>();
             foreach(var keyModel in DataAnalysisExtEvent.Keys.ToList())

@@ -662,7 +662,7 @@ namespace ResultsExplorer.Explorer
 			}
 		}
 
-		protected bool Project_GetNitrogenModelDataVerifiedNEW(DialogDataProject data)
+		protected bool Project_GetNitrogenModelDataVerifiedFromExtEvent(DialogDataProject data)
 		{
 			data.DataModel = new Dictionary<string, string>();
 			List<string> values = DataModelExtEvent.Keys.ToList();
