@@ -531,13 +531,13 @@ namespace ResultsExplorer.Explorer
                                                 {
                                                     idNode++;                                                    
                                                     UV point = lineGraphs[idx].Points[idxPoints];
-                                                    param = point.U / (currCurveLength * 0.3048);
+                                                    param = point.U / (currCurveLength * SdxData.FeetToMeters);
                                                     if (param < 0) param = 0;
                                                     if (param > 1) param = 1;
                                                     pInterpolate = currCurve.Evaluate(param, true);
-                                                    double x = pInterpolate.X * 0.3048;
-                                                    double y = pInterpolate.Y * 0.3048;
-                                                    double z = pInterpolate.Z * 0.3048;
+                                                    double x = pInterpolate.X * SdxData.FeetToMeters;
+                                                    double y = pInterpolate.Y * SdxData.FeetToMeters;
+                                                    double z = pInterpolate.Z * SdxData.FeetToMeters;
 
                                                     ResultsExplorer.Sdx.SdxPhysicalValue p = new SdxPhysicalValue();
                                                     p.ValueXYZ = new XYZ(LGUx.Points[idxPoints].V, LGUy.Points[idxPoints].V, LGUz.Points[idxPoints].V); 

@@ -137,14 +137,14 @@ namespace ResultsExplorer.Explorer
                                         foreach (UV p in resultEnvelopeType == SdxData.EEnvelopeType.I_ENV_BOTTOM ? lineEnv.TopPoints : lineEnv.BottomPoints)
                                         {
                                             commaNodeIndex++;
-                                            fraction = p.U / (len * 0.3048);
+                                            fraction = p.U / (len * SdxData.FeetToMeters);
                                             // Clip fraction to 0/1
                                             if (fraction < 0) fraction = 0;
                                             if (fraction > 1) fraction = 1;
                                             newPt = crv.Evaluate(fraction, true);
-                                            double xBase = newPt.X * 0.3048;
-                                            double yBase = newPt.Y * 0.3048;
-                                            double zBase = newPt.Z * 0.3048;
+                                            double xBase = newPt.X * SdxData.FeetToMeters;
+                                            double yBase = newPt.Y * SdxData.FeetToMeters;
+                                            double zBase = newPt.Z * SdxData.FeetToMeters;
 
                                             SdxPhysicalValue storedVal = new SdxPhysicalValue();
 
@@ -307,7 +307,7 @@ namespace ResultsExplorer.Explorer
                             newNode.Id = commaBarNodeIndex;
                             newNode.IdRobot = 0;
                             newNode.IdRelative = hostId;
-                            newNode.Set(pt.X * 0.3048, pt.Y * 0.3048, pt.Z * 0.3048);
+                            newNode.Set(pt.X * SdxData.FeetToMeters, pt.Y * SdxData.FeetToMeters, pt.Z * SdxData.FeetToMeters);
                             Add(newNode);
                         }
                         else
@@ -376,7 +376,7 @@ namespace ResultsExplorer.Explorer
                                             newNode.Id = commaBarNodeIndex;
                                             newNode.IdRobot = 0;
                                             newNode.IdRelative = lineEnv.ElementId.IntegerValue;
-                                            newNode.Set(pt.X * 0.3048, pt.Y * 0.3048, pt.Z * 0.3048);
+                                            newNode.Set(pt.X * SdxData.FeetToMeters, pt.Y * SdxData.FeetToMeters, pt.Z * SdxData.FeetToMeters);
                                             Add(newNode);
                                         }
                                     }
@@ -457,7 +457,7 @@ namespace ResultsExplorer.Explorer
                                         double len = crv.Length;
                                         double fraction = 0;
 
-                                        fraction = bnEnv.X / (len * 0.3048);
+                                        fraction = bnEnv.X / (len * SdxData.FeetToMeters);
                                         // Clip fraction to 0/1
                                         if (fraction < 0) fraction = 0;
                                         if (fraction > 1) fraction = 1;
@@ -476,7 +476,7 @@ namespace ResultsExplorer.Explorer
                                         newNode.Id = commaBarNodeIndex;
                                         newNode.IdRobot = 0;
                                         newNode.IdRelative = wallElementIDNumber;
-                                        newNode.Set(newPt.X * 0.3048, newPt.Y * 0.3048, newPt.Z * 0.3048);
+                                        newNode.Set(newPt.X * SdxData.FeetToMeters, newPt.Y * SdxData.FeetToMeters, newPt.Z * SdxData.FeetToMeters);
                                         Add(newNode);
 
                                     }
@@ -550,7 +550,7 @@ namespace ResultsExplorer.Explorer
                                     storedVal.ValueXYZ = new XYZ(0, 0, storedVal.Value); 
                                     storedVal.IdNode = commaBarNodeIndex;
                                     storedVal.IdRevit = 0; 
-                                    XYZ revtXYZ = new XYZ(lineEnv.X / 0.3048, lineEnv.Y / 0.3048, lineEnv.Z / 0.3048);
+                                    XYZ revtXYZ = new XYZ(lineEnv.X / SdxData.FeetToMeters, lineEnv.Y / SdxData.FeetToMeters, lineEnv.Z / SdxData.FeetToMeters);
                                     storedVal.Point = revtXYZ;
                                     resultPhysical.Add(storedVal);
 
@@ -639,7 +639,7 @@ namespace ResultsExplorer.Explorer
                             storedVal.ValueXYZ = new XYZ(0, 0, storedVal.Value);
                             storedVal.IdNode = commaBarNodeIndex;
                             storedVal.IdRevit = wallElementIDNumber;
-                            XYZ revtXYZ = new XYZ(lineEnv.Points[j].X / 0.3048, lineEnv.Points[j].Y / 0.3048, lineEnv.Points[j].Z / 0.3048);
+                            XYZ revtXYZ = new XYZ(lineEnv.Points[j].X / SdxData.FeetToMeters, lineEnv.Points[j].Y / SdxData.FeetToMeters, lineEnv.Points[j].Z / SdxData.FeetToMeters);
                             storedVal.Point = revtXYZ; 
                             resultPhysical.Add(storedVal);
                         }

@@ -71,7 +71,7 @@ namespace ResultsExplorer.Explorer
                             val.ValueXYZ = new XYZ(mshX.Values[p], mshY.Values[p], mshZ.Values[p]);
                             val.IdNode = i; 
                             val.IdRevit = surfaceGraphs[s].ElementId.IntegerValue;
-                            XYZ point = new XYZ(surfaceGraphs[s].Points[p].X / 0.3048, surfaceGraphs[s].Points[p].Y / 0.3048, surfaceGraphs[s].Points[p].Z / 0.3048);
+                            XYZ point = new XYZ(surfaceGraphs[s].Points[p].X / SdxData.FeetToMeters, surfaceGraphs[s].Points[p].Y / SdxData.FeetToMeters, surfaceGraphs[s].Points[p].Z / SdxData.FeetToMeters);
                             val.Point = point;
                             physical.Add(val);
                         } // next node

@@ -187,16 +187,16 @@ namespace ResultsExplorer.Explorer
                                     foreach (UV point in one.Points)
                                     {
                                         countPts++;
-                                        fraction = point.U / (lengMemeber * 0.3048);
+                                        fraction = point.U / (lengMemeber * SdxData.FeetToMeters);
                                         if (fraction < 0) 
                                             fraction = 0; // este uz som to videl v logu
                                         if (fraction>1) 
                                             fraction=1;
 
                                     	dot = curve.Evaluate(fraction, true);
-                                        Double x = dot.X * 0.3048;
-                                        Double y = dot.Y * 0.3048;
-                                        Double z = dot.Z * 0.3048;
+                                        Double x = dot.X * SdxData.FeetToMeters;
+                                        Double y = dot.Y * SdxData.FeetToMeters;
+                                        Double z = dot.Z * SdxData.FeetToMeters;
                                         SdxPhysicalValue val = new SdxPhysicalValue();
                                         val.Value = point.V;
                                         val.ValueXYZ = new XYZ(0, 0, point.V);
@@ -297,7 +297,7 @@ namespace ResultsExplorer.Explorer
                                 foreach (UV point in one.Points)
                                 {
                                     countPts++;
-                                    fraction = point.U / (lengMemeber * 0.3048);
+                                    fraction = point.U / (lengMemeber * SdxData.FeetToMeters);
                                     if (fraction < 0)
                                         fraction = 0;
                                     if (fraction > 1)
@@ -343,16 +343,16 @@ namespace ResultsExplorer.Explorer
                                     foreach (UV point in one.Points)
                                     {
                                         countPts++;
-                                        fraction = point.U / (lengMemeber * 0.3048);
+                                        fraction = point.U / (lengMemeber * SdxData.FeetToMeters);
                                         if (fraction < 0)
                                             fraction = 0; // este uz som to videl v logu
                                         if (fraction > 1)
                                             fraction = 1;
 
                                         dot = curve.Evaluate(fraction, true);
-                                        Double x = dot.X * 0.3048;
-                                        Double y = dot.Y * 0.3048;
-                                        Double z = dot.Z * 0.3048;
+                                        Double x = dot.X * SdxData.FeetToMeters;
+                                        Double y = dot.Y * SdxData.FeetToMeters;
+                                        Double z = dot.Z * SdxData.FeetToMeters;
                                         SdxPhysicalValue val = new SdxPhysicalValue();
                                         if (lineResultTypes[0] >= LinearResultType.LinearResultTypeStrainX &&
                                             lineResultTypes[0] <= LinearResultType.LinearResultTypeStrainLTRA)
@@ -497,7 +497,7 @@ namespace ResultsExplorer.Explorer
                                 node.Id = countPoints;
                                 node.IdRobot = 0;
                                 node.IdRelative = idRevitElement;
-                                node.Set(dot.X * 0.3048, dot.Y * 0.3048, dot.Z * 0.3048);
+                                node.Set(dot.X * SdxData.FeetToMeters, dot.Y * SdxData.FeetToMeters, dot.Z * SdxData.FeetToMeters);
                                 Add(node);
 
                                 #endregion
@@ -544,7 +544,7 @@ namespace ResultsExplorer.Explorer
                                         node.Id = countPoints;
                                         node.IdRobot = 0;
                                         node.IdRelative = one.ElementId.IntegerValue;
-                                        node.Set(dot.X * 0.3048, dot.Y * 0.3048, dot.Z * 0.3048);
+                                        node.Set(dot.X * SdxData.FeetToMeters, dot.Y * SdxData.FeetToMeters, dot.Z * SdxData.FeetToMeters);
                                         Add(node);
                                     }
                                 }
@@ -632,7 +632,7 @@ namespace ResultsExplorer.Explorer
                                     XYZ dot = null;
                                     Double lengMemeber = curve.Length;
                                     Double fraction = 0;
-                                    fraction = one.X / (lengMemeber * 0.3048);
+                                    fraction = one.X / (lengMemeber * SdxData.FeetToMeters);
                                     if (fraction < 0) fraction = 0;
                                     if (fraction > 1) fraction = 1;
 
@@ -662,7 +662,7 @@ namespace ResultsExplorer.Explorer
                                         node.Id = countPoints;
                                         node.IdRobot = 0;
                                         node.IdRelative = idElementRevit;
-                                        node.Set(dot.X * 0.3048, dot.Y * 0.3048, dot.Z * 0.3048);
+                                        node.Set(dot.X * SdxData.FeetToMeters, dot.Y * SdxData.FeetToMeters, dot.Z * SdxData.FeetToMeters);
                                         Add(node);
                                     }
                                 }
@@ -753,7 +753,7 @@ namespace ResultsExplorer.Explorer
                             val.ValueXYZ   = new XYZ(0, 0, one.Value);
                             val.IdNode     = countPoints;
                             val.IdRevit    = 0;
-                            XYZ sum = new XYZ(one.X / 0.3048, one.Y / 0.3048, one.Z / 0.3048);
+                            XYZ sum = new XYZ(one.X / SdxData.FeetToMeters, one.Y / SdxData.FeetToMeters, one.Z / SdxData.FeetToMeters);
                             val.Point = sum;
                             physical.Add(val);
 
@@ -829,7 +829,7 @@ namespace ResultsExplorer.Explorer
                                 val.ValueXYZ = new XYZ(0, 0, one.Values[i]);
                                 val.IdNode = countPoints;
                                 val.IdRevit = idElementRevit;
-                                XYZ dot = new XYZ(one.Points[i].X / 0.3048, one.Points[i].Y / 0.3048, one.Points[i].Z / 0.3048);
+                                XYZ dot = new XYZ(one.Points[i].X / SdxData.FeetToMeters, one.Points[i].Y / SdxData.FeetToMeters, one.Points[i].Z / SdxData.FeetToMeters);
                                 val.Point = dot;
                                 physical.Add(val);
                             }
@@ -928,7 +928,7 @@ namespace ResultsExplorer.Explorer
                                     val.ValueXYZ = new XYZ(0, 0, one.Values[i]);
                                     val.IdNode = countPoints;
                                     val.IdRevit = idElementRevit;
-                                    XYZ dot = new XYZ(one.Points[i].X / 0.3048, one.Points[i].Y / 0.3048, one.Points[i].Z / 0.3048);
+                                    XYZ dot = new XYZ(one.Points[i].X / SdxData.FeetToMeters, one.Points[i].Y / SdxData.FeetToMeters, one.Points[i].Z / SdxData.FeetToMeters);
                                     val.Point = dot;
                                     physical.Add(val);
                                 }
@@ -1024,7 +1024,7 @@ namespace ResultsExplorer.Explorer
                                         val.ValueXYZ = new XYZ(0, 0, one.Values[i]);
                                         val.IdRevit = idElementRevit;
                                         val.IdNode = countPoints;
-                                        XYZ dot = new XYZ(one.Points[i].X / 0.3048, one.Points[i].Y / 0.3048, one.Points[i].Z / 0.3048);
+                                        XYZ dot = new XYZ(one.Points[i].X / SdxData.FeetToMeters, one.Points[i].Y / SdxData.FeetToMeters, one.Points[i].Z / SdxData.FeetToMeters);
                                         val.Point = dot;
                                         physical.Add(val);
                                     }
