@@ -685,13 +685,13 @@ namespace ResultsExplorer.Explorer
             XYZ orientation_y = new XYZ(0, 1, 0);
             XYZ orientation_z = new XYZ(0, 0, 1);
 
-            styleName = GetStyle(10, 0, false);
+            styleName = GetStyle((int)EVisualization.GLOBAL_SYSTEM_DIR_X, 0, false);
             Visualization_CreateFalseResultVisualization(sfm, SdxData.EFalsePhysical.I_FLS_GLOBAL_SYSTEM_DIR_X, orientation_x, styleName);
 
-            styleName = GetStyle(11, 0, false);
+            styleName = GetStyle((int)EVisualization.GLOBAL_SYSTEM_DIR_Y, 0, false);
             Visualization_CreateFalseResultVisualization(sfm, SdxData.EFalsePhysical.I_FLS_GLOBAL_SYSTEM_DIR_Y, orientation_y, styleName);
 
-            styleName = GetStyle(12, 0, false);
+            styleName = GetStyle((int)EVisualization.GLOBAL_SYSTEM_DIR_Z, 0, false);
             Visualization_CreateFalseResultVisualization(sfm, SdxData.EFalsePhysical.I_FLS_GLOBAL_SYSTEM_DIR_Z, orientation_z, styleName);
         }
 

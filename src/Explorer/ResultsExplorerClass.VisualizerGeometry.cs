@@ -113,15 +113,15 @@ namespace ResultsExplorer.Explorer
                 XYZ localAxisZ = trans.BasisZ;
 
                 // Local X axis.
-                style = GetStyle(13);
+                style = GetStyle((int)EVisualization.LOCAL_SYSTEM_DIR_X);
                 Visualization_CreateFalseResultVisualization(sfm, SdxData.EFalsePhysical.I_FLS_LOCAL_SYSTEM_DIR_X, pair.Value.Key as Curve, pair.Value.Value, localAxisX, style);
 
                 // Local Y axis.
-                style = GetStyle(14);
+                style = GetStyle((int)EVisualization.LOCAL_SYSTEM_DIR_Y);
                 Visualization_CreateFalseResultVisualization(sfm, SdxData.EFalsePhysical.I_FLS_LOCAL_SYSTEM_DIR_Y, pair.Value.Key as Curve, pair.Value.Value, localAxisY, style);
 
                 // Local Z axis.
-                style = GetStyle(15);
+                style = GetStyle((int)EVisualization.LOCAL_SYSTEM_DIR_Z);
                 Visualization_CreateFalseResultVisualization(sfm, SdxData.EFalsePhysical.I_FLS_LOCAL_SYSTEM_DIR_Z, pair.Value.Key as Curve, pair.Value.Value, localAxisZ, style);
             }
         }
@@ -175,7 +175,7 @@ namespace ResultsExplorer.Explorer
             }
 
             // Loop through each visible Face.
-            String style = GetStyle(8);
+            String style = GetStyle((int)EVisualization.SPAN_DIRECTION);
             foreach (KeyValuePair<Int32, KeyValuePair<GeometryObject, Reference>> pair in faces)
             {
                 Int32 id = pair.Key;
