@@ -317,12 +317,12 @@ namespace ResultsExplorer.Explorer
                 {
                     var item = header.Measure[strKey];
                     var list = new List<KeyValuePair<string, double>>();
-                    if (strKey < 4000)
+                    if (strKey < (int)SdxData.EMeasure.I_UT_OTHER_BAR)
                     {
                         list = new List<KeyValuePair<string, double>>(item.Count + 1);
                         string key; double value;
                         SdxData.EMeasure nameId = SdxData.EMeasure.I_UT_NULL;
-                        if (strKey < 4000)
+                        if (strKey < (int)SdxData.EMeasure.I_UT_OTHER_BAR)
                             nameId = (SdxData.EMeasure)strKey;
                         else
                             nameId = SdxData.EMeasure.I_UT_OTHER_BAR;
@@ -331,7 +331,7 @@ namespace ResultsExplorer.Explorer
                         if (RevitHelpers.Units.GetUnitExternal(RevitDocument, RevitHelpers.Units.GetUnitType(nameId.ToString(), ut), out key, out value))
                         {
                             var id = (int)nameId;
-                            if (strKey < 4000)
+                            if (strKey < (int)SdxData.EMeasure.I_UT_OTHER_BAR)
                             {
                                 if (SdxData.Units[id].ContainsKey(key))
                                 {
@@ -601,17 +601,17 @@ namespace ResultsExplorer.Explorer
                                         item2.IsPhysical = true;
                                         item2.ScaleFactor = (o.Group == SdxData.EGroup.I_VG_RESULT_SURFACE ? -1.0 : 1.0);
                                         item2.IdVisualization = (int)GetVisualization(item2.IdPhysical);
-                                        if (item2.IdMeasure < 4000)
+                                        if (item2.IdMeasure < (int)SdxData.EMeasure.I_UT_OTHER_BAR)
                                         {
                                             item2.Style = GetStyle(item2.IdVisualization, item2.IdMeasure,false);
                                         }
                                         else
                                         {
-                                            if (item2.IdMeasure >= 4000 && item2.IdMeasure < 5000)
+                                            if (item2.IdMeasure >= (int)SdxData.EMeasure.I_UT_OTHER_BAR && item2.IdMeasure < (int)SdxData.EMeasure.I_UT_OTHER_SURFACE)
                                                 item2.Style = GetStyle(item2.IdVisualization, (int)SdxData.EMeasure.I_UT_REBAR_DIAMETER,false);
-                                            else if (item2.IdMeasure >= 5000 && item2.IdMeasure < 6000)
+                                            else if (item2.IdMeasure >= (int)SdxData.EMeasure.I_UT_OTHER_SURFACE && item2.IdMeasure < (int)SdxData.EMeasure.I_UT_OTHER_VECTOR)
                                                 item2.Style = GetStyle(item2.IdVisualization, (int)SdxData.EMeasure.I_UT_MESH_CODE,false);
-                                            else if (item2.IdMeasure >= 6000 && item2.IdMeasure < 7000)
+                                            else if (item2.IdMeasure >= (int)SdxData.EMeasure.I_UT_OTHER_VECTOR && item2.IdMeasure < (int)SdxData.EMeasure.I_UT_OTHER_SCALAR)
                                                 item2.Style = GetStyle(item2.IdVisualization, (int)SdxData.EMeasure.I_UT_REBAR_NUMBER,false);
                                             else
                                                 item2.Style = GetStyle(item2.IdVisualization, (int)SdxData.EMeasure.I_UT_REBAR_SPACING,false);

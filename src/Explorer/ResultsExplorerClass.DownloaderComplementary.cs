@@ -49,8 +49,8 @@ namespace ResultsExplorer.Explorer
 
             List<ElementId> loadCaseIds = new List<ElementId>();
             loadCaseIds.Add(idLoadCase);
-            if (idPhysical >= 5000)
-                resultPhysical.Id = (SdxData.EPhysical)SdxData.EPhysical.I_RES_OTHER_BAR;
+            if (idPhysical >= (int)SdxData.EPhysical.I_RES_OTHER_BAR)
+                resultPhysical.Id = SdxData.EPhysical.I_RES_OTHER_BAR;
             else
                 resultPhysical.Id = (SdxData.EPhysical)idPhysical;
             resultPhysical.IdLoadCase = idLoadCase;

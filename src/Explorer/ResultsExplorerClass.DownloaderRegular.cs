@@ -48,13 +48,13 @@ namespace ResultsExplorer.Explorer
             List<ElementId> idLoadCases = new List<ElementId>();
             idLoadCases.Add(idLoadCase);
 
-            if (idPhysical < 4000)
+            if (idPhysical < (int)SdxData.EPhysical.I_RES_OTHER_NODE)
                 physical.Id = (SdxData.EPhysical)idPhysical;
-            else if (idPhysical >= 4000 && idPhysical < 5000)
+            else if (idPhysical >= (int)SdxData.EPhysical.I_RES_OTHER_NODE && idPhysical < (int)SdxData.EPhysical.I_RES_OTHER_BAR)
                 physical.Id = SdxData.EPhysical.I_RES_OTHER_NODE;
-            else if (idPhysical >= 5000 && idPhysical < 6000)
+            else if (idPhysical >= (int)SdxData.EPhysical.I_RES_OTHER_BAR && idPhysical < (int)SdxData.EPhysical.I_RES_OTHER_SURF)
                 physical.Id = SdxData.EPhysical.I_RES_OTHER_BAR;
-            else if (idPhysical >= 6000 && idPhysical < 7000)
+            else if (idPhysical >= (int)SdxData.EPhysical.I_RES_OTHER_SURF && idPhysical < (int)SdxData.EPhysical.I_RES_OTHER_SCALAR)
                 physical.Id = SdxData.EPhysical.I_RES_OTHER_SURF;
             else
                 physical.Id = SdxData.EPhysical.I_RES_OTHER_SCALAR;

@@ -202,19 +202,19 @@ namespace ResultsExplorer.Explorer
             {
                 Int32 valueId = data.PhysicalMeasureIdArr[i];
                 SdxData.EPhysical physical;
-                if (valueId < 4000)
+                if (valueId < (int)SdxData.EPhysical.I_RES_OTHER_NODE)
                 {
                     physical = (SdxData.EPhysical)valueId;
                 }
-                else if (valueId >= 4000 && valueId < 5000)
+                else if (valueId >= (int)SdxData.EPhysical.I_RES_OTHER_NODE && valueId < (int)SdxData.EPhysical.I_RES_OTHER_BAR)
                 {
                     physical = SdxData.EPhysical.I_RES_OTHER_NODE;
                 }
-                else if (valueId >= 5000 && valueId < 6000)
+                else if (valueId >= (int)SdxData.EPhysical.I_RES_OTHER_BAR && valueId < (int)SdxData.EPhysical.I_RES_OTHER_SURF)
                 {
                     physical = SdxData.EPhysical.I_RES_OTHER_BAR;
                 }
-                else if (valueId >= 6000 && valueId < 7000)
+                else if (valueId >= (int)SdxData.EPhysical.I_RES_OTHER_SURF && valueId < (int)SdxData.EPhysical.I_RES_OTHER_SCALAR)
                 {
                     physical = SdxData.EPhysical.I_RES_OTHER_SURF;
                 }
@@ -361,19 +361,19 @@ namespace ResultsExplorer.Explorer
             {
                 Int32 valueId = forceIdList[i];
                 SdxData.EPhysical physical = SdxData.EPhysical.I_NULL;
-                if (valueId < 4000)
+                if (valueId < (int)SdxData.EPhysical.I_RES_OTHER_NODE)
                 {
                     physical = (SdxData.EPhysical)valueId;
                 }
-                else if (valueId >= 4000 && valueId < 5000)
+                else if (valueId >= (int)SdxData.EPhysical.I_RES_OTHER_NODE && valueId < (int)SdxData.EPhysical.I_RES_OTHER_BAR)
                 {
                     physical = SdxData.EPhysical.I_RES_OTHER_NODE;
                 }
-                else if (valueId >= 5000 && valueId < 6000)
+                else if (valueId >= (int)SdxData.EPhysical.I_RES_OTHER_BAR && valueId < (int)SdxData.EPhysical.I_RES_OTHER_SURF)
                 {
                     physical = SdxData.EPhysical.I_RES_OTHER_BAR;
                 }
-                else if (valueId >= 6000 && valueId < 7000)
+                else if (valueId >= (int)SdxData.EPhysical.I_RES_OTHER_SURF && valueId < (int)SdxData.EPhysical.I_RES_OTHER_SCALAR)
                 {
                     physical = SdxData.EPhysical.I_RES_OTHER_SURF;
                 }
@@ -381,7 +381,7 @@ namespace ResultsExplorer.Explorer
                 {
                     physical = SdxData.EPhysical.I_RES_OTHER_SCALAR;
                 }
-                if (valueId < 4000)
+                if (valueId < (int)SdxData.EPhysical.I_RES_OTHER_NODE)
                     data.PhysicalMeasureNameArr[i] = Visualizer_GetResultName(valueId, isComplementary);
                 else
                     data.PhysicalMeasureNameArr[i] = modelItem.Result[valueId].PhysicalName;
