@@ -45,8 +45,7 @@ namespace ResultsExplorer.Explorer
             data.DataModel.Remove(key);
         }
 
-        bool result = true;      
-        return result;
+        return true;
     }
 
     protected bool Dialog_GetNewModelFromResultsBuilder(DialogDataProject data, out List<string> removedModels)
@@ -78,8 +77,7 @@ namespace ResultsExplorer.Explorer
             data.DataModel.Remove(key);
         }
 
-        bool result = true;
-        return result;
+        return true;
     }
 
     protected bool Dialog_GetNewAnalysisFromExtEvent(DialogDataProject data, List<string> removedModels)
@@ -139,8 +137,7 @@ namespace ResultsExplorer.Explorer
             }
         }
 
-        bool result = true;
-        return result;
+        return true;
     }
 
     protected bool Dialog_GetNewAnalysisFromResultsBuilder(DialogDataProject data, List<string> removedModels)
@@ -223,8 +220,7 @@ namespace ResultsExplorer.Explorer
             }
         }
 
-        bool result = true;
-        return result;
+        return true;
     }
 
     protected virtual bool Dialog_ReadDataProjectFromCache(Document doc, string path, out DialogDataProject dataProject)
@@ -485,8 +481,7 @@ namespace ResultsExplorer.Explorer
             if (Dialog_DataSet.Project.DataLoadCase[Dialog_DataSet.View.SelectedAnalysisId].ContainsKey(Dialog_DataSet.View.SelectedLoadCaseId))
             {
                 loadCaseId = Dialog_DataSet.View.SelectedLoadCaseId;
-                Guid idAnalysisTemp = Dialog_DataSet.View.SelectedAnalysisId;
-                loadCaseName = Dialog_DataSet.Project.DataLoadCase[idAnalysisTemp][loadCaseId];
+                loadCaseName = Dialog_DataSet.Project.DataLoadCase[Dialog_DataSet.View.SelectedAnalysisId][loadCaseId];
             }
         }
 
@@ -593,9 +588,8 @@ namespace ResultsExplorer.Explorer
                 {
                     try
                     {
-                        string val = string.Format(Properties.Resources.CAPTION_FORMAT_ForResultsDialog,
+                        Dialog_ResultsForm.Text = string.Format(Properties.Resources.CAPTION_FORMAT_ForResultsDialog,
                             Path.GetFileNameWithoutExtension(RevitDocument.PathName), RevitView.Name);
-                        Dialog_ResultsForm.Text = val;
                     }
                     catch
                     {

@@ -49,8 +49,7 @@ namespace ResultsExplorer.Explorer
             if (0 == surfaceGraphs.Count % 3)
             {
                 rc = true;
-                int i = new int();
-                i = 0;
+                int i = 0;
 
                 for (int s = 0; s < surfaceGraphs.Count; s++
                     )//It should be multiple of 3
