@@ -5,7 +5,7 @@ namespace ResultsExplorer
   public interface IProgress
   {
     void OnStart(int size);
-    void OnComplete(Guid idPackageName, Autodesk.Revit.DB.ElementId idRevit, int j, string phyName);
+    void OnComplete(Guid idPackage, Autodesk.Revit.DB.ElementId idLoadCase, int idPhysical, string physicalName);
     void OnUpdate(int percent);
     void OnAbort();
   }

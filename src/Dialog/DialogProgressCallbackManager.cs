@@ -51,13 +51,13 @@ namespace ResultsExplorer.Dialog
       /// <summary>
       /// The result is downloaded: the handlers read it, then the callback is finished.
       /// </summary>
-      public void OnComplete(Guid idPackageName, ElementId idRevit, int j, string phyName)
+      public void OnComplete(Guid idPackage, ElementId idLoadCase, int idPhysical, string physicalName)
       {
         try
         {
           if(OnCompleting != null)
           {
-            OnCompleting(this, idPackageName, idRevit, j, phyName);
+            OnCompleting(this, idPackage, idLoadCase, idPhysical, physicalName);
           }
         }
         finally
