@@ -23,11 +23,11 @@ namespace ResultsExplorer.GridTree
 		{
 			if (Convert.ToInt16(value) == 0 || value == null) value = 0;
 
-			int doubleValue = Convert.ToInt32(value);
-			float percent = doubleValue / 100.0F;
+			int intValue = Convert.ToInt32(value);
+			float percent = intValue / 100.0F;
 
-			Brush backGroundForeColor = new SolidBrush(cellStyle.BackColor);
-			Brush backGroundBackColor = new SolidBrush(cellStyle.ForeColor);
+			Brush backColorBrush = new SolidBrush(cellStyle.BackColor);
+			Brush foreColorBrush = new SolidBrush(cellStyle.ForeColor);
 
 			base.Paint(  graphics,
 				 clipBounds,
@@ -43,13 +43,13 @@ namespace ResultsExplorer.GridTree
 
 			float textStart, textVert;
 
-			string percentStr = string.Format(percentFormat, doubleValue);
+			string percentStr = string.Format(percentFormat, intValue);
 			GridTreeProgressPainter.GetTextPosition(percentStr, cellBounds, cellStyle, out textStart, out textVert);
 
 			if (percent >= 0)
 			{
 				GridTreeProgressPainter.Paint(graphics, percent, cellBounds);
-				graphics.DrawString(percentStr, cellStyle.Font, backGroundBackColor, textStart, textVert);
+				graphics.DrawString(percentStr, cellStyle.Font, foreColorBrush, textStart, textVert);
 			}
 			else
 			{
@@ -62,12 +62,12 @@ namespace ResultsExplorer.GridTree
 				}
 				else
 				{
-					graphics.DrawString(percentStr, cellStyle.Font, backGroundBackColor, textStart, textVert);
+					graphics.DrawString(percentStr, cellStyle.Font, foreColorBrush, textStart, textVert);
 				}
 			}
 
-			backGroundForeColor.Dispose();
-			backGroundBackColor.Dispose();
+			backColorBrush.Dispose();
+			foreColorBrush.Dispose();
 		}
 
 		#region IGridTreeProgressCell Members

@@ -250,11 +250,11 @@ namespace ResultsExplorer.GridTree
             }
             if (IsParent)
             {
-                foreach (GridTreeRow grus in Children)
+                foreach (GridTreeRow child in Children)
                 {
-                    if (!grus.IsExcluding)
+                    if (!child.IsExcluding)
                     {
-                        grus.SetCheck(sender, columnIndex, eCheckState, true);
+                        child.SetCheck(sender, columnIndex, eCheckState, true);
                     }
                 }
             }

@@ -116,7 +116,7 @@ namespace ResultsExplorer.GridTree
             {
                 // center the message test
                 infoLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
-                infoLabel.Width = Convert.ToInt32(Width - 4); // this assumes 2 px border width
+                infoLabel.Width = Width - 4; // this assumes 2 px border width
                 infoLabel.Left = 2;
                 infoLabel.Top = Convert.ToInt32(0.5 * Height);
                 infoLabel.BackColor = BackgroundColor; 
