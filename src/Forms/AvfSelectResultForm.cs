@@ -1111,7 +1111,7 @@ namespace ResultsExplorer.Forms
 
         private void InitializeButtonRight()
         {
-            int x = cboAnalysis.Location.X + cboAnalysis.Width + 3;
+            int x = cboAnalysis.Location.X + cboAnalysis.Width + ControlSpacing;
             btnPackagesManager.Location = new System.Drawing.Point(x, ControlMargin);
             btnPackagesManager.Image = Resources.ResultsManager_32;
         }
@@ -1126,7 +1126,7 @@ namespace ResultsExplorer.Forms
         private void SetButtonsDimensions()
         {
             int buttonsPosY = GetButtonsPosY();
-            int x = ClientRectangle.Left + ClientSize.Width - ControlMargin + 3;
+            int x = ClientRectangle.Left + ClientSize.Width - ControlMargin + ControlSpacing;
             List<Button> buttons = new List<Button>();
             buttons.Add(btnNarrowMode);
             buttons.Add(btnHelp);
@@ -1134,7 +1134,7 @@ namespace ResultsExplorer.Forms
             buttons.Add(btnOk);
             foreach (Button button in buttons)
             {
-                x -= button.Width + 3;
+                x -= button.Width + ControlSpacing;
                 button.Location = new Point(x, buttonsPosY);
             }
         }
@@ -1441,7 +1441,7 @@ namespace ResultsExplorer.Forms
 
         private GridTreeNumericUpDown GridCreateGridTreeScaleNumeric(GridTreeRow row, DialogGridTreeResult result)
         {
-            GridTreeNumericUpDown numeric = new GridTreeNumericUpDown(row, gridTreeView.Columns[3] as GridTree.GridTreeColumn);
+            GridTreeNumericUpDown numeric = new GridTreeNumericUpDown(row, gridTreeView.Columns[(int)EGridColumnLabel.Scale] as GridTree.GridTreeColumn);
             if (0 < result.ScaleFactor)
             {
                 numeric.Minimum = 0.01;
@@ -1487,7 +1487,7 @@ namespace ResultsExplorer.Forms
 
         private GridTreeComboBox GridCreateGridTreeUnitCombo(GridTreeRow row, DialogGridTreeResult result)
         {
-            GridTreeComboBox combo = new GridTreeComboBox(row, gridTreeView.Columns[2] as GridTree.GridTreeColumn);
+            GridTreeComboBox combo = new GridTreeComboBox(row, gridTreeView.Columns[(int)EGridColumnLabel.Unit] as GridTree.GridTreeColumn);
             combo.Items.AddRange(GridGetUnits(result.IdMeasure, result.Unit));
             combo.Value = result.Unit;
             combo.OnValueChanged += GridTreeUnitCombo_OnValueChanged;
@@ -1497,7 +1497,7 @@ namespace ResultsExplorer.Forms
 
         private GridTreeComboBox GridCreateGridTreeStyleCombo(GridTreeRow row, DialogGridTreeResult result)
         {
-            GridTreeComboBox combo = new GridTreeComboBox(row, gridTreeView.Columns[1] as GridTree.GridTreeColumn);
+            GridTreeComboBox combo = new GridTreeComboBox(row, gridTreeView.Columns[(int)EGridColumnLabel.Style] as GridTree.GridTreeColumn);
             combo.Items.AddRange(GridGetStyles(result.IdVisualization, result.Style));
             combo.Value = result.Style;
             combo.OnValueChanged += GridTreeStyleCombo_OnValueChanged;
@@ -1535,8 +1535,8 @@ namespace ResultsExplorer.Forms
 
             Dictionary<int, double> valuesForColumn = new Dictionary<int, double>()
             {
-                { 4, result.MaxValue },
-                { 5, result.MinValue }
+                { (int)EGridColumnLabel.Max, result.MaxValue },
+                { (int)EGridColumnLabel.Min, result.MinValue }
             };
 
             foreach (int column in valuesForColumn.Keys)
@@ -1624,9 +1624,9 @@ namespace ResultsExplorer.Forms
                                 {
                                     if (resalt.IdPhysical == idPhysical)
                                     {
-                                        DataGridViewTextBoxCell cellMax = row1.Children[k].Cells[4] as DataGridViewTextBoxCell;
+                                        DataGridViewTextBoxCell cellMax = row1.Children[k].Cells[(int)EGridColumnLabel.Max] as DataGridViewTextBoxCell;
                                         GridSetMinMaxValue(cellMax, resalt.UnitMultiplier * resalt.MaxValue);
-                                        cellMax = row1.Children[k].Cells[5] as DataGridViewTextBoxCell;
+                                        cellMax = row1.Children[k].Cells[(int)EGridColumnLabel.Min] as DataGridViewTextBoxCell;
                                         GridSetMinMaxValue(cellMax, resalt.UnitMultiplier * resalt.MinValue);
                                         return;
                                     }
@@ -1641,9 +1641,9 @@ namespace ResultsExplorer.Forms
                         {
                             if (resalt.IdPhysical == idPhysical)
                             {
-                                DataGridViewTextBoxCell cellMax = row.Cells[4] as DataGridViewTextBoxCell;
+                                DataGridViewTextBoxCell cellMax = row.Cells[(int)EGridColumnLabel.Max] as DataGridViewTextBoxCell;
                                 GridSetMinMaxValue(cellMax, resalt.UnitMultiplier * resalt.MaxValue);
-                                cellMax = row.Cells[5] as DataGridViewTextBoxCell;
+                                cellMax = row.Cells[(int)EGridColumnLabel.Min] as DataGridViewTextBoxCell;
                                 GridSetMinMaxValue(cellMax, resalt.UnitMultiplier * resalt.MinValue);
                                 return;
                             }
@@ -1660,7 +1660,7 @@ namespace ResultsExplorer.Forms
                 return null;
             }
 
-            GridTreeNode node = new GridTreeNode(row, gridTreeView.Columns[0] as GridTree.GridTreeColumn);
+            GridTreeNode node = new GridTreeNode(row, gridTreeView.Columns[(int)EGridColumnLabel.Result] as GridTree.GridTreeColumn);
 
             node.Value = result.Text;
             if (result.IsChecked)
@@ -1810,7 +1810,7 @@ namespace ResultsExplorer.Forms
                 {
                     if (result.IsPhysical && result.IsChecked)
                     {
-                        resultCollection.Add(result, callbackManager.CreateProgressCallback(RemoteCallback, row.Cells[0] as IGridTreeProgressCell));
+                        resultCollection.Add(result, callbackManager.CreateProgressCallback(RemoteCallback, row.Cells[(int)EGridColumnLabel.Result] as IGridTreeProgressCell));
                     }
 
                     if (result.IsParent)
