@@ -203,8 +203,7 @@ namespace ResultsExplorer.Forms
 
         public Guid GetActiveResultsGuid()
         {
-            DialogDataView view = DataSetProvider().View;
-            return view.SelectedAnalysisId;
+            return DataSetProvider().View.SelectedAnalysisId;
         }
 
         public void SelectResults(string model, Guid analysisId)
@@ -1477,8 +1476,7 @@ namespace ResultsExplorer.Forms
             {
                 try
                 {
-                    double value = (double)numUpDown.Value;
-                    result.ScaleFactor = value;
+                    result.ScaleFactor = (double)numUpDown.Value;
                 }
                 catch (Exception)
                 { }
