@@ -302,7 +302,7 @@ internal static class RevitHelpers
         return ids.Count > 0;
     }
 
-    internal static bool GetVisibleModelElementIdNEW(View view, Type type1, Type type2, out List<int> ids)
+    internal static bool GetVisibleModelElementId(View view, Type type1, Type type2, out List<int> ids)
     {
         ids = new List<int>();
         var collector = new FilteredElementCollector(view.Document, view.Id);
