@@ -1587,7 +1587,7 @@ namespace REX.Common.Geometry
             if (nxyz >= 8)
             {
                 double[] section = GetBoundaryBox(points);
-                int curptoAt = 0;
+                int equalSegmentCount = 0;
                 double radius = GetRadius(points, section);
                 double[] pt1 = points.get_Item(0);
                 double[] pt2 = points.get_Item(1);
@@ -1607,11 +1607,11 @@ namespace REX.Common.Geometry
                         if (Math.Abs(seg2) > EpsilonLength) return 0;
                     }
                     if (Math.Abs(seglen - seg2) < EpsilonLength)
-                        curptoAt += 1;
+                        equalSegmentCount += 1;
                     else
                         seglen = seg2;
                 }
-                if (curptoAt >= nxyz - 4)
+                if (equalSegmentCount >= nxyz - 4)
                 {
                     return radius;
                 }
