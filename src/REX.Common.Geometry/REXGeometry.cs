@@ -181,8 +181,7 @@ namespace REX.Common.Geometry
 
         public static double DotProduct(double[] vector1, double[] vector2)
         {
-            double prod = vector1[0] * vector2[0] + vector1[1] * vector2[1] + vector1[2] * vector2[2];
-            return prod;
+            return vector1[0] * vector2[0] + vector1[1] * vector2[1] + vector1[2] * vector2[2];
         }
         public static double DotProduct(REXxyz vector1, REXxyz vector2)
         {
@@ -564,8 +563,7 @@ namespace REX.Common.Geometry
         {
             double cos = Math.Cos(angle);
             double sin = Math.Sin(angle);
-            double[] pt_loc = new double[] { cos * pt[0] + sin * pt[1], -sin * pt[0] + cos * pt[1], pt[2] };
-            return pt_loc;
+            return new double[] { cos * pt[0] + sin * pt[1], -sin * pt[0] + cos * pt[1], pt[2] };
         }
         public static REXxyz RotateXYClockwise(REXxyz pt, double angle)
         {
@@ -732,8 +730,7 @@ namespace REX.Common.Geometry
                 b = 1.0;
                 c = -pt1[0];
             }
-            double dist = Math.Abs(a * pt[1] + b * pt[0] + c) / Math.Sqrt(a * a + b * b);
-            return dist;
+            return Math.Abs(a * pt[1] + b * pt[0] + c) / Math.Sqrt(a * a + b * b);
         }
 
         public static double[] NewPoint(double x, double y, double z)
