@@ -94,7 +94,7 @@ namespace ResultsExplorer.Tests
       var points = new List<double[]>();
       for (int i = 0; i < contour.PointsCount(); i++)
       {
-        points.Add(contour.get_Item(i));
+        points.Add(contour.GetPoint(i));
       }
       double ac2, jy02, jz02;
       REXGeometry.CalculateParamGeometry(points, out ac2, out sy, out sz, out yc, out zc, out jy, out jz, out jy02, out jz02);

@@ -1282,13 +1282,13 @@ namespace REX.Common.Geometry
         {
             int cntPoint = polyline.Length / 3;
             int indx0 = 0;
-            double[] p1 = polyline.get_Item(indx0);
-            double[] p1_last = polyline.get_Item(cntPoint - 1);
+            double[] p1 = polyline.GetPoint(indx0);
+            double[] p1_last = polyline.GetPoint(cntPoint - 1);
             if (PointsAreAlmostEqual(p1, p1_last))
                 cntPoint -= 1;
             for (int j = 1; j < cntPoint; j++)
             {
-                double[] pj = polyline.get_Item(j);
+                double[] pj = polyline.GetPoint(j);
                 bool eqj = IsEqual(p1[1], pj[1]);
                 if ((eqj && p1[0] < pj[0]) || (p1[1] < pj[1]))
                 {
@@ -1298,8 +1298,8 @@ namespace REX.Common.Geometry
             }
             int indx1 = (indx0 < cntPoint - 1) ? indx0 + 1 : 0;
             int indx2 = (indx0 > 0) ? indx0 - 1 : cntPoint - 1;
-            double[] v1 = Subtract(p1, polyline.get_Item(indx2));
-            double[] v2 = Subtract(polyline.get_Item(indx1), p1);
+            double[] v1 = Subtract(p1, polyline.GetPoint(indx2));
+            double[] v2 = Subtract(polyline.GetPoint(indx1), p1);
             double val = v1[0] * v2[1] - v1[1] * v2[0];
             if (IsZero(val))
                 return 0;
@@ -1545,7 +1545,7 @@ namespace REX.Common.Geometry
             double d = GetD(origin, normal);
             for (int i = 0; i < contour.PointsCount(); i++)
             {
-                var point = contour.get_Item(i);
+                var point = contour.GetPoint(i);
                 double err = normal.X() * point.X() + normal.Y() * point.Y() + normal.Z() * point.Z() + d;
                 if (!IsEqual(err, 0)) return false;
             }
@@ -1586,19 +1586,19 @@ namespace REX.Common.Geometry
                 double[] section = GetBoundaryBox(points);
                 int equalSegmentCount = 0;
                 double radius = GetRadius(points, section);
-                double[] pt1 = points.get_Item(0);
-                double[] pt2 = points.get_Item(1);
-                double[] point1 = section.get_Item(0);
-                double[] point2 = section.get_Item(1);
+                double[] pt1 = points.GetPoint(0);
+                double[] pt2 = points.GetPoint(1);
+                double[] point1 = section.GetPoint(0);
+                double[] point2 = section.GetPoint(1);
                 double seglen = GetDistance(pt1, pt2);
                 double[] pointcp = NewPoint((point1.X() + (point2.X() - point1.X()) / 2.0), (point1.Y() + (point2.Y() - point1.Y()) / 2.0), (point1.Z() + (point2.Z() - point1.Z()) / 2.0));
                 for (int i = 0; i < nxyz - 1; i++)
                 {
                     int next = i == nxyz - 1 ? 0 : i + 1;
-                    double[] pt = points.get_Item(i);
+                    double[] pt = points.GetPoint(i);
                     pt = Subtract(pt, pointcp);
                     double dist = GetLength(pt);
-                    double seg2 = GetDistance(points.get_Item(i), points.get_Item(next));
+                    double seg2 = GetDistance(points.GetPoint(i), points.GetPoint(next));
                     if (Math.Abs(radius - dist) > EpsilonLength)
                     {
                         if (Math.Abs(seg2) > EpsilonLength) return 0;
@@ -1621,9 +1621,9 @@ namespace REX.Common.Geometry
             int nxyz = points.Length / 3;
             if (nxyz != 0)
             {
-                double[] pt = points.get_Item(0);
-                double[] point1 = box.get_Item(0);
-                double[] point2 = box.get_Item(1);
+                double[] pt = points.GetPoint(0);
+                double[] point1 = box.GetPoint(0);
+                double[] point2 = box.GetPoint(1);
                 double[] pointcp = NewPoint((point1.X() + (point2.X() - point1.X()) / 2.0), (point1.Y() + (point2.Y() - point1.Y()) / 2.0), (point1.Z() + (point2.Z() - point1.Z()) / 2.0));
                 pt = Subtract(pt, pointcp);
                 return GetLength(pt);
@@ -1683,10 +1683,10 @@ namespace REX.Common.Geometry
             int cntP = points.PointsCount();
             if (box.Length != 0)
             {
-                double[] pMin = box.get_Item(0);
+                double[] pMin = box.GetPoint(0);
                 for (int i = 0; i < cntP; i++)
                 {
-                    var pt = points.get_Item(i);
+                    var pt = points.GetPoint(i);
                     if (Math.Abs(pt[0] - pMin[0]) < EpsilonLength && Math.Abs(pt[1] - pMin[1]) < EpsilonLength)
                     {
                         indxRMin = i;
@@ -1701,13 +1701,13 @@ namespace REX.Common.Geometry
                 {
                     int indxRMinPrev = (indxRMin > 0) ? indxRMin - 1 : cntP - 1;
                     int indxRMinNext = (indxRMin == cntP - 1) ? 0 : indxRMin + 1;
-                    double[] pXMin = points.get_Item(indxRMin);
-                    double[] pXMinPrev = points.get_Item(indxRMinPrev);
-                    double[] pXMinNext = points.get_Item(indxRMinNext);
+                    double[] pXMin = points.GetPoint(indxRMin);
+                    double[] pXMinPrev = points.GetPoint(indxRMinPrev);
+                    double[] pXMinNext = points.GetPoint(indxRMinNext);
 
                     if ((Math.Abs(pXMin.Y() - pMin.Y()) < EpsilonLength && pXMinPrev.X() - pXMin.X() > EpsilonLength))
                     {
-                        double[] v1 = GetUnitVector(Subtract(points.get_Item(indxRMinPrev), points.get_Item(indxRMin)));
+                        double[] v1 = GetUnitVector(Subtract(points.GetPoint(indxRMinPrev), points.GetPoint(indxRMin)));
                         v1[2] = 0;
                         v1 = GetUnitVector(v1);
                         double[] Xenv = new double[] { 1, 0, 0 };
@@ -1722,7 +1722,7 @@ namespace REX.Common.Geometry
                     }
                     else if ((Math.Abs(pXMin.Y() - pMin.Y()) < EpsilonLength && pXMinNext.X() - pXMin.X() > EpsilonLength))
                     {
-                        double[] v1 = GetUnitVector(Subtract(points.get_Item(indxRMinNext), points.get_Item(indxRMin)));
+                        double[] v1 = GetUnitVector(Subtract(points.GetPoint(indxRMinNext), points.GetPoint(indxRMin)));
                         double[] Xenv = new double[] { 1, 0, 0 };
                         indexOut = indxRMin;
                         side = 1;

@@ -124,7 +124,7 @@ namespace REX.Common.Geometry
         /// <summary>
         /// The point at index in coordinates given in groups of three (a copy).
         /// </summary>
-        public static double[] get_Item(this double[] points, int index)
+        public static double[] GetPoint(this double[] points, int index)
         {
             return REXGeometry.GetXYZ(points, index);
         }
