@@ -75,9 +75,9 @@ namespace ResultsExplorer.Tests
       AddPackage(model, "Static 2", 1);
       using (ExplorerHost host = Open(model))
       {
-        VerificationTablePanel.VerificationData steps = host.Find<VerificationTablePanel>("panelDovecote").GetData();
+        VerificationTablePanel.VerificationData steps = host.Find<VerificationTablePanel>("panelVerification").GetData();
         Assert.Equal(4, steps.State.Count(s => s == VerificationTablePanel.VerificationState.Verified));
-        Assert.False(host.Find<VerificationTablePanel>("panelDovecote").Visible);
+        Assert.False(host.Find<VerificationTablePanel>("panelVerification").Visible);
         Assert.EndsWith("frame - {3D}", host.Form.Text);
 
         Assert.Equal("Frame", Items(host, "cboModel"));
@@ -312,7 +312,7 @@ namespace ResultsExplorer.Tests
       using (var host = new ExplorerHost(model))
       {
         host.Open();
-        var panel = host.Find<VerificationTablePanel>("panelDovecote");
+        var panel = host.Find<VerificationTablePanel>("panelVerification");
         Assert.True(host.Pump(() => panel.Visible && panel.GetData().State[1] == VerificationTablePanel.VerificationState.Failed));
         Assert.Equal(VerificationTablePanel.VerificationState.Info, panel.GetData().State[2]);
         Assert.Equal("No analysis results were found for the analytical model.", panel.GetData().Text[2]);

@@ -151,43 +151,43 @@ namespace ResultsExplorer.Forms
         public void SetVerificationPanel(List<string> labels,
                                          VerificationTablePanel.VerificationState initialState)
         {
-            panelDovecote.DefaultState = initialState;
-            panelDovecote.Initialize(labels);
+            panelVerification.DefaultState = initialState;
+            panelVerification.Initialize(labels);
         }
 
         public void SetVerificationBreak(int index, string info)
         {
-            panelDovecote.SetBreakInfoAndHide(index, info, true);
+            panelVerification.SetBreakInfoAndHide(index, info, true);
         }
 
         public void SetVerificationState(int index, VerificationTablePanel.VerificationState state)
         {
-            panelDovecote.SetState(index, state);
+            panelVerification.SetState(index, state);
         }
 
         public void SetVerificationPanelData(VerificationTablePanel.VerificationData verificationData)
         {
-            panelDovecote.SetData(verificationData);
+            panelVerification.SetData(verificationData);
         }
 
         public VerificationTablePanel.VerificationData GetVerificationPanelData()
         {
-            return panelDovecote.GetData();
+            return panelVerification.GetData();
         }
 
         public void SetVerificationState(VerificationTablePanel.VerificationState state)
         {
-            panelDovecote.SetStateAll(state);
+            panelVerification.SetStateAll(state);
         }
 
         public void SetVerificationText(List<string> labels)
         {
-            panelDovecote.SetText(labels);
+            panelVerification.SetText(labels);
         }
 
         public void SetVerificationPanelVisible(bool isVisible)
         {
-            panelDovecote.Visible = isVisible;
+            panelVerification.Visible = isVisible;
         }
 
         public void SetGridPanelVisible(bool isVisible)
@@ -361,7 +361,7 @@ namespace ResultsExplorer.Forms
             this.chLocalSystemSurfaces = new System.Windows.Forms.CheckBox();
             this.chLocalSystemMembers = new System.Windows.Forms.CheckBox();
             this.toolTip = new System.Windows.Forms.ToolTip(this.components);
-            this.panelDovecote = new ResultsExplorer.Controls.VerificationTablePanel();
+            this.panelVerification = new ResultsExplorer.Controls.VerificationTablePanel();
             this.panelCover = new ResultsExplorer.Controls.TransparentPanel();
             this.statusMain.SuspendLayout();
             this.panelToolTipLabels.SuspendLayout();
@@ -735,16 +735,16 @@ namespace ResultsExplorer.Forms
             this.chLocalSystemMembers.UseVisualStyleBackColor = true;
             this.chLocalSystemMembers.CheckedChanged += new System.EventHandler(this.chLocalSystemMembers_CheckedChanged);
             // 
-            // panelDovecote
+            // panelVerification
             // 
-            this.panelDovecote.AbsoluteWidth = false;
-            this.panelDovecote.BackColor = System.Drawing.SystemColors.Window;
-            this.panelDovecote.ColumnWidthLabel = 75F;
-            this.panelDovecote.ColumnWidthPicture = 25F;
-            this.panelDovecote.DefaultRowHeight = 50F;
-            this.panelDovecote.DefaultState = ResultsExplorer.Controls.VerificationTablePanel.VerificationState.Unknown;
-            resources.ApplyResources(this.panelDovecote, "panelDovecote");
-            this.panelDovecote.Name = "panelDovecote";
+            this.panelVerification.AbsoluteWidth = false;
+            this.panelVerification.BackColor = System.Drawing.SystemColors.Window;
+            this.panelVerification.ColumnWidthLabel = 75F;
+            this.panelVerification.ColumnWidthPicture = 25F;
+            this.panelVerification.DefaultRowHeight = 50F;
+            this.panelVerification.DefaultState = ResultsExplorer.Controls.VerificationTablePanel.VerificationState.Unknown;
+            resources.ApplyResources(this.panelVerification, "panelVerification");
+            this.panelVerification.Name = "panelVerification";
             // 
             // panelCover
             // 
@@ -757,7 +757,7 @@ namespace ResultsExplorer.Forms
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.CancelButton = this.btnCancel;
             this.Controls.Add(this.panelCover);
-            this.Controls.Add(this.panelDovecote);
+            this.Controls.Add(this.panelVerification);
             this.Controls.Add(this.statusMain);
             this.Controls.Add(this.panelToolTipLabels);
             this.Controls.Add(this.panelGrid);
@@ -822,7 +822,7 @@ namespace ResultsExplorer.Forms
         private System.Windows.Forms.Label lblModel;
         private ResultsExplorer.Controls.SeparatorComboBox cboLoadCase;
         private System.Windows.Forms.ToolTip toolTip;
-        private ResultsExplorer.Controls.VerificationTablePanel panelDovecote;
+        private ResultsExplorer.Controls.VerificationTablePanel panelVerification;
         private System.Windows.Forms.Label lblDataIncoherent;
         private System.Windows.Forms.Label lblDataIncoherentFull_02;
         private System.Windows.Forms.Label lblDataIncoherentFull_01;
@@ -1233,23 +1233,23 @@ namespace ResultsExplorer.Forms
         private void InitializeMainPanels()
         {
             panelGrid.Location = new System.Drawing.Point(0, 0);
-            panelDovecote.Location = new System.Drawing.Point(0, 0);
+            panelVerification.Location = new System.Drawing.Point(0, 0);
             panelCover.Location = new Point(0, 0);
             panelCover.BringToFront();
             SetMainPanelsDimensions();
             panelGrid.Visible = false;
-            panelDovecote.Visible = false;
+            panelVerification.Visible = false;
             panelCover.Visible = false;
         }
 
         private void SetMainPanelsDimensions()
         {
             panelGrid.Size = new Size(ClientRectangle.Width, statusMain.Location.Y);
-            panelDovecote.Size = panelGrid.Size;
-            panelDovecote.AbsoluteWidth = true;
-            float columnWidth = clientWidthNarrow - panelDovecote.Padding.Left - panelDovecote.Padding.Right;
-            panelDovecote.ColumnWidthLabel = 0.7f * columnWidth;
-            panelDovecote.ColumnWidthPicture = 0.3f * columnWidth;
+            panelVerification.Size = panelGrid.Size;
+            panelVerification.AbsoluteWidth = true;
+            float columnWidth = clientWidthNarrow - panelVerification.Padding.Left - panelVerification.Padding.Right;
+            panelVerification.ColumnWidthLabel = 0.7f * columnWidth;
+            panelVerification.ColumnWidthPicture = 0.3f * columnWidth;
             panelCover.Size = new Size(ClientRectangle.Width, ClientRectangle.Height);
         }
 
