@@ -36,7 +36,7 @@ namespace ResultsExplorer.Dialog
 
     #endregion
 
-    #region Redaction
+    #region Properties
 
     /// <summary>
     /// Document path; the key of the project in the explorer's caches.

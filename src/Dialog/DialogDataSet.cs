@@ -9,7 +9,7 @@ namespace ResultsExplorer.Dialog
 
     #endregion
 
-    #region Redaction
+    #region Properties
 
     public DialogDataProject Project { get; set; }
     public DialogDataView View { get; set; }

@@ -64,7 +64,7 @@ namespace ResultsExplorer.Dialog
 
     #endregion
 
-    #region Redaction
+    #region Properties
 
     public string SelectedModelId { get; set; }
     public Guid SelectedAnalysisId { get; set; }

@@ -35,7 +35,7 @@ namespace ResultsExplorer.Dialog
 
     #endregion
 
-    #region Redaction
+    #region Properties
 
     public string FileName { get; set; }
     public bool IsLocal { get { return false; } }

@@ -83,7 +83,7 @@ namespace ResultsExplorer.Dialog
 
     #endregion
 
-    #region Redaction
+    #region Properties
 
     public string Text { get; set; }
     public List<DialogGridTreeResult> Children { get; set; }
