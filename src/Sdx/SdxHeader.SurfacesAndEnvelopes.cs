@@ -18,9 +18,9 @@ namespace ResultsExplorer.Sdx
                 Element elementRevit = revitDoc.GetElement(elementId);
                 if (elementRevit == null)
                     continue;
-                var beng = (BuiltInCategory)elementRevit.Category.Id.IntegerValue;
+                var category = (BuiltInCategory)elementRevit.Category.Id.IntegerValue;
 
-                switch (beng)
+                switch (category)
                 {
                     case BuiltInCategory.OST_FoundationSlabAnalytical:
                     case BuiltInCategory.OST_WallAnalytical:
@@ -35,9 +35,9 @@ namespace ResultsExplorer.Sdx
                         continue;
                 }
 
-                bool isTagit = ((beng == BuiltInCategory.OST_Walls) ||
-                                (beng == BuiltInCategory.OST_WallAnalytical)) || (beng == BuiltInCategory.OST_WallsAnalyticalGeometry);
-                if (beng == BuiltInCategory.OST_StructuralFoundation)
+                bool isVertElem = ((category == BuiltInCategory.OST_Walls) ||
+                                (category == BuiltInCategory.OST_WallAnalytical)) || (category == BuiltInCategory.OST_WallsAnalyticalGeometry);
+                if (category == BuiltInCategory.OST_StructuralFoundation)
                 {
                     ElementId idanal = elementRevit.GetAnalyticalModelId();
                     Element elem = revitDoc.GetElement(idanal);
@@ -45,8 +45,8 @@ namespace ResultsExplorer.Sdx
                     if (analcat == BuiltInCategory.OST_IsolatedFoundationAnalytical) continue;
                 }
                 SdxModelItem modelItem = SdxModelItem.Create(this);
-                if (beng == BuiltInCategory.OST_FloorAnalytical || beng == BuiltInCategory.OST_FloorsAnalyticalGeometry || beng == BuiltInCategory.OST_WallAnalytical ||
-                    beng == BuiltInCategory.OST_FoundationSlabAnalytical || beng == BuiltInCategory.OST_WallsAnalyticalGeometry)
+                if (category == BuiltInCategory.OST_FloorAnalytical || category == BuiltInCategory.OST_FloorsAnalyticalGeometry || category == BuiltInCategory.OST_WallAnalytical ||
+                    category == BuiltInCategory.OST_FoundationSlabAnalytical || category == BuiltInCategory.OST_WallsAnalyticalGeometry)
                 {
                     var eElement = revitDoc.GetElement((elementRevit as AnalyticalModel).GetElementId());
                     modelItem.IdRevit = eElement.Id.IntegerValue;
@@ -62,22 +62,20 @@ namespace ResultsExplorer.Sdx
                 modelItem.Lcs.BasisX.Set(1.0, 0, 0);
                 modelItem.Lcs.BasisY.Set(0, 1.0, 0);
                 modelItem.Lcs.BasisZ.Set(0, 0, 1.0);
-                int av = 0;
-                foreach (var mm in measurements)
+                int otherIndex = 0;
+                foreach (var measurement in measurements)
                 {
-                    if (SdxData.ResultSurfaceToPhysical.Keys.Contains(mm.Name))
+                    if (SdxData.ResultSurfaceToPhysical.Keys.Contains(measurement.Name))
                     {
                         SdxResultItemInfo resultItemInfo = SdxResultItemInfo.Create(modelItem);
-                        var s = SdxData.ResultSurfaceToPhysical[mm.Name];
-                        resultItemInfo.Physical = s;
-                        resultItemInfo.IdPhysical = (int)s;
-                        resultItemInfo.PhysicalName = SdxData.PhysicaName[s];
+                        var physical = SdxData.ResultSurfaceToPhysical[measurement.Name];
+                        resultItemInfo.Physical = physical;
+                        resultItemInfo.IdPhysical = (int)physical;
+                        resultItemInfo.PhysicalName = SdxData.PhysicaName[physical];
                         resultItemInfo.Direction.Set(0.0, 0.0, 1.0);
                         resultItemInfo.IsVector = false;
-#region " laminate "
-                        SetModelItemResultInfo(modelItem, resultItemInfo, isTagit);
-#endregion
-                        switch (mm.ResultType)
+                        SetModelItemResultInfo(modelItem, resultItemInfo, isVertElem);
+                        switch (measurement.ResultType)
                         {
                             case MeasurementResultType.Shell:
                                 resultItemInfo.DisplayType = SdxData.EDisplaType.MAP;
@@ -95,14 +93,12 @@ namespace ResultsExplorer.Sdx
                     {
                         SdxResultItemInfo resultItemInfo = SdxResultItemInfo.Create(modelItem);
                         resultItemInfo.Physical = SdxData.EPhysical.I_RES_OTHER_SURF;
-                        resultItemInfo.PhysicalName = mm.Name;
-                        resultItemInfo.IdPhysical = (int)resultItemInfo.Physical + av;
+                        resultItemInfo.PhysicalName = measurement.Name;
+                        resultItemInfo.IdPhysical = (int)resultItemInfo.Physical + otherIndex;
                         resultItemInfo.Direction.Set(0.0, 0.0, 1.0);
                         resultItemInfo.IsVector = false;
-#region " laminate "
-                        SetModelItemResultInfo(modelItem, resultItemInfo, isTagit);
-#endregion
-                        switch (mm.ResultType)
+                        SetModelItemResultInfo(modelItem, resultItemInfo, isVertElem);
+                        switch (measurement.ResultType)
                         {
                             case MeasurementResultType.Shell:
                                 resultItemInfo.DisplayType = SdxData.EDisplaType.MAP;
@@ -115,7 +111,7 @@ namespace ResultsExplorer.Sdx
                                 break;
                         }
                         modelItem.Result.Add(resultItemInfo);
-                        av++;
+                        otherIndex++;
                     }
                 }
                 if (measurements.Where(m => (m.HasResults && (m.Name == SurfaceResultType.ElementForce.ToString() ||
@@ -157,57 +153,57 @@ namespace ResultsExplorer.Sdx
 
             if (isNode)
             {
-                SdxModelItem mI = Element[0];
-                foreach (MeasurementDescription mI1 in measurementsNodeAll)
+                SdxModelItem modelItem = Element[0];
+                foreach (MeasurementDescription measurement in measurementsNodeAll)
                 {
-                    List<SdxData.EPhysical> liEP = new List<SdxData.EPhysical>();
+                    List<SdxData.EPhysical> physicals = new List<SdxData.EPhysical>();
 
-                    switch (mI1.Name)
+                    switch (measurement.Name)
                     {
                         case "Force":
-                            liEP.Add(SdxData.EPhysical.I_EVT_REACTION_FX_BOTTOM);
-                            liEP.Add(SdxData.EPhysical.I_EVT_REACTION_FX_TOP);
-                            liEP.Add(SdxData.EPhysical.I_EVT_REACTION_FY_BOTTOM);
-                            liEP.Add(SdxData.EPhysical.I_EVT_REACTION_FY_TOP);
-                            liEP.Add(SdxData.EPhysical.I_EVT_REACTION_FZ_BOTTOM);
-                            liEP.Add(SdxData.EPhysical.I_EVT_REACTION_FZ_TOP);
+                            physicals.Add(SdxData.EPhysical.I_EVT_REACTION_FX_BOTTOM);
+                            physicals.Add(SdxData.EPhysical.I_EVT_REACTION_FX_TOP);
+                            physicals.Add(SdxData.EPhysical.I_EVT_REACTION_FY_BOTTOM);
+                            physicals.Add(SdxData.EPhysical.I_EVT_REACTION_FY_TOP);
+                            physicals.Add(SdxData.EPhysical.I_EVT_REACTION_FZ_BOTTOM);
+                            physicals.Add(SdxData.EPhysical.I_EVT_REACTION_FZ_TOP);
                             break;
                         case "Moment":
-                            liEP.Add(SdxData.EPhysical.I_EVT_REACTION_MX_BOTTOM);
-                            liEP.Add(SdxData.EPhysical.I_EVT_REACTION_MX_TOP);
-                            liEP.Add(SdxData.EPhysical.I_EVT_REACTION_MY_BOTTOM);
-                            liEP.Add(SdxData.EPhysical.I_EVT_REACTION_MY_TOP);
-                            liEP.Add(SdxData.EPhysical.I_EVT_REACTION_MZ_BOTTOM);
-                            liEP.Add(SdxData.EPhysical.I_EVT_REACTION_MZ_TOP);
+                            physicals.Add(SdxData.EPhysical.I_EVT_REACTION_MX_BOTTOM);
+                            physicals.Add(SdxData.EPhysical.I_EVT_REACTION_MX_TOP);
+                            physicals.Add(SdxData.EPhysical.I_EVT_REACTION_MY_BOTTOM);
+                            physicals.Add(SdxData.EPhysical.I_EVT_REACTION_MY_TOP);
+                            physicals.Add(SdxData.EPhysical.I_EVT_REACTION_MZ_BOTTOM);
+                            physicals.Add(SdxData.EPhysical.I_EVT_REACTION_MZ_TOP);
                             break;
                         case "Displacement":
-                            liEP.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UX_BOTTOM);
-                            liEP.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UX_TOP);
-                            liEP.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UY_BOTTOM);
-                            liEP.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UY_TOP);
-                            liEP.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UZ_BOTTOM);
-                            liEP.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UZ_TOP);
+                            physicals.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UX_BOTTOM);
+                            physicals.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UX_TOP);
+                            physicals.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UY_BOTTOM);
+                            physicals.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UY_TOP);
+                            physicals.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UZ_BOTTOM);
+                            physicals.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UZ_TOP);
                             break;
                         case "Rotation":
-                            liEP.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RX_BOTTOM);
-                            liEP.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RX_TOP);
-                            liEP.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RY_BOTTOM);
-                            liEP.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RY_TOP);
-                            liEP.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RZ_BOTTOM);
-                            liEP.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RZ_TOP);
+                            physicals.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RX_BOTTOM);
+                            physicals.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RX_TOP);
+                            physicals.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RY_BOTTOM);
+                            physicals.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RY_TOP);
+                            physicals.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RZ_BOTTOM);
+                            physicals.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RZ_TOP);
                             break;
                     }
-                    foreach (SdxData.EPhysical nol in liEP)
+                    foreach (SdxData.EPhysical physical in physicals)
                     {
-                        int s = (int)nol;
-                        if (!mI.Result.Keys.Contains(s))
+                        int idPhysical = (int)physical;
+                        if (!modelItem.Result.Keys.Contains(idPhysical))
                         {
-                            SdxResultItemInfo nol2 = SdxResultItemInfo.Create(mI);
-                            nol2.Physical = nol;
-                            nol2.IdPhysical = s;
-                            nol2.PhysicalName = SdxData.PhysicaName[nol];
-                            SetModelItemResultInfo(mI, nol2, false);
-                            mI.Result.Add(nol2);
+                            SdxResultItemInfo resultItemInfo = SdxResultItemInfo.Create(modelItem);
+                            resultItemInfo.Physical = physical;
+                            resultItemInfo.IdPhysical = idPhysical;
+                            resultItemInfo.PhysicalName = SdxData.PhysicaName[physical];
+                            SetModelItemResultInfo(modelItem, resultItemInfo, false);
+                            modelItem.Result.Add(resultItemInfo);
                         }
                     }
                 }
@@ -255,57 +251,57 @@ namespace ResultsExplorer.Sdx
 
             if (isNode)
             {
-                SdxModelItem mI = Element[0];
-                foreach (MeasurementDescription mI1 in measurementsNodeAll)
+                SdxModelItem modelItem = Element[0];
+                foreach (MeasurementDescription measurement in measurementsNodeAll)
                 {
-                    List<SdxData.EPhysical> liEP = new List<SdxData.EPhysical>();
+                    List<SdxData.EPhysical> physicals = new List<SdxData.EPhysical>();
 
-                    switch (mI1.Name)
+                    switch (measurement.Name)
                     {
                         case "Force":
-                            liEP.Add(SdxData.EPhysical.I_EVT_REACTION_FX_BOTTOM);
-                            liEP.Add(SdxData.EPhysical.I_EVT_REACTION_FX_TOP);
-                            liEP.Add(SdxData.EPhysical.I_EVT_REACTION_FY_BOTTOM);
-                            liEP.Add(SdxData.EPhysical.I_EVT_REACTION_FY_TOP);
-                            liEP.Add(SdxData.EPhysical.I_EVT_REACTION_FZ_BOTTOM);
-                            liEP.Add(SdxData.EPhysical.I_EVT_REACTION_FZ_TOP);
+                            physicals.Add(SdxData.EPhysical.I_EVT_REACTION_FX_BOTTOM);
+                            physicals.Add(SdxData.EPhysical.I_EVT_REACTION_FX_TOP);
+                            physicals.Add(SdxData.EPhysical.I_EVT_REACTION_FY_BOTTOM);
+                            physicals.Add(SdxData.EPhysical.I_EVT_REACTION_FY_TOP);
+                            physicals.Add(SdxData.EPhysical.I_EVT_REACTION_FZ_BOTTOM);
+                            physicals.Add(SdxData.EPhysical.I_EVT_REACTION_FZ_TOP);
                             break;
                         case "Moment":
-                            liEP.Add(SdxData.EPhysical.I_EVT_REACTION_MX_BOTTOM);
-                            liEP.Add(SdxData.EPhysical.I_EVT_REACTION_MX_TOP);
-                            liEP.Add(SdxData.EPhysical.I_EVT_REACTION_MY_BOTTOM);
-                            liEP.Add(SdxData.EPhysical.I_EVT_REACTION_MY_TOP);
-                            liEP.Add(SdxData.EPhysical.I_EVT_REACTION_MZ_BOTTOM);
-                            liEP.Add(SdxData.EPhysical.I_EVT_REACTION_MZ_TOP);
+                            physicals.Add(SdxData.EPhysical.I_EVT_REACTION_MX_BOTTOM);
+                            physicals.Add(SdxData.EPhysical.I_EVT_REACTION_MX_TOP);
+                            physicals.Add(SdxData.EPhysical.I_EVT_REACTION_MY_BOTTOM);
+                            physicals.Add(SdxData.EPhysical.I_EVT_REACTION_MY_TOP);
+                            physicals.Add(SdxData.EPhysical.I_EVT_REACTION_MZ_BOTTOM);
+                            physicals.Add(SdxData.EPhysical.I_EVT_REACTION_MZ_TOP);
                             break;
                         case "Displacement":
-                            liEP.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UX_BOTTOM);
-                            liEP.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UX_TOP);
-                            liEP.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UY_BOTTOM);
-                            liEP.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UY_TOP);
-                            liEP.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UZ_BOTTOM);
-                            liEP.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UZ_TOP);
+                            physicals.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UX_BOTTOM);
+                            physicals.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UX_TOP);
+                            physicals.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UY_BOTTOM);
+                            physicals.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UY_TOP);
+                            physicals.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UZ_BOTTOM);
+                            physicals.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_UZ_TOP);
                             break;
                         case "Rotation":
-                            liEP.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RX_BOTTOM);
-                            liEP.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RX_TOP);
-                            liEP.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RY_BOTTOM);
-                            liEP.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RY_TOP);
-                            liEP.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RZ_BOTTOM);
-                            liEP.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RZ_TOP);
+                            physicals.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RX_BOTTOM);
+                            physicals.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RX_TOP);
+                            physicals.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RY_BOTTOM);
+                            physicals.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RY_TOP);
+                            physicals.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RZ_BOTTOM);
+                            physicals.Add(SdxData.EPhysical.I_EVT_DISPLACEMENT_NODE_RZ_TOP);
                             break;
                     }
-                    foreach (SdxData.EPhysical nol in liEP)
+                    foreach (SdxData.EPhysical physical in physicals)
                     {
-                        int s = (int)nol;
-                        if (!mI.Result.Keys.Contains(s))
+                        int idPhysical = (int)physical;
+                        if (!modelItem.Result.Keys.Contains(idPhysical))
                         {
-                            SdxResultItemInfo nol2 = SdxResultItemInfo.Create(mI);
-                            nol2.Physical = nol;
-                            nol2.IdPhysical = s;
-                            nol2.PhysicalName = SdxData.PhysicaName[nol];
-                            SetModelItemResultInfo(mI, nol2, false);
-                            mI.Result.Add(nol2);
+                            SdxResultItemInfo resultItemInfo = SdxResultItemInfo.Create(modelItem);
+                            resultItemInfo.Physical = physical;
+                            resultItemInfo.IdPhysical = idPhysical;
+                            resultItemInfo.PhysicalName = SdxData.PhysicaName[physical];
+                            SetModelItemResultInfo(modelItem, resultItemInfo, false);
+                            modelItem.Result.Add(resultItemInfo);
                         }
                     }
                 }
