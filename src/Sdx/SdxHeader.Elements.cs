@@ -219,7 +219,7 @@ namespace ResultsExplorer.Sdx
              builtInCat == BuiltInCategory.OST_BoundaryConditions
            )
         {
-          bool isAnalytical = builtInCat == BuiltInCategory.OST_StructuralColumns ||
+          bool isVertElem = builtInCat == BuiltInCategory.OST_StructuralColumns ||
                               builtInCat == BuiltInCategory.OST_ColumnAnalytical;
 
           switch (builtInCat)
@@ -300,7 +300,7 @@ namespace ResultsExplorer.Sdx
                   break;
               }
 
-              SetModelItemResultInfo(item, res, isAnalytical);
+              SetModelItemResultInfo(item, res, isVertElem);
               item.Result.Add(res);
 
               if (res.Physical == SdxData.EPhysical.I_LTD_REDUCTION_FACTORS)
@@ -310,7 +310,7 @@ namespace ResultsExplorer.Sdx
                 res.IdPhysical = (int)res.Physical;
                 res.PhysicalName = SdxData.PhysicaName[res.Physical];
                 res.DisplayType = SdxData.EDisplaType.DIAGRAM;
-                SetModelItemResultInfo(item, res, isAnalytical);
+                SetModelItemResultInfo(item, res, isVertElem);
                 item.Result.Add(res);
               }
             }
@@ -331,7 +331,7 @@ namespace ResultsExplorer.Sdx
                   break;
               }
 
-              SetModelItemResultInfo(item, res, isAnalytical);
+              SetModelItemResultInfo(item, res, isVertElem);
               item.Result.Add(res);
               m++;
             }

@@ -20,16 +20,16 @@ namespace ResultsExplorer.Sdx
             else
             {
                 int index = 0;
-                int var = 0;
+                int measureTypeIncrement = 0;
                 foreach (MeasurementDescription md in measurements)
                 {
                     SdxResultInfo ri = SdxResultInfo.Create(Result);
                     ri.HasEnvelope = false;
-                    ri.MeasureType = 5000 + var;
+                    ri.MeasureType = 5000 + measureTypeIncrement;
                     ri.Physical = SdxData.EPhysical.I_RES_OTHER_SURF;
                     ri.IdPhysical = (int)ri.Physical + index;
                     index++;
-                    var++;
+                    measureTypeIncrement++;
                     SdxLoadCase lc = LoadCase[0];
                     SdxExtreme ex = SdxExtreme.Create(ri);
                     if (MeasurementDependencyType.Surface2Load != md.DependencyType)
@@ -59,16 +59,16 @@ namespace ResultsExplorer.Sdx
             else
             {
                 int index = 0;
-                int var = 0;
+                int measureTypeIncrement = 0;
                 foreach (MeasurementDescription md in measurements)
                 {
                     SdxResultInfo ri = SdxResultInfo.Create(Result);
                     ri.HasEnvelope = false;
-                    ri.MeasureType = 4000 + var;
+                    ri.MeasureType = 4000 + measureTypeIncrement;
                     ri.Physical = SdxData.EPhysical.I_RES_OTHER_BAR;
                     ri.IdPhysical = (int)ri.Physical + index;
                     index++;
-                    var++;
+                    measureTypeIncrement++;
                     foreach (SdxLoadCase lc in LoadCase)
                     {
 
@@ -94,16 +94,16 @@ namespace ResultsExplorer.Sdx
             else
             {
                 int index = 0;
-                int var = 0;
+                int measureTypeIncrement = 0;
                 foreach (MeasurementDescription md in measurements)
                 {
                     SdxResultInfo ri = SdxResultInfo.Create(Result);
                     ri.HasEnvelope = false;
-                    ri.MeasureType = 5000 + var;
+                    ri.MeasureType = 5000 + measureTypeIncrement;
                     ri.Physical = SdxData.EPhysical.I_RES_OTHER_SURF;
                     ri.IdPhysical = (int)ri.Physical + index;
                     index++;
-                    var++;
+                    measureTypeIncrement++;
                     foreach (SdxLoadCase lc in LoadCase)
                     {
                         SdxExtreme ex = SdxExtreme.Create(ri);

@@ -326,7 +326,7 @@ namespace ResultsExplorer.Sdx
                 if( elementCat == BuiltInCategory.OST_BoundaryConditions )
                 {
                     // create ModelItem : only one
-                    BoundaryConditions topo = element as Autodesk.Revit.DB.Structure.BoundaryConditions;
+                    BoundaryConditions boundaryConditions = element as Autodesk.Revit.DB.Structure.BoundaryConditions;
 
                     SdxModelItem modelItem = Element.Keys.Contains( 0 ) ? Element[0] : SdxModelItem.Create( this );
                     modelItem.IdRevit = 0;

@@ -63,13 +63,13 @@ namespace ResultsExplorer.Sdx
       var reactions = package.Measurements.Where(m => m.HasResults && m.ResultType == MeasurementResultType.Reaction && arrayResNode.Contains(m.Name)).ToList();
       var reactionsBar = package.Measurements.Where(m => m.HasResults && m.ResultType == MeasurementResultType.LinearReaction && arrayResBarNode.Contains(m.Name)).ToList();
       var reactionsSurface = package.Measurements.Where(m => m.HasResults && m.ResultType == MeasurementResultType.SurfaceReaction && arrayResSurfNode.Contains(m.Name)).ToList();
-      var reactionsX = package.Measurements.Where(m => m.HasResults && (m.ResultType == MeasurementResultType.LinearDisplacement || (m.ResultType == MeasurementResultType.LinearReaction && m.Name == LinearResultType.ReactionDisplacement.ToString())) && arrayResBar.Contains(m.Name)).ToList();
-      var reactionsY = package.Measurements.Where(m => m.HasResults && (m.ResultType == MeasurementResultType.SurfaceDisplacement || m.ResultType == MeasurementResultType.TopBottomSurface || (m.ResultType == MeasurementResultType.SurfaceReaction && m.Name == SurfaceResultType.ReactionDisplacement.ToString())) && arrayResSurf.Contains(m.Name)).ToList();
+      var bars = package.Measurements.Where(m => m.HasResults && (m.ResultType == MeasurementResultType.LinearDisplacement || (m.ResultType == MeasurementResultType.LinearReaction && m.Name == LinearResultType.ReactionDisplacement.ToString())) && arrayResBar.Contains(m.Name)).ToList();
+      var surfaces = package.Measurements.Where(m => m.HasResults && (m.ResultType == MeasurementResultType.SurfaceDisplacement || m.ResultType == MeasurementResultType.TopBottomSurface || (m.ResultType == MeasurementResultType.SurfaceReaction && m.Name == SurfaceResultType.ReactionDisplacement.ToString())) && arrayResSurf.Contains(m.Name)).ToList();
       var reactionsOtherNode = package.Measurements.Where(m => m.HasResults && m.ResultType == MeasurementResultType.Reaction && !arrayResNode.Contains(m.Name)).ToList();
       var reactionsOtherBar = package.Measurements.Where(m => m.HasResults && m.ResultType == MeasurementResultType.LinearDisplacement && !arrayResBar.Contains(m.Name)).ToList();
       var reactionsOtherSurface = package.Measurements.Where(m => m.HasResults && m.ResultType == MeasurementResultType.SurfaceDisplacement && !arrayResSurf.Contains(m.Name)).ToList();
-      var others = package.Measurements.Where(m => m.HasResults && (m.ResultType == MeasurementResultType.LinearDisplacement || (m.ResultType == MeasurementResultType.LinearReaction && m.Name == LinearResultType.ReactionDisplacement.ToString()))).ToList();
-      var otherBarSurfaces = package.Measurements.Where(m => m.HasResults && (m.ResultType == MeasurementResultType.SurfaceDisplacement || m.ResultType == MeasurementResultType.TopBottomSurface || (m.ResultType == MeasurementResultType.SurfaceReaction && m.Name == SurfaceResultType.ReactionDisplacement.ToString()))).ToList();
+      var barElements = package.Measurements.Where(m => m.HasResults && (m.ResultType == MeasurementResultType.LinearDisplacement || (m.ResultType == MeasurementResultType.LinearReaction && m.Name == LinearResultType.ReactionDisplacement.ToString()))).ToList();
+      var surfaceElements = package.Measurements.Where(m => m.HasResults && (m.ResultType == MeasurementResultType.SurfaceDisplacement || m.ResultType == MeasurementResultType.TopBottomSurface || (m.ResultType == MeasurementResultType.SurfaceReaction && m.Name == SurfaceResultType.ReactionDisplacement.ToString()))).ToList();
       var hasResults = package.Measurements.Where(m => m.HasResults).ToList();
 
       // Group tree
@@ -103,13 +103,13 @@ namespace ResultsExplorer.Sdx
       }
       if (isEntityBar)
       {
-        if (others.Count > 0)
-          SetHeaderElementsBars(package.ElementIds, revitDoc, others);
+        if (barElements.Count > 0)
+          SetHeaderElementsBars(package.ElementIds, revitDoc, barElements);
       }
       if (isEntitySurface)
       {
-        if (otherBarSurfaces.Count > 0)
-          SetHeaderElementsSurfaces(package.ElementIds, revitDoc, otherBarSurfaces);
+        if (surfaceElements.Count > 0)
+          SetHeaderElementsSurfaces(package.ElementIds, revitDoc, surfaceElements);
       }
 
       Result = new SdxDictionary<int, SdxResultInfo>(this, "s_res", GetMemberInfo<SdxResultInfo, int>(p => p.IdPhysical).Name);
@@ -128,24 +128,24 @@ namespace ResultsExplorer.Sdx
       }
       if (isEntityBar)
       {
-        if (reactionsX.Count > 0)
-          SetHeaderResults(reactionsX, package);
+        if (bars.Count > 0)
+          SetHeaderResults(bars, package);
         if (reactionsOtherBar.Count > 0)
           SetHeaderResultsOtherBar(reactionsOtherBar, package);
       }
       if (isEntitySurface)
       {
-        if (reactionsY.Count > 0)
-          SetHeaderResults(reactionsY, package);
+        if (surfaces.Count > 0)
+          SetHeaderResults(surfaces, package);
         if (reactionsOtherSurface.Count > 0)
           SetHeaderResultsOtherSurface(reactionsOtherSurface, package);
       }
 
-      if ((isEntityBar && reactionsX.Exists(m =>
+      if ((isEntityBar && bars.Exists(m =>
                           (m.Name == LinearResultType.AxialDeformation.ToString()) ||
                           (m.Name == LinearResultType.ShearYZDeformation.ToString()) ||
                           (m.Name == LinearResultType.ShearXZDeformation.ToString()))) ||
-         (isEntitySurface && reactionsY.Exists(m =>
+         (isEntitySurface && surfaces.Exists(m =>
                           (m.Name == SurfaceResultType.MembraneStrainDeformation.ToString()) ||
                           (m.Name == SurfaceResultType.ShearStrainDeformation.ToString()) ||
                           (m.Name == SurfaceResultType.BendingStrainDeformation.ToString()))))
@@ -178,7 +178,7 @@ namespace ResultsExplorer.Sdx
       }
       else if ((package.ResultsPackageType == ResultsPackageTypes.RCDesign) || (package.ResultsPackageType == ResultsPackageTypes.RCDesignWithRow))
       {
-        GetTreeForReinforcement(reactionsX, reactionsY, treeValue);
+        GetTreeForReinforcement(bars, surfaces, treeValue);
       }
       else if (package.ResultsPackageType == ResultsPackageTypes.InteractionAnalysis)
       {

@@ -198,25 +198,25 @@ namespace ResultsExplorer.Sdx
             #endregion
 
             #region TREES AND THEIR GROUPS
-            List<KeyValuePair<SdxData.EGroup, List<KeyValuePair<SdxData.EMeasure, List<SdxData.EPhysical>>>>> LIs_NodeGrRes = new List<KeyValuePair<SdxData.EGroup, List<KeyValuePair<SdxData.EMeasure, List<SdxData.EPhysical>>>>>();
+            List<KeyValuePair<SdxData.EGroup, List<KeyValuePair<SdxData.EMeasure, List<SdxData.EPhysical>>>>> treeValue = new List<KeyValuePair<SdxData.EGroup, List<KeyValuePair<SdxData.EMeasure, List<SdxData.EPhysical>>>>>();
 
             switch (packageRemote.ResultsPackageTypes)
             {
                 case ResultsPackageTypes.StaticAnalysis:
-                    GetTreeForStaticAnalysis(LIs_NodeGrRes, packageRemote.Measurements);
+                    GetTreeForStaticAnalysis(treeValue, packageRemote.Measurements);
                     break;
                 case ResultsPackageTypes.SRR | ResultsPackageTypes.RCTOWALL:
                 case ResultsPackageTypes.RCTOWALL:
-                    GetTreeForReinforcement(lm_Bars, lm_Panels, LIs_NodeGrRes);
+                    GetTreeForReinforcement(lm_Bars, lm_Panels, treeValue);
                     break;
                 case ResultsPackageTypes.LTDA:
-                    GetTreeForLTDAnalysis(LIs_NodeGrRes, packageRemote.Measurements);
+                    GetTreeForLTDAnalysis(treeValue, packageRemote.Measurements);
                     break;
             }
 
-            GetTreeForArbitraryResults(lm_ObjNode, lm_ObjBar, lm_ObjSurf, LIs_NodeGrRes);
+            GetTreeForArbitraryResults(lm_ObjNode, lm_ObjBar, lm_ObjSurf, treeValue);
 
-            Tree = GetTree(lms_NameObjNode, lms_NameObjBar, lms_NameObjSurf, this, LIs_NodeGrRes);
+            Tree = GetTree(lms_NameObjNode, lms_NameObjBar, lms_NameObjSurf, this, treeValue);
             #endregion
         }
     }
