@@ -114,7 +114,7 @@ namespace ResultsExplorer.Explorer
                         double maxBars = 0;
                         double maxSurfs = 0;
                         if (existBarDeformation)
-                            Project_Header.GetMaxMinDeformationBars(idLoadCase, oResultsPackage, out maxBars);
+                            Project_Header.GetMaxDeformationBars(idLoadCase, oResultsPackage, out maxBars);
                         if (existSurfDeformation)
                             Project_Header.GetMaxDeformationSurfaces(idLoadCase, oResultsPackage, out maxSurfs);
                         max = Math.Max(maxBars, maxSurfs);

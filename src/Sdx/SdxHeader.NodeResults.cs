@@ -119,7 +119,7 @@ namespace ResultsExplorer.Sdx
                 return true;
             }
         }
-        public void GetMaxMinDeformationBars(ElementId idRevitCase,  ResultsPackage package,  out double maxV)
+        public void GetMaxDeformationBars(ElementId idRevitCase,  ResultsPackage package,  out double maxV)
         {
             maxV = 0.0;
             double a = 0.0;
@@ -405,7 +405,7 @@ namespace ResultsExplorer.Sdx
             ex.IdLoadCase = lc.Id;
             double db1 = 0.0;
             double db2 = 0.0;
-            GetMaxMinDeformationBars(lc.Id, package, out db1);
+            GetMaxDeformationBars(lc.Id, package, out db1);
             GetMaxDeformationSurfaces(lc.Id, package, out db2);
             ex.MinValue = 0.0;
             ex.Max = Math.Max(db1, db2);
