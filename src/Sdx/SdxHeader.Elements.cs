@@ -376,8 +376,8 @@ namespace ResultsExplorer.Sdx
              builtInCat == BuiltInCategory.OST_WallAnalytical ||
              builtInCat == BuiltInCategory.OST_FloorAnalytical ||
              builtInCat == BuiltInCategory.OST_StructuralFoundation ||
-             builtInCat == (BuiltInCategory)(-2000546) ||
-             builtInCat == (BuiltInCategory)(-2000545) ||
+             builtInCat == BuiltInCategory.OST_FloorsAnalyticalGeometry ||
+             builtInCat == BuiltInCategory.OST_WallsAnalyticalGeometry ||
              builtInCat == BuiltInCategory.OST_Floors ||
              builtInCat == BuiltInCategory.OST_Walls
            )
@@ -393,10 +393,10 @@ namespace ResultsExplorer.Sdx
 
           int key = -1;
           if (builtInCat == BuiltInCategory.OST_FloorAnalytical ||
-              builtInCat == (BuiltInCategory)(-2000546) ||
+              builtInCat == BuiltInCategory.OST_FloorsAnalyticalGeometry ||
               builtInCat == BuiltInCategory.OST_WallAnalytical ||
               builtInCat == BuiltInCategory.OST_FoundationSlabAnalytical ||
-              builtInCat == (BuiltInCategory)(-2000545)
+              builtInCat == BuiltInCategory.OST_WallsAnalyticalGeometry
             )
           {
             Element surfaceAnal = revitDoc.GetElement((elem as AnalyticalModel).GetElementId());
