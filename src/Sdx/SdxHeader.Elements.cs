@@ -350,7 +350,7 @@ namespace ResultsExplorer.Sdx
             resultItemInfo.Physical = SdxData.EPhysical.I_RES_DEFORMATION;
             resultItemInfo.PhysicalName = "Deformation";
             resultItemInfo.DisplayType = SdxData.EDisplaType.DEFORMATION;
-            resultItemInfo.IdPhysical = 3500;
+            resultItemInfo.IdPhysical = (int)SdxData.EPhysical.I_RES_DEFORMATION;
             SetModelItemResultInfo(item, resultItemInfo, false);
             item.Result.Add(resultItemInfo);
           }

@@ -485,7 +485,7 @@ namespace ResultsExplorer.Sdx
                 SdxResultInfo resInfoItem = SdxResultInfo.Create(Result);
 
                 resInfoItem.HasEnvelope = false;
-                resInfoItem.MeasureType = 6000 + measureTypeIncrement;
+                resInfoItem.MeasureType = (int)SdxData.EMeasure.I_UT_OTHER_VECTOR + measureTypeIncrement;
                 resInfoItem.Physical = SdxData.EPhysical.I_RES_OTHER_NODE;
                 resInfoItem.IdPhysical = (int)resInfoItem.Physical + idPhysIncrement;
                 idPhysIncrement++;
@@ -533,7 +533,7 @@ namespace ResultsExplorer.Sdx
                 SdxResultInfo resInfoItem = SdxResultInfo.Create(Result);
 
                 resInfoItem.HasEnvelope = false;
-                resInfoItem.MeasureType = 6000 + measureTypeIncrement;
+                resInfoItem.MeasureType = (int)SdxData.EMeasure.I_UT_OTHER_VECTOR + measureTypeIncrement;
                 resInfoItem.Physical = SdxData.EPhysical.I_RES_OTHER_NODE;
                 resInfoItem.IdPhysical = (int)resInfoItem.Physical + idPhysIncrement;
                 idPhysIncrement++;
@@ -576,7 +576,7 @@ namespace ResultsExplorer.Sdx
                 SdxResultInfo resInfoItem = SdxResultInfo.Create(Result);
 
                 resInfoItem.HasEnvelope = false;
-                resInfoItem.MeasureType = 4000 + measureTypeIncrement;
+                resInfoItem.MeasureType = (int)SdxData.EMeasure.I_UT_OTHER_BAR + measureTypeIncrement;
                 resInfoItem.Physical = SdxData.EPhysical.I_RES_OTHER_BAR;
                 resInfoItem.IdPhysical = (int)resInfoItem.Physical + idPhysIncrement;
                 idPhysIncrement++;

@@ -25,7 +25,7 @@ namespace ResultsExplorer.Sdx
                 {
                     SdxResultInfo ri = SdxResultInfo.Create(Result);
                     ri.HasEnvelope = false;
-                    ri.MeasureType = 5000 + measureTypeIncrement;
+                    ri.MeasureType = (int)SdxData.EMeasure.I_UT_OTHER_SURFACE + measureTypeIncrement;
                     ri.Physical = SdxData.EPhysical.I_RES_OTHER_SURF;
                     ri.IdPhysical = (int)ri.Physical + index;
                     index++;
@@ -64,7 +64,7 @@ namespace ResultsExplorer.Sdx
                 {
                     SdxResultInfo ri = SdxResultInfo.Create(Result);
                     ri.HasEnvelope = false;
-                    ri.MeasureType = 4000 + measureTypeIncrement;
+                    ri.MeasureType = (int)SdxData.EMeasure.I_UT_OTHER_BAR + measureTypeIncrement;
                     ri.Physical = SdxData.EPhysical.I_RES_OTHER_BAR;
                     ri.IdPhysical = (int)ri.Physical + index;
                     index++;
@@ -99,7 +99,7 @@ namespace ResultsExplorer.Sdx
                 {
                     SdxResultInfo ri = SdxResultInfo.Create(Result);
                     ri.HasEnvelope = false;
-                    ri.MeasureType = 5000 + measureTypeIncrement;
+                    ri.MeasureType = (int)SdxData.EMeasure.I_UT_OTHER_SURFACE + measureTypeIncrement;
                     ri.Physical = SdxData.EPhysical.I_RES_OTHER_SURF;
                     ri.IdPhysical = (int)ri.Physical + index;
                     index++;

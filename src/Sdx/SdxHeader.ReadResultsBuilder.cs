@@ -229,19 +229,19 @@ namespace ResultsExplorer.Sdx
         switch (mes.ResultType)
         {
           case MeasurementResultType.LinearDisplacement:
-            measureUnit.Measure = 4000 + counter;
+            measureUnit.Measure = (int)SdxData.EMeasure.I_UT_OTHER_BAR + counter;
             break;
           case MeasurementResultType.SurfaceDisplacement:
-            measureUnit.Measure = 5000 + counter;
+            measureUnit.Measure = (int)SdxData.EMeasure.I_UT_OTHER_SURFACE + counter;
             break;
           case MeasurementResultType.Reaction:
-            measureUnit.Measure = 6000 + counter;
+            measureUnit.Measure = (int)SdxData.EMeasure.I_UT_OTHER_VECTOR + counter;
             break;
           case MeasurementResultType.UnknownResultType:
-            measureUnit.Measure = 7000 + counter;
+            measureUnit.Measure = (int)SdxData.EMeasure.I_UT_OTHER_SCALAR + counter;
             break;
           default:
-            measureUnit.Measure = 4000 + counter;
+            measureUnit.Measure = (int)SdxData.EMeasure.I_UT_OTHER_BAR + counter;
             break;
         }
 
@@ -286,19 +286,19 @@ namespace ResultsExplorer.Sdx
               switch (resultsType)
               {
                 case MeasurementResultType.LinearDisplacement:
-                  if (4000 <= resInfo.Value.MeasureType && resInfo.Value.MeasureType < 5000)
+                  if ((int)SdxData.EMeasure.I_UT_OTHER_BAR <= resInfo.Value.MeasureType && resInfo.Value.MeasureType < (int)SdxData.EMeasure.I_UT_OTHER_SURFACE)
                     Measure[resInfo.Value.MeasureType].MaxValue = Math.Max(Measure[resInfo.Value.MeasureType].MaxValue, extreme.Max);
                   break;
                 case MeasurementResultType.SurfaceDisplacement:
-                  if (5000 <= resInfo.Value.MeasureType && resInfo.Value.MeasureType < 6000)
+                  if ((int)SdxData.EMeasure.I_UT_OTHER_SURFACE <= resInfo.Value.MeasureType && resInfo.Value.MeasureType < (int)SdxData.EMeasure.I_UT_OTHER_VECTOR)
                     Measure[resInfo.Value.MeasureType].MaxValue = Math.Max(Measure[resInfo.Value.MeasureType].MaxValue, extreme.Max);
                   break;
                 case MeasurementResultType.Reaction:
-                  if (6000 <= resInfo.Value.MeasureType && resInfo.Value.MeasureType < 7000)
+                  if ((int)SdxData.EMeasure.I_UT_OTHER_VECTOR <= resInfo.Value.MeasureType && resInfo.Value.MeasureType < (int)SdxData.EMeasure.I_UT_OTHER_SCALAR)
                     Measure[resInfo.Value.MeasureType].MaxValue = Math.Max(Measure[resInfo.Value.MeasureType].MaxValue, extreme.Max);
                   break;
                 case MeasurementResultType.UnknownResultType:
-                  if (7000 <= resInfo.Value.MeasureType)
+                  if ((int)SdxData.EMeasure.I_UT_OTHER_SCALAR <= resInfo.Value.MeasureType)
                     Measure[resInfo.Value.MeasureType].MaxValue = Math.Max(Measure[resInfo.Value.MeasureType].MaxValue, extreme.Max);
                   break;
               }
@@ -308,15 +308,15 @@ namespace ResultsExplorer.Sdx
               switch (resultsType)
               {
                 case MeasurementResultType.LinearDisplacement:
-                  if (4000 <= resInfo.Value.MeasureType && resInfo.Value.MeasureType < 5000)
+                  if ((int)SdxData.EMeasure.I_UT_OTHER_BAR <= resInfo.Value.MeasureType && resInfo.Value.MeasureType < (int)SdxData.EMeasure.I_UT_OTHER_SURFACE)
                     Measure[resInfo.Value.MeasureType].MinValue = Math.Min(Measure[resInfo.Value.MeasureType].MinValue, extreme.MinValue);
                   break;
                 case MeasurementResultType.SurfaceDisplacement:
-                  if (5000 <= resInfo.Value.MeasureType && resInfo.Value.MeasureType < 6000)
+                  if ((int)SdxData.EMeasure.I_UT_OTHER_SURFACE <= resInfo.Value.MeasureType && resInfo.Value.MeasureType < (int)SdxData.EMeasure.I_UT_OTHER_VECTOR)
                     Measure[resInfo.Value.MeasureType].MinValue = Math.Min(Measure[resInfo.Value.MeasureType].MinValue, extreme.MinValue);
                   break;
                 case MeasurementResultType.Reaction:
-                  if (6000 <= resInfo.Value.MeasureType)
+                  if ((int)SdxData.EMeasure.I_UT_OTHER_VECTOR <= resInfo.Value.MeasureType)
                     Measure[resInfo.Value.MeasureType].MinValue = Math.Min(Measure[resInfo.Value.MeasureType].MinValue, extreme.MinValue);
                   break;
                 case MeasurementResultType.UnknownResultType:

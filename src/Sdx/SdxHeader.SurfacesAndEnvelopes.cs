@@ -119,7 +119,7 @@ namespace ResultsExplorer.Sdx
                 {
                     var _resultItemInfo = SdxResultItemInfo.Create(modelItem);
                     _resultItemInfo.Physical = SdxData.EPhysical.I_RES_DEFORMATION;
-                    _resultItemInfo.IdPhysical = 3500;
+                    _resultItemInfo.IdPhysical = (int)SdxData.EPhysical.I_RES_DEFORMATION;
                     _resultItemInfo.PhysicalName = "Deformation";
                     _resultItemInfo.DisplayType = SdxData.EDisplaType.DEFORMATION;
                     SetModelItemResultInfo(modelItem, _resultItemInfo, false);

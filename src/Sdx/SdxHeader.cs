@@ -71,7 +71,7 @@ namespace ResultsExplorer.Sdx
       
       foreach (int mu in SdxData.Units.Keys)
       {
-        if (mu < 4000)
+        if (mu < (int)SdxData.EMeasure.I_UT_OTHER_BAR)
         {
           SdxMeasureUnits measure = SdxMeasureUnits.Create(Measure);
           measure.Measure = mu;
@@ -92,12 +92,12 @@ namespace ResultsExplorer.Sdx
         {
           if (!double.IsInfinity(extreme.Max))
           {
-            if (result.Value.MeasureType < 4000)
+            if (result.Value.MeasureType < (int)SdxData.EMeasure.I_UT_OTHER_BAR)
             Measure[result.Value.MeasureType].MaxValue = Math.Max(Measure[result.Value.MeasureType].MaxValue, extreme.Max);
           }
           if (!double.IsInfinity(extreme.MinValue))
           {
-            if (result.Value.MeasureType < 4000)
+            if (result.Value.MeasureType < (int)SdxData.EMeasure.I_UT_OTHER_BAR)
               Measure[result.Value.MeasureType].MinValue = Math.Min(Measure[result.Value.MeasureType].MinValue,extreme.MinValue);
           }
         }
