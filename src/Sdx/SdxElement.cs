@@ -19,8 +19,7 @@ namespace ResultsExplorer.Sdx
 
     public static SdxElement Create(SdxItem parent)
     {
-      SdxElement item = new SdxElement(parent, "s_elem");
-      return item;
+      return new SdxElement(parent, "s_elem");
     }
 
     public void Add(SdxNode node)

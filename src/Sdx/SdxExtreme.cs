@@ -27,8 +27,7 @@ namespace ResultsExplorer.Sdx
 
     public static SdxExtreme Create(SdxItem parent)
     {
-      SdxExtreme item = new SdxExtreme(parent, "v");
-      return item;
+      return new SdxExtreme(parent, "v");
     }
 
     public override bool IsValid()

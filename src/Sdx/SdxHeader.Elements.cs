@@ -26,8 +26,7 @@ namespace ResultsExplorer.Sdx
 
         loadCase.Id = loadCaseId;
         loadCase.IsEnvelope = false;
-        bool bNotEmpty = elems.Contains(loadCaseId);
-        loadCase.IsNotEmpty = bNotEmpty;
+        loadCase.IsNotEmpty = elems.Contains(loadCaseId);
         loadCase.Name = elem.Name;
         LoadCase.Add(loadCase);
       }
@@ -43,8 +42,7 @@ namespace ResultsExplorer.Sdx
         loadCase.Id = loadCombinationId;
         loadCase.IsEnvelope = loadCombination.Type == LoadCombinationType.Envelope;
         loadCase.IsCombination = loadCombination.Type == LoadCombinationType.Linear;
-        bool bNotEmpty = true;
-        loadCase.IsNotEmpty = bNotEmpty;
+        loadCase.IsNotEmpty = true;
         loadCase.Name = elem.Name;
         LoadCase.Add(loadCase);
       }

@@ -49,8 +49,7 @@ namespace ResultsExplorer.Sdx
                     Autodesk.Revit.DB.Parameter z_axis_offset = analyticalElem.get_Parameter(BuiltInParameter.STRUCTURAL_BEND_DIR_ANGLE);
                     if (z_axis_offset != null && z_axis_offset.HasValue)
                     {
-                        StorageType stor_type = z_axis_offset.StorageType;
-                        if (stor_type == StorageType.Double)
+                        if (z_axis_offset.StorageType == StorageType.Double)
                         {
                             z = z_axis_offset.AsDouble(); //radians
                         }

@@ -25,8 +25,7 @@ namespace ResultsExplorer.Sdx
 
     public static SdxHeader Create()
     {
-      SdxHeader header = new SdxHeader(null, "s_data");
-      return header;
+      return new SdxHeader(null, "s_data");
     }
     #endregion
 

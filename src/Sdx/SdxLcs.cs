@@ -54,8 +54,7 @@ namespace ResultsExplorer.Sdx
 
     public static SdxLcs Create(SdxItem parent)
     {
-      SdxLcs item = new SdxLcs(parent, "lcs");
-      return item;
+      return new SdxLcs(parent, "lcs");
     }
 
     #region SdxItem

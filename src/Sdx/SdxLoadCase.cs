@@ -38,8 +38,7 @@ namespace ResultsExplorer.Sdx
 
     public static SdxLoadCase Create(SdxItem parent)
     {
-      SdxLoadCase item = new SdxLoadCase(parent, "lc");
-      return item;
+      return new SdxLoadCase(parent, "lc");
     }
 
     public override string ToString()

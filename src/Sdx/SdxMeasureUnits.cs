@@ -35,8 +35,7 @@ namespace ResultsExplorer.Sdx
 
     public static SdxMeasureUnits Create(SdxItem parent)
     {
-      SdxMeasureUnits item = new SdxMeasureUnits(parent, "qnt");
-      return item;
+      return new SdxMeasureUnits(parent, "qnt");
     }
 
     #region SdxItem

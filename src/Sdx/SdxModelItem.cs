@@ -35,8 +35,7 @@ namespace ResultsExplorer.Sdx
 
     public static SdxModelItem Create(SdxItem parent)
     {
-      SdxModelItem item = new SdxModelItem(parent, "el");
-      return item;
+      return new SdxModelItem(parent, "el");
     }
 
     #region SdxItem

@@ -33,8 +33,7 @@ namespace ResultsExplorer.Sdx
 
     public static SdxNode Create(SdxItem parent)
     {
-      SdxNode item = new SdxNode(parent, "pt");
-      return item;
+      return new SdxNode(parent, "pt");
     }
 
     #region SdxItem

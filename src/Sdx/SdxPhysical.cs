@@ -34,8 +34,7 @@ namespace ResultsExplorer.Sdx
 
     public static SdxPhysical Create()
     {
-      SdxPhysical item = new SdxPhysical(null, "s_res");
-      return item;
+      return new SdxPhysical(null, "s_res");
     }
 
     public static string GetFileName(string idLoadCase, int idPhysical)

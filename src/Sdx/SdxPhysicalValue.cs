@@ -31,8 +31,7 @@ namespace ResultsExplorer.Sdx
 
     public static SdxPhysicalValue Create(SdxItem parent)
     {
-      SdxPhysicalValue item = new SdxPhysicalValue(parent, "v");
-      return item;
+      return new SdxPhysicalValue(parent, "v");
     }
 
     #region SdxItem

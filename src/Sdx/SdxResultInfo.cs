@@ -41,8 +41,7 @@ namespace ResultsExplorer.Sdx
 
     public static SdxResultInfo Create(SdxItem parent)
     {
-      SdxResultInfo item = new SdxResultInfo(parent, "res");
-      return item;
+      return new SdxResultInfo(parent, "res");
     }
 
     #region SdxItem

@@ -34,8 +34,7 @@ namespace ResultsExplorer.Sdx
 
     public static SdxResultItemInfo Create(SdxItem parent)
     {
-      SdxResultItemInfo item = new SdxResultItemInfo(parent, "res");
-      return item;
+      return new SdxResultItemInfo(parent, "res");
     }
 
     #region SdxItem

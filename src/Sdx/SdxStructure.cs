@@ -16,8 +16,7 @@ namespace ResultsExplorer.Sdx
 
     public static SdxStructure Create()
     {
-      SdxStructure item = new SdxStructure(null, "s_model");
-      return item;
+      return new SdxStructure(null, "s_model");
     }
 
     public static string GetFileName()

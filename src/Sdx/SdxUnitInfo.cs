@@ -20,8 +20,7 @@ namespace ResultsExplorer.Sdx
 
     public static SdxUnitInfo Create(SdxItem parent)
     {
-      SdxUnitInfo item = new SdxUnitInfo(parent, "unit");
-      return item;
+      return new SdxUnitInfo(parent, "unit");
     }
 
     #region SdxItem

@@ -110,9 +110,7 @@ namespace ResultsExplorer.Sdx
 
     internal static bool MessageCanSendMethodInfo()
     {
-      bool res = ((MessageFilter & EMessageFilter.ClassMethod) == EMessageFilter.ClassMethod);
-
-      return res;
+      return ((MessageFilter & EMessageFilter.ClassMethod) == EMessageFilter.ClassMethod);
     }
 
     protected bool SendMessage_CanAddClassMethodInfo()
