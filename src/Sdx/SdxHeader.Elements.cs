@@ -226,8 +226,8 @@ namespace ResultsExplorer.Sdx
               {
                 ElementId idAnal = elem.GetAnalyticalModelId();
                 Element elemAnal = revitDoc.GetElement(idAnal);
-                BuiltInCategory? builtInCat2 = (BuiltInCategory?)(elemAnal?.Category.Id.IntegerValue);
-                if (builtInCat2 != BuiltInCategory.OST_WallFoundationAnalytical)
+                BuiltInCategory? analBuiltInCat = (BuiltInCategory?)(elemAnal?.Category.Id.IntegerValue);
+                if (analBuiltInCat != BuiltInCategory.OST_WallFoundationAnalytical)
                   continue;
               }
               break;

@@ -233,13 +233,13 @@ namespace ResultsExplorer.Sdx
                     }
 
                     // create ResultInfo
-                    foreach( var m_meas in measurements )
+                    foreach( var measurement in measurements )
                     {
-                        if( SdxData.ResultBarToPhysical.Keys.Contains( m_meas.Name ) )
+                        if( SdxData.ResultBarToPhysical.Keys.Contains( measurement.Name ) )
                         {
                             SdxResultItemInfo itemInfo = SdxResultItemInfo.Create( modelItem );
 
-                            SdxData.EPhysical physical = SdxData.ResultBarToPhysical[m_meas.Name];
+                            SdxData.EPhysical physical = SdxData.ResultBarToPhysical[measurement.Name];
                             itemInfo.Physical = physical;
                             itemInfo.IdPhysical = ( int )physical;
                             itemInfo.DisplayType = SdxData.EDisplaType.VECTOR;
@@ -283,13 +283,13 @@ namespace ResultsExplorer.Sdx
 
                     // create ResultInfo
 
-                    foreach( var m_meas in measurements )
+                    foreach( var measurement in measurements )
                     {
-                        if( SdxData.ResultSurfaceToPhysical.Keys.Contains( m_meas.Name ) )
+                        if( SdxData.ResultSurfaceToPhysical.Keys.Contains( measurement.Name ) )
                         {
                             SdxResultItemInfo itemInfo = SdxResultItemInfo.Create( modelItem );
 
-                            SdxData.EPhysical physical = SdxData.ResultSurfaceToPhysical[m_meas.Name];
+                            SdxData.EPhysical physical = SdxData.ResultSurfaceToPhysical[measurement.Name];
                             if( packageType == ResultsPackageTypes.ThreeMembraneShear )
                             {
                                 if( physical == SdxData.EPhysical.I_EVT_REACTION_FZ ) physical = SdxData.EPhysical.I_LTD_REACTIONS_POINT;
@@ -333,11 +333,11 @@ namespace ResultsExplorer.Sdx
                     modelItem.Lcs = SdxLcs.Global( modelItem );
 
                     // create ResultInfo from props (since Get method for physical value is not available for now)
-                    foreach( var m_meas in measurements )
+                    foreach( var measurement in measurements )
                     {
                         List<SdxData.EPhysical> newPhysical = new List<SdxData.EPhysical>();
 
-                        switch( m_meas.Name )
+                        switch( measurement.Name )
                         {
                             case "Force":
                                 if( isEnvelope )
@@ -439,11 +439,11 @@ namespace ResultsExplorer.Sdx
                     modelItem.Lcs = SdxLcs.Global( modelItem );
 
                     // create ResultInfo from props (since Get method for physical value is not available for now)
-                    foreach( var m_meas in measurements )
+                    foreach( var measurement in measurements )
                     {
                         List<SdxData.EPhysical> newPhysical = new List<SdxData.EPhysical>();
 
-                        switch( m_meas.Name )
+                        switch( measurement.Name )
                         {
                             case "Force":
                                 if( isEnvelope )
