@@ -26,8 +26,7 @@ namespace ResultsExplorer.Sdx
 
         loadCase.Id = loadCaseId;
         loadCase.IsEnvelope = false;
-        bool bNotEmpty = elems.Contains(loadCaseId);
-        loadCase.IsNotEmpty = bNotEmpty;
+        loadCase.IsNotEmpty = elems.Contains(loadCaseId);
         loadCase.Name = elem.Name;
         LoadCase.Add(loadCase);
       }
@@ -43,8 +42,7 @@ namespace ResultsExplorer.Sdx
         loadCase.Id = loadCombinationId;
         loadCase.IsEnvelope = loadCombination.Type == LoadCombinationType.Envelope;
         loadCase.IsCombination = loadCombination.Type == LoadCombinationType.Linear;
-        bool bNotEmpty = true;
-        loadCase.IsNotEmpty = bNotEmpty;
+        loadCase.IsNotEmpty = true;
         loadCase.Name = elem.Name;
         LoadCase.Add(loadCase);
       }
@@ -219,7 +217,7 @@ namespace ResultsExplorer.Sdx
              builtInCat == BuiltInCategory.OST_BoundaryConditions
            )
         {
-          bool isAnalytical = builtInCat == BuiltInCategory.OST_StructuralColumns ||
+          bool isVertElem = builtInCat == BuiltInCategory.OST_StructuralColumns ||
                               builtInCat == BuiltInCategory.OST_ColumnAnalytical;
 
           switch (builtInCat)
@@ -228,8 +226,8 @@ namespace ResultsExplorer.Sdx
               {
                 ElementId idAnal = elem.GetAnalyticalModelId();
                 Element elemAnal = revitDoc.GetElement(idAnal);
-                BuiltInCategory? builtInCat2 = (BuiltInCategory?)(elemAnal?.Category.Id.IntegerValue);
-                if (builtInCat2 != BuiltInCategory.OST_WallFoundationAnalytical)
+                BuiltInCategory? analBuiltInCat = (BuiltInCategory?)(elemAnal?.Category.Id.IntegerValue);
+                if (analBuiltInCat != BuiltInCategory.OST_WallFoundationAnalytical)
                   continue;
               }
               break;
@@ -300,7 +298,7 @@ namespace ResultsExplorer.Sdx
                   break;
               }
 
-              SetModelItemResultInfo(item, res, isAnalytical);
+              SetModelItemResultInfo(item, res, isVertElem);
               item.Result.Add(res);
 
               if (res.Physical == SdxData.EPhysical.I_LTD_REDUCTION_FACTORS)
@@ -310,7 +308,7 @@ namespace ResultsExplorer.Sdx
                 res.IdPhysical = (int)res.Physical;
                 res.PhysicalName = SdxData.PhysicaName[res.Physical];
                 res.DisplayType = SdxData.EDisplaType.DIAGRAM;
-                SetModelItemResultInfo(item, res, isAnalytical);
+                SetModelItemResultInfo(item, res, isVertElem);
                 item.Result.Add(res);
               }
             }
@@ -331,7 +329,7 @@ namespace ResultsExplorer.Sdx
                   break;
               }
 
-              SetModelItemResultInfo(item, res, isAnalytical);
+              SetModelItemResultInfo(item, res, isVertElem);
               item.Result.Add(res);
               m++;
             }
@@ -350,7 +348,7 @@ namespace ResultsExplorer.Sdx
             resultItemInfo.Physical = SdxData.EPhysical.I_RES_DEFORMATION;
             resultItemInfo.PhysicalName = "Deformation";
             resultItemInfo.DisplayType = SdxData.EDisplaType.DEFORMATION;
-            resultItemInfo.IdPhysical = 3500;
+            resultItemInfo.IdPhysical = (int)SdxData.EPhysical.I_RES_DEFORMATION;
             SetModelItemResultInfo(item, resultItemInfo, false);
             item.Result.Add(resultItemInfo);
           }
@@ -376,8 +374,8 @@ namespace ResultsExplorer.Sdx
              builtInCat == BuiltInCategory.OST_WallAnalytical ||
              builtInCat == BuiltInCategory.OST_FloorAnalytical ||
              builtInCat == BuiltInCategory.OST_StructuralFoundation ||
-             builtInCat == (BuiltInCategory)(-2000546) ||
-             builtInCat == (BuiltInCategory)(-2000545) ||
+             builtInCat == BuiltInCategory.OST_FloorsAnalyticalGeometry ||
+             builtInCat == BuiltInCategory.OST_WallsAnalyticalGeometry ||
              builtInCat == BuiltInCategory.OST_Floors ||
              builtInCat == BuiltInCategory.OST_Walls
            )
@@ -393,10 +391,10 @@ namespace ResultsExplorer.Sdx
 
           int key = -1;
           if (builtInCat == BuiltInCategory.OST_FloorAnalytical ||
-              builtInCat == (BuiltInCategory)(-2000546) ||
+              builtInCat == BuiltInCategory.OST_FloorsAnalyticalGeometry ||
               builtInCat == BuiltInCategory.OST_WallAnalytical ||
               builtInCat == BuiltInCategory.OST_FoundationSlabAnalytical ||
-              builtInCat == (BuiltInCategory)(-2000545)
+              builtInCat == BuiltInCategory.OST_WallsAnalyticalGeometry
             )
           {
             Element surfaceAnal = revitDoc.GetElement((elem as AnalyticalModel).GetElementId());

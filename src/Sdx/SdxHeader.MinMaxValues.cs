@@ -49,8 +49,7 @@ namespace ResultsExplorer.Sdx
                     Autodesk.Revit.DB.Parameter z_axis_offset = analyticalElem.get_Parameter(BuiltInParameter.STRUCTURAL_BEND_DIR_ANGLE);
                     if (z_axis_offset != null && z_axis_offset.HasValue)
                     {
-                        StorageType stor_type = z_axis_offset.StorageType;
-                        if (stor_type == StorageType.Double)
+                        if (z_axis_offset.StorageType == StorageType.Double)
                         {
                             z = z_axis_offset.AsDouble(); //radians
                         }
@@ -485,7 +484,7 @@ namespace ResultsExplorer.Sdx
                 SdxResultInfo resInfoItem = SdxResultInfo.Create(Result);
 
                 resInfoItem.HasEnvelope = false;
-                resInfoItem.MeasureType = 6000 + measureTypeIncrement;
+                resInfoItem.MeasureType = (int)SdxData.EMeasure.I_UT_OTHER_VECTOR + measureTypeIncrement;
                 resInfoItem.Physical = SdxData.EPhysical.I_RES_OTHER_NODE;
                 resInfoItem.IdPhysical = (int)resInfoItem.Physical + idPhysIncrement;
                 idPhysIncrement++;
@@ -533,7 +532,7 @@ namespace ResultsExplorer.Sdx
                 SdxResultInfo resInfoItem = SdxResultInfo.Create(Result);
 
                 resInfoItem.HasEnvelope = false;
-                resInfoItem.MeasureType = 6000 + measureTypeIncrement;
+                resInfoItem.MeasureType = (int)SdxData.EMeasure.I_UT_OTHER_VECTOR + measureTypeIncrement;
                 resInfoItem.Physical = SdxData.EPhysical.I_RES_OTHER_NODE;
                 resInfoItem.IdPhysical = (int)resInfoItem.Physical + idPhysIncrement;
                 idPhysIncrement++;
@@ -576,7 +575,7 @@ namespace ResultsExplorer.Sdx
                 SdxResultInfo resInfoItem = SdxResultInfo.Create(Result);
 
                 resInfoItem.HasEnvelope = false;
-                resInfoItem.MeasureType = 4000 + measureTypeIncrement;
+                resInfoItem.MeasureType = (int)SdxData.EMeasure.I_UT_OTHER_BAR + measureTypeIncrement;
                 resInfoItem.Physical = SdxData.EPhysical.I_RES_OTHER_BAR;
                 resInfoItem.IdPhysical = (int)resInfoItem.Physical + idPhysIncrement;
                 idPhysIncrement++;

@@ -20,16 +20,16 @@ namespace ResultsExplorer.Sdx
             else
             {
                 int index = 0;
-                int var = 0;
+                int measureTypeIncrement = 0;
                 foreach (MeasurementDescription md in measurements)
                 {
                     SdxResultInfo ri = SdxResultInfo.Create(Result);
                     ri.HasEnvelope = false;
-                    ri.MeasureType = 5000 + var;
+                    ri.MeasureType = (int)SdxData.EMeasure.I_UT_OTHER_SURFACE + measureTypeIncrement;
                     ri.Physical = SdxData.EPhysical.I_RES_OTHER_SURF;
                     ri.IdPhysical = (int)ri.Physical + index;
                     index++;
-                    var++;
+                    measureTypeIncrement++;
                     SdxLoadCase lc = LoadCase[0];
                     SdxExtreme ex = SdxExtreme.Create(ri);
                     if (MeasurementDependencyType.Surface2Load != md.DependencyType)
@@ -59,16 +59,16 @@ namespace ResultsExplorer.Sdx
             else
             {
                 int index = 0;
-                int var = 0;
+                int measureTypeIncrement = 0;
                 foreach (MeasurementDescription md in measurements)
                 {
                     SdxResultInfo ri = SdxResultInfo.Create(Result);
                     ri.HasEnvelope = false;
-                    ri.MeasureType = 4000 + var;
+                    ri.MeasureType = (int)SdxData.EMeasure.I_UT_OTHER_BAR + measureTypeIncrement;
                     ri.Physical = SdxData.EPhysical.I_RES_OTHER_BAR;
                     ri.IdPhysical = (int)ri.Physical + index;
                     index++;
-                    var++;
+                    measureTypeIncrement++;
                     foreach (SdxLoadCase lc in LoadCase)
                     {
 
@@ -94,16 +94,16 @@ namespace ResultsExplorer.Sdx
             else
             {
                 int index = 0;
-                int var = 0;
+                int measureTypeIncrement = 0;
                 foreach (MeasurementDescription md in measurements)
                 {
                     SdxResultInfo ri = SdxResultInfo.Create(Result);
                     ri.HasEnvelope = false;
-                    ri.MeasureType = 5000 + var;
+                    ri.MeasureType = (int)SdxData.EMeasure.I_UT_OTHER_SURFACE + measureTypeIncrement;
                     ri.Physical = SdxData.EPhysical.I_RES_OTHER_SURF;
                     ri.IdPhysical = (int)ri.Physical + index;
                     index++;
-                    var++;
+                    measureTypeIncrement++;
                     foreach (SdxLoadCase lc in LoadCase)
                     {
                         SdxExtreme ex = SdxExtreme.Create(ri);
@@ -119,7 +119,7 @@ namespace ResultsExplorer.Sdx
                 return true;
             }
         }
-        public void GetMaxMinDeformationBars(ElementId idRevitCase,  ResultsPackage package,  out double maxV)
+        public void GetMaxDeformationBars(ElementId idRevitCase,  ResultsPackage package,  out double maxV)
         {
             maxV = 0.0;
             double a = 0.0;
@@ -405,7 +405,7 @@ namespace ResultsExplorer.Sdx
             ex.IdLoadCase = lc.Id;
             double db1 = 0.0;
             double db2 = 0.0;
-            GetMaxMinDeformationBars(lc.Id, package, out db1);
+            GetMaxDeformationBars(lc.Id, package, out db1);
             GetMaxDeformationSurfaces(lc.Id, package, out db2);
             ex.MinValue = 0.0;
             ex.Max = Math.Max(db1, db2);
