@@ -531,12 +531,12 @@ namespace ResultsExplorer.Explorer
                             case (BuiltInCategory.OST_WallAnalytical):
                             case (BuiltInCategory.OST_FloorAnalytical):
                             case (BuiltInCategory.OST_StructuralFoundation):
-                            case ((BuiltInCategory)(-2000546)):
-                            case ((BuiltInCategory)(-2000545)):
+                            case BuiltInCategory.OST_FloorsAnalyticalGeometry:
+                            case BuiltInCategory.OST_WallsAnalyticalGeometry:
                             case (BuiltInCategory.OST_Floors):
                             case (BuiltInCategory.OST_Walls):
                                 {
-                                    if (cat == BuiltInCategory.OST_FloorAnalytical || cat == (BuiltInCategory)(-2000546) || cat == BuiltInCategory.OST_WallAnalytical || cat == (BuiltInCategory)(-2000545))
+                                    if (cat == BuiltInCategory.OST_FloorAnalytical || cat == BuiltInCategory.OST_FloorsAnalyticalGeometry || cat == BuiltInCategory.OST_WallAnalytical || cat == BuiltInCategory.OST_WallsAnalyticalGeometry)
                                     {
                                         wallElementIDNumber = (element as AnalyticalModel).GetElementId().IntegerValue;
                                     }
@@ -613,11 +613,11 @@ namespace ResultsExplorer.Explorer
                             case (BuiltInCategory.OST_WallAnalytical):
                             case (BuiltInCategory.OST_FloorAnalytical):
                             case (BuiltInCategory.OST_StructuralFoundation):
-                            case ((BuiltInCategory)(-2000546)):
-                            case ((BuiltInCategory)(-2000545)):
+                            case BuiltInCategory.OST_FloorsAnalyticalGeometry:
+                            case BuiltInCategory.OST_WallsAnalyticalGeometry:
                             case (BuiltInCategory.OST_Floors):
                             case (BuiltInCategory.OST_Walls):
-                                if (cat == BuiltInCategory.OST_FloorAnalytical || cat == (BuiltInCategory)(-2000546) || cat == BuiltInCategory.OST_WallAnalytical || cat == BuiltInCategory.OST_FoundationSlabAnalytical || cat == (BuiltInCategory)(-2000545))
+                                if (cat == BuiltInCategory.OST_FloorAnalytical || cat == BuiltInCategory.OST_FloorsAnalyticalGeometry || cat == BuiltInCategory.OST_WallAnalytical || cat == BuiltInCategory.OST_FoundationSlabAnalytical || cat == BuiltInCategory.OST_WallsAnalyticalGeometry)
                                 {
                                     wallElementIDNumber = (element as AnalyticalModel).GetElementId().IntegerValue;
                                 }

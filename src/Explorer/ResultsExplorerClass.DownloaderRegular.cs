@@ -728,15 +728,15 @@ namespace ResultsExplorer.Explorer
                             BuiltInCategory         bicType = bic;
                             if (bicType != BuiltInCategory.OST_FoundationSlabAnalytical && bicType != BuiltInCategory.OST_FloorAnalytical &&
                                 bicType != BuiltInCategory.OST_WallAnalytical && bicType != BuiltInCategory.OST_StructuralFoundation &&
-                                bicType != (BuiltInCategory)(-2000546) && bicType != (BuiltInCategory)(-2000545) &&
+                                bicType != BuiltInCategory.OST_FloorsAnalyticalGeometry && bicType != BuiltInCategory.OST_WallsAnalyticalGeometry &&
                                 bicType != BuiltInCategory.OST_Floors && bicType != BuiltInCategory.OST_Walls) 
                                     continue;
 
                             if (bicType == BuiltInCategory.OST_WallAnalytical || 
-                                bicType == (BuiltInCategory)(-2000546) ||
+                                bicType == BuiltInCategory.OST_FloorsAnalyticalGeometry ||
                                 bicType == BuiltInCategory.OST_FloorAnalytical ||
                                 bicType == BuiltInCategory.OST_FoundationSlabAnalytical ||
-                                bicType == (BuiltInCategory)(-2000545))
+                                bicType == BuiltInCategory.OST_WallsAnalyticalGeometry)
                             {
                                 idElementRevit = (element as AnalyticalModel).GetElementId().IntegerValue;
                             }
@@ -796,14 +796,14 @@ namespace ResultsExplorer.Explorer
                             BuiltInCategory bicType = bic;
                             if (bicType == BuiltInCategory.OST_FoundationSlabAnalytical || bicType == BuiltInCategory.OST_FloorAnalytical ||
                                 bicType == BuiltInCategory.OST_WallAnalytical || bicType == BuiltInCategory.OST_StructuralFoundation ||
-                                bicType == (BuiltInCategory)(-2000546) || bicType == (BuiltInCategory)(-2000545) ||
+                                bicType == BuiltInCategory.OST_FloorsAnalyticalGeometry || bicType == BuiltInCategory.OST_WallsAnalyticalGeometry ||
                                 bicType == BuiltInCategory.OST_Floors || bicType == BuiltInCategory.OST_Walls) 
                             {
                                 if (bicType == BuiltInCategory.OST_WallAnalytical || 
-                                    bicType == (BuiltInCategory)(-2000546) ||
+                                    bicType == BuiltInCategory.OST_FloorsAnalyticalGeometry ||
                                     bicType == BuiltInCategory.OST_FloorAnalytical ||
                                     bicType == BuiltInCategory.OST_FoundationSlabAnalytical ||
-                                    bicType == (BuiltInCategory)(-2000545))
+                                    bicType == BuiltInCategory.OST_WallsAnalyticalGeometry)
                                 {
                                     idElementRevit = (element as AnalyticalModel).GetElementId().IntegerValue;
                                 }
@@ -892,14 +892,14 @@ namespace ResultsExplorer.Explorer
                                 BuiltInCategory bicType = bic;
                                 if (bicType == BuiltInCategory.OST_FoundationSlabAnalytical || bicType == BuiltInCategory.OST_FloorAnalytical || 
                                     bicType == BuiltInCategory.OST_WallAnalytical || bicType == BuiltInCategory.OST_StructuralFoundation || 
-                                    bicType == (BuiltInCategory)(-2000546) || bicType == (BuiltInCategory)(-2000545) ||
+                                    bicType == BuiltInCategory.OST_FloorsAnalyticalGeometry || bicType == BuiltInCategory.OST_WallsAnalyticalGeometry ||
                                     bicType == BuiltInCategory.OST_Floors || bicType == BuiltInCategory.OST_Walls) 
                                 {
                                     if (bicType == BuiltInCategory.OST_WallAnalytical ||
-                                        bicType == (BuiltInCategory)(-2000546) ||
+                                        bicType == BuiltInCategory.OST_FloorsAnalyticalGeometry ||
                                         bicType == BuiltInCategory.OST_FloorAnalytical ||
                                         bicType == BuiltInCategory.OST_FoundationSlabAnalytical ||
-                                        bicType == (BuiltInCategory)(-2000545))
+                                        bicType == BuiltInCategory.OST_WallsAnalyticalGeometry)
                                     {
                                         idElementRevit = (replyElement as AnalyticalModel).GetElementId().IntegerValue;
                                     }
@@ -996,14 +996,14 @@ namespace ResultsExplorer.Explorer
                                     BuiltInCategory bicType = bic;
                                     if (bicType == BuiltInCategory.OST_FoundationSlabAnalytical || bicType == BuiltInCategory.OST_FloorAnalytical || 
                                         bicType == BuiltInCategory.OST_WallAnalytical || bicType == BuiltInCategory.OST_StructuralFoundation || 
-                                        bicType == (BuiltInCategory)(-2000546) || bicType == (BuiltInCategory)(-2000545) ||
+                                        bicType == BuiltInCategory.OST_FloorsAnalyticalGeometry || bicType == BuiltInCategory.OST_WallsAnalyticalGeometry ||
                                         bicType == BuiltInCategory.OST_Floors || bicType == BuiltInCategory.OST_Walls) 
                                     {
                                         if (bicType == BuiltInCategory.OST_WallAnalytical || 
-                                            bicType == (BuiltInCategory)(-2000546) ||
+                                            bicType == BuiltInCategory.OST_FloorsAnalyticalGeometry ||
                                             bicType == BuiltInCategory.OST_FloorAnalytical ||
                                             bicType == BuiltInCategory.OST_FoundationSlabAnalytical ||
-                                            bicType == (BuiltInCategory)(-2000545))
+                                            bicType == BuiltInCategory.OST_WallsAnalyticalGeometry)
                                         {
                                             idElementRevit = (element as AnalyticalModel).GetElementId().IntegerValue;
                                         }
